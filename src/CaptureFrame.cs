@@ -1,0 +1,9 @@
+using PathologicalGames;
+using UnityEngine;
+
+public class CaptureFrame : MonoBehaviour
+{
+    private void OnPreRender()
+    {
+    }
+}

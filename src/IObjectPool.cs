@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface IObjectPool
+{
+	/// <summary>
+	/// Accepts only PoolableUnityObject, not arbitrary Unity objects.
+	/// </summary>
+	void DespawnObject( PoolableUnityObject obj );
+
+	void DespawnAll();
+}

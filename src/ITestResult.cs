@@ -1,0 +1,17 @@
+public interface ITestResult
+{
+	UnityTest.TestResultState ResultState { get; }
+	string Message { get; }
+	string Logs { get; }
+	bool Executed { get; }
+	string Name { get; }
+	string FullName { get; }
+	string Id { get; }
+	/// <summary>
+	/// IsSuccess, IsIgnored and Executed are separate flags, so read them together.
+	/// </summary>
+	bool IsSuccess { get; }
+	double Duration { get; }
+	string StackTrace { get; }
+	bool IsIgnored { get; }
+}

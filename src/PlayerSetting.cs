@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no state or behaviour of its own.
+/// </summary>
+public class PlayerSetting : MonoBehaviour
+{
+	void Start () {
+	}
+
+	void Update () {
+	}
+}
