@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils = RalmeRelTools.Utils;
 
 /// <summary>
 /// Builds one list row per achievement in Awake: earned first, then open non-hidden ones, then

@@ -39,7 +39,7 @@ public class DamageIndicatorManager : ObjectPool<DamageIndicatorManager> {
 		textMeshObj.ShadowColor = new Color(0.0f,0.0f,0.0f,196/256.0f);
 		textMeshObj.ShadowDistance = new Vector3(0.0f,-1.0f,0.0f);
 		
-		GameDataObject GD = SingletonDataObject<GameDataManager>.Active;
+		GameDataManager GD = SingletonDataObject<GameDataManager>.Active;
 		textMeshObj.FontType = GD.DamageFont;
 		textMeshObj.Text = string.Empty;
 		

@@ -2,6 +2,7 @@ using Solvaro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
+using System;
 using UniRx;
 using PathologicalGames;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;

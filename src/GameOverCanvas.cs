@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine.UI;
 
-using RewardConstants = P31.RewardConstants;
 
 /// <summary>
 /// End-of-round screen: shows queued achievements one after another, then reveals the main content

@@ -1,3 +1,4 @@
+using Solvaro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -51,7 +51,7 @@ public class SocialProviderGoogle : ISocialProvider
         GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
     }
 
-    public UniRx.IObservable<bool> UnlockAchievement(SocialData.SocialId id)
+    public System.IObservable<bool> UnlockAchievement(SocialData.SocialId id)
     {
         if (id == null || string.IsNullOrEmpty(id.gpgId))
             return UniRx.Observable.Empty<bool>();
@@ -77,7 +77,7 @@ public class SocialProviderGoogle : ISocialProvider
         return pResult;
     }
 
-    public UniRx.IObservable<bool> ReportScore(SocialData.SocialId id, long score)
+    public System.IObservable<bool> ReportScore(SocialData.SocialId id, long score)
     {
         if (id == null || string.IsNullOrEmpty(id.gpgId))
             return UniRx.Observable.Empty<bool>();

@@ -27,13 +27,13 @@ public class SocialProviderNull : ISocialProvider
     public void SignOut()
     {}
 
-    public UniRx.IObservable<bool> UnlockAchievement(SocialData.SocialId id)
+    public System.IObservable<bool> UnlockAchievement(SocialData.SocialId id)
     {
         // Empty, not false, so subscribers see completion with no result.
         return UniRx.Observable.Empty<bool>();
     }
 
-    public UniRx.IObservable<bool> ReportScore(SocialData.SocialId id, long score)
+    public System.IObservable<bool> ReportScore(SocialData.SocialId id, long score)
     {
         return UniRx.Observable.Empty<bool>();
     }

@@ -1,5 +1,6 @@
 using PathologicalGames;
 using UnityEngine;
+using System;
 using UniRx;
 
 /// <summary>

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using System.Linq;
+using System;
 using UniRx;
 
 public class TabPage : MonoBehaviour
@@ -62,7 +63,7 @@ public class TabPage : MonoBehaviour
         }
     }
 
-    public UniRx.IObservable<bool> WasActive
+    public IObservable<bool> WasActive
     {
         get
         {

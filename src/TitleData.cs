@@ -33,7 +33,7 @@ public class TitleData : ScriptableObject
     /// Linear search by exact, case-sensitive id; returns null when the catalogue, store or item
     /// list is missing or no item matches.
     /// </summary>
-    public StoreItem FindItem(string itemId)
+    public PlayerDataModels.StoreItem FindItem(string itemId)
     {
         if (m_TitleData != null && m_TitleData.Store != null)
         {

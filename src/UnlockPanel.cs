@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
+using System;
 using UniRx;
 
 /// <summary>

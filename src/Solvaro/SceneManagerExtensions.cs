@@ -1,4 +1,5 @@
 using Solvaro.Connection;
+using System;
 using UniRx;
 
 namespace Solvaro

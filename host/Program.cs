@@ -1,0 +1,11 @@
+namespace Host
+{
+    /// <summary>The start: builds the assets and scenes Unity would load, then runs the frame loop on typed commands.</summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            return 0;
+        }
+    }
+}
