@@ -1,6 +1,5 @@
 using UnityEngine;
 using InControl;
-using Com.Zenmetor.GCT;
 
 public class BackKeyToMenuScreenHandler : MonoBehaviour
 {

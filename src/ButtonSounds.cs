@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.Zenmetor.GCT;
 
 public class ButtonSounds : MonoBehaviour {
 

@@ -221,6 +221,8 @@ public class Car : MonoBehaviour
 	public bool HasShield { get { return mShield; } }
 	
 	public int ChangingLane { get { return mChangingLane; } }
+	// ChangingLane is the lane step under way (-1 or +1), None (0) when the car keeps its lane.
+	public static class LaneChangeDirection { public const int None = 0; }
 	
 	public Vector3 VelocityDirection { get { return mVelocityDir; } }
 	

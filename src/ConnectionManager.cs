@@ -1,5 +1,6 @@
 using System.Net.Sockets;
 using System.Net;
+using Solvaro.Connection;
 using UnityEngine;
 
 public class ConnectionManager : MonoBehaviour
@@ -101,5 +102,5 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     int mRTT = -1;
 
-    IPEndPoint mServerAddress = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 13888);
+    IPEndPoint mServerAddress = new IPEndPoint(IPAddress.Parse(System.Environment.GetEnvironmentVariable("PING_HOST") ?? "127.0.0.1"), int.Parse(System.Environment.GetEnvironmentVariable("PING_PORT") ?? "13888"));
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 

@@ -1192,7 +1192,7 @@ public class MainMenu : MonoBehaviour {
 		cameraController.FollowSpline();
 		yield return new WaitForSeconds(duration);
 
-		autobahn.InitPlayerCar(playerCar.gameObject);
+		autobahn.InitPlayerCar(playerCar.gameObject, autobahn.GetPart(0f).GetBahnPosition(playerCar.transform.position), 3);
 		
 		if(mRecordingQueued)
 		{

@@ -2,9 +2,7 @@
 #define LOG_ENABLED
 
 using UnityEngine;
-using P31RestKit;
 
-using UnityEngine.Advertisements;
 
 /// <summary>
 /// Scene references for the main menu: spawn point, road, car park, store, the camera paths between

@@ -303,4 +303,31 @@ public abstract class ReactivePropertyContainer<T> : ScriptableObject, IProperty
 	}
 
 	#endregion
+
+
+	#region IPropertyFactory
+
+	// The plain properties live in the PlayerVault: each starts from its stored value and writes
+	// every change back.
+	public ReactiveProperty<long> CreateLongProperty(string key, long defaultValue = 0) {
+		return PlayerVault.Load(key, defaultValue);
+	}
+
+	public ReactiveProperty<int> CreateIntProperty(string key, int defaultValue = 0) {
+		return PlayerVault.Load(key, defaultValue);
+	}
+
+	public ReactiveProperty<bool> CreateBoolProperty(string key, bool defaultValue = false) {
+		return PlayerVault.Load(key, defaultValue);
+	}
+
+	public ReactiveProperty<string> CreateStringProperty(string key, string defaultValue = "") {
+		return PlayerVault.Load(key, defaultValue);
+	}
+
+	public ReactiveProperty<string[]> CreateStringArrayProperty(string key, string[] defaultValue = null) {
+		return PlayerVault.Load(key, defaultValue);
+	}
+
+	#endregion
 }

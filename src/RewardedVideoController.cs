@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Singleton that decides which rewarded-video offer to show and logs offer, view and completion

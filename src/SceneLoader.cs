@@ -1,7 +1,6 @@
 #if !SOLVARO_USE_OFFICIAL_SERVER
 using UnityEngine;
 using System.Linq;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
 [ExecuteInEditMode]

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using P31;
-using Evt = P31.Evt;
 using PlayerDataModels;
 using UnityEngine.Serialization;
 

@@ -52,7 +52,7 @@ public static class Unlockable
     }
 
 
-    public static bool IsUnlocked(IUnlockable unlockable)
+    public static bool IsUnlocked(this IUnlockable unlockable)
     {
         if (unlockable == null) return false;
         // Items with a price of zero or less always count as unlocked, and nothing is stored for
@@ -62,7 +62,7 @@ public static class Unlockable
     }
 
 
-    public static IObservable<bool> OnceUnlocked(IUnlockable unlockable)
+    public static IObservable<bool> OnceUnlocked(this IUnlockable unlockable)
     {
         if (unlockable == null) return Observable.Return(false);
         if (unlockable.price <= 0) return Observable.Return(true);
@@ -71,7 +71,7 @@ public static class Unlockable
     }
 
 
-    public static bool Unlock(IUnlockable unlockable)
+    public static bool Unlock(this IUnlockable unlockable)
     {
         if (unlockable == null) return false;
         if (unlockable.price <= 0) return true;

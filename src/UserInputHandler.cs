@@ -1,5 +1,4 @@
 using UnityEngine;
-using HedgehogTeam.EasyTouch;
 
 /// <summary>
 /// Routes input and collision messages to optional delegates; each is skipped while unset.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using EasyEditor;
-using EasyPackage;
 
 namespace RoadSystem
 {

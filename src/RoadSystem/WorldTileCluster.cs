@@ -1,5 +1,4 @@
 using EasyEditor;
-using EasyPackage;
 using System.Linq;
 using UnityEngine;
 

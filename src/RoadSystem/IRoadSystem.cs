@@ -1,0 +1,10 @@
+namespace RoadSystem
+{
+  /// <summary>
+  /// A source of road that the Autobahn drives on (Autobahn.roadSystem).
+  /// </summary>
+  public interface IRoadSystem
+  {
+  }
+
+}

@@ -1,0 +1,20 @@
+using UnityEngine.SocialPlatforms;
+
+/// <summary>
+/// The signed-in player, as a social provider hands it to the Authenticate callback; wraps the
+/// platform's local user.
+/// </summary>
+public class SocialLocalUser
+{
+	readonly ILocalUser mUser;
+
+	public SocialLocalUser(ILocalUser user)
+	{
+		mUser = user;
+	}
+
+	public bool authenticated
+	{
+		get { return mUser.authenticated; }
+	}
+}

@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.UI's Button: a click or submit invokes onClick while the button is interactable.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
+        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+
+        void Press()
+        {
+            if (IsActive() && IsInteractable())
+                m_OnClick.Invoke();
+        }
+    }
+}
