@@ -1,3 +1,5 @@
+using System;
+
 namespace Host
 {
     /// <summary>The start: builds the assets and scenes Unity would load, then runs the frame loop on typed commands.</summary>
@@ -5,6 +7,8 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            Boot.Start();
+            Commands.Run(Console.In);
             return 0;
         }
     }

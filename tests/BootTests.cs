@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Issue 2's jobs, each from the start command with typed input.</summary>
+    public class BootTests
+    {
+        [Fact]
+        public void BootOpensTheMainScreenWithTheDefaultBalance()
+        {
+            string output = new HostRun().Start("screen");
+
+            Assert.Contains("[screen] Canvas/MainMenu/Title: Main menu", output);
+            Assert.Contains("[screen] Canvas/MainMenu/Coins: 1000", output);
+            Assert.DoesNotContain("[exception]", output);
+        }
+
+        [Fact]
+        public void CarMenuShowsTheCarItsPriceAndTheBalanceAndTheNextStartRemembersTheChoice()
+        {
+            HostRun run = new HostRun();
+            string first = run.Start("tap GarageButton", "screen", "tap NextCarButton", "screen", "tap UnlockButton", "tap PlayButton", "wait 1", "quit");
+            string second = run.Start("tap GarageButton", "screen");
+
+            Assert.Contains("Coupe(Clone)/Mesh/Plate: Coupe", first);
+            Assert.Contains("[screen] Canvas/CarMenu/FooterPurchase/UnlockButton/Price: 800", first);
+            Assert.Contains("Pickup(Clone)/Mesh/Plate: Pickup", second);
+            Assert.Contains("[screen] Canvas/CarMenu/Coins: 200", second);
+            Assert.Contains("[screen] Canvas/CarMenu/Footer/PlayButton/Label: Play", second);
+        }
+
+        [Fact]
+        public void SavedDataWhoseChecksumDoesNotMatchIsRefused()
+        {
+            HostRun run = new HostRun();
+            run.Start("tap GarageButton", "tap NextCarButton", "tap UnlockButton", "quit");
+            JsonObject prefs = JsonNode.Parse(File.ReadAllText(run.PrefsFile)).AsObject();
+            byte[] save = Convert.FromBase64String((string)prefs["PlayerData0"]);
+            save[save.Length - 1] ^= 0x55;
+            prefs["PlayerData0"] = Convert.ToBase64String(save);
+            File.WriteAllText(run.PrefsFile, prefs.ToJsonString());
+
+            string output = run.Start("tap GarageButton", "screen");
+
+            Assert.Contains("[screen] Canvas/CarMenu/Coins: 1000", output);
+        }
+    }
+}
