@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -40,6 +39,9 @@ namespace Host
 
         /// <summary>The camera rig's height over the road and its start distance behind the car.</summary>
         const float kCameraHeight = 5f;
+
+        /// <summary>The text under the tutorial's lane-change arrow (a key of the default localization file).</summary>
+        const string kLaneHint = "MoveTooltip";
 
         const string kGameStartAudio = "RaceStart";
         const string kGameOverAudio = "GameOver";
@@ -179,7 +181,9 @@ namespace Host
             GameObject tooltip = Make.Ui("Tooltip", hud.transform, typeof(Tooltip));
             Tooltip tip = tooltip.GetComponent<Tooltip>();
             tip.tooltiptext = Label("Text", tooltip.transform, "");
-            tip.switchLaneArrow = Make.Ui("SwitchLaneArrow", tooltip.transform, typeof(Image), typeof(Animator)).GetComponent<Image>();
+            GameObject arrow = Make.Ui("SwitchLaneArrow", tooltip.transform, typeof(Image), typeof(Animator));
+            Make.Ui("Hint", arrow.transform, typeof(Text), typeof(LocalizedText)).GetComponent<LocalizedText>().Set("m_StringKey", kLaneHint);
+            tip.switchLaneArrow = arrow.GetComponent<Image>();
 
             GameObject postCrash = Make.Ui("PostCrashUI", hud.transform, typeof(CanvasGroup), typeof(PostCrashUI));
             postCrash.GetComponent<CanvasGroup>().alpha = 0f;
@@ -248,6 +252,9 @@ namespace Host
             over.meDefaultSprite = Picture("Me");
             over.meKamcordSprite = Picture("MeVideo");
             over.CoinsEarned = coinsEarned;
+            // Time stays locked after game over, so the screen's animators run on unscaled time.
+            foreach (GameObject animated in new[] { canvas, achievement, bottom })
+                animated.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
             canvas.SetActive(false);
 
             GameOverMenu gameOver = menu.GetComponent<GameOverMenu>();

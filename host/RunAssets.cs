@@ -65,7 +65,7 @@ namespace Host
         public static Collectable Coin;
         public static GameObject HitListItem;
         /// <summary>One small picture per car type, named by the type, for the HUD's hit list.</summary>
-        public static List<Sprite> CarIcons = new List<Sprite>();
+        public static List<Sprite> CarIcons;
 
         public static void Build()
         {
@@ -81,8 +81,7 @@ namespace Host
 
             Coin = CoinPrefab();
 
-            foreach (string type in kCars.Select(c => c.name).Concat(kTrucks.Select(t => t.carType)).Distinct())
-                CarIcons.Add(Icon(type));
+            CarIcons = kCars.Select(c => c.name).Concat(kTrucks.Select(t => t.carType)).Distinct().Select(Icon).ToList();
 
             HitListItem = Make.Ui("HitListItem", null, typeof(Image));
             Make.Ui("Count", HitListItem.transform, typeof(Text));
@@ -213,7 +212,6 @@ namespace Host
         {
             GameObject part = Make.Object(name, null, typeof(MeshFilter), typeof(MeshRenderer), typeof(AutobahnPartInfo));
             part.GetComponent<MeshFilter>().sharedMesh = new Mesh { name = name };
-            part.GetComponent<AutobahnPartInfo>().length = kPartLength;
             if (barrier)
             {
                 GameObject rail = Make.Object("Barrier", part.transform, typeof(BoxCollider));

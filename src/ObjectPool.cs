@@ -85,8 +85,8 @@ public abstract class ObjectPool<T> : SingletonObject<T>, IObjectPool where T : 
             return;
         }
 
-        // Calling this twice on the same object adds it to the available list twice.
-        mSpawned.Remove (obj);
+        if (!mSpawned.Remove (obj))
+            return;
         mDespawned.Add (obj);
 
         obj.BroadcastMessage ("OnDespawned", this, SendMessageOptions.DontRequireReceiver);

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Animator: remembers the state it was told to play, its bools and triggers, and the time in that state.
+// Stand-in for UnityEngine's Animator: runs the host-built controller's states (length, animation events, trigger transitions,
+// state machine behaviours); without one it remembers the state it was told to play, its bools and triggers, and the time in it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,6 +17,26 @@ namespace UnityEngine
         public float normalizedTime { get; }
     }
 
+    /// <summary>An animator controller asset: states with their length, animation events and behaviours, and the
+    /// transitions that triggers take. The host builds it through EngineHost.AddAnimatorState / Event / Transition.</summary>
+    public sealed class RuntimeAnimatorController : Object
+    {
+        internal sealed class State
+        {
+            internal string name;
+            internal float length;
+            internal string next;
+            internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
+            internal StateMachineBehaviour[] behaviours;
+        }
+
+        internal readonly List<State> states = new List<State>();
+        /// <summary>(from state or null for any state, trigger) to state.</summary>
+        internal readonly List<string[]> transitions = new List<string[]>();
+
+        internal State Find(string name) { return states.Find(st => st.name == name); }
+    }
+
     public sealed class Animator : Behaviour
     {
         const float kStateLength = 1f;
@@ -28,6 +49,9 @@ namespace UnityEngine
         AnimatorUpdateMode mUpdateMode = AnimatorUpdateMode.Normal;
         float mElapsed;     // seconds of state time, already scaled by speed
         float mClockMark;   // the clock reading mElapsed was last brought up to
+        RuntimeAnimatorController.State mState;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public float speed
         {
@@ -43,13 +67,79 @@ namespace UnityEngine
         }
 
         /// <summary>Enters the named state from its start.</summary>
-        public void Play(string stateName) { Play(StringToHash(stateName)); }
+        public void Play(string stateName)
+        {
+            RuntimeAnimatorController.State state = runtimeAnimatorController != null ? runtimeAnimatorController.Find(stateName) : null;
+            if (state != null)
+                Enter(state);
+            else
+                Play(StringToHash(stateName));
+        }
 
         public void Play(int stateNameHash)
         {
             mStateHash = stateNameHash;
             mElapsed = 0f;
             mClockMark = Clock();
+        }
+
+        /// <summary>Leaves the current state (its behaviours' OnStateExit) and enters this one from its start.</summary>
+        void Enter(RuntimeAnimatorController.State state)
+        {
+            RuntimeAnimatorController.State old = mState;
+            mState = null;
+            if (old != null && old.behaviours != null)
+            {
+                foreach (StateMachineBehaviour b in old.behaviours)
+                    b.OnStateExit(this, new AnimatorStateInfo(1f), 0);
+            }
+            mState = state;
+            Play(StringToHash(state.name));
+            if (state.behaviours != null)
+            {
+                foreach (StateMachineBehaviour b in state.behaviours)
+                {
+                    if (mState != state)
+                        return;
+                    b.OnStateEnter(this, new AnimatorStateInfo(0f), 0);
+                }
+            }
+            FireEvents(-1f, 0f);
+        }
+
+        /// <summary>Each frame: the state's animation events that fall due, then a triggered transition or, at the
+        /// state's end, its next state.</summary>
+        void Update()
+        {
+            if (mState == null)
+                return;
+            float before = mElapsed;
+            Advance();
+            RuntimeAnimatorController.State state = mState;
+            FireEvents(before, Mathf.Min(mElapsed, state.length));
+            if (mState != state || !isActiveAndEnabled)
+                return;
+            foreach (string[] t in runtimeAnimatorController.transitions)
+            {
+                if ((t[0] == null || t[0] == state.name) && mTriggers.Remove(t[1]))
+                {
+                    Enter(runtimeAnimatorController.Find(t[2]));
+                    return;
+                }
+            }
+            if (state.next != null && mElapsed >= state.length)
+                Enter(runtimeAnimatorController.Find(state.next));
+        }
+
+        /// <summary>Sends the events of the current state whose time lies in (from, to] to the animator's object.</summary>
+        void FireEvents(float from, float to)
+        {
+            RuntimeAnimatorController.State state = mState;
+            foreach (KeyValuePair<float, string> e in state.events.ToArray())
+            {
+                if (e.Key > from && e.Key <= to && mState == state)
+                    SendMessage(e.Value, SendMessageOptions.DontRequireReceiver);
+            }
         }
 
         public void SetBool(string name, bool value) { mBools[name] = value; }
@@ -62,6 +152,7 @@ namespace UnityEngine
 
         /// <summary>Triggers stay set until reset (no state graph is loaded to consume them).</summary>
         public void SetTrigger(string name) { mTriggers.Add(name); }
+
         public void ResetTrigger(string name) { mTriggers.Remove(name); }
 
         /// <summary>Leaves recorder playback; nothing is recorded here, so the current state runs on.</summary>
@@ -70,11 +161,18 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Advance();
-            return new AnimatorStateInfo(mElapsed / kStateLength);
+            return new AnimatorStateInfo(mElapsed / (mState != null && mState.length > 0f ? mState.length : kStateLength));
         }
 
-        /// <summary>Enabling restarts the current state, as Unity rebinds an animator when its object is turned on.</summary>
-        void OnEnable() { Play(mStateHash); }
+        /// <summary>Enabling starts over, as Unity rebinds an animator when its object is turned on: the controller's
+        /// first state, or else the current state from its start.</summary>
+        void OnEnable()
+        {
+            if (runtimeAnimatorController != null && runtimeAnimatorController.states.Count > 0)
+                Enter(runtimeAnimatorController.states[0]);
+            else
+                Play(mStateHash);
+        }
 
         float Clock() { return mUpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time; }
 

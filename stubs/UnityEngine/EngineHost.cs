@@ -150,6 +150,30 @@ namespace UnityEngine
                 CollectLabels(child, texts);
         }
 
+        /// <summary>An animator controller asset; its first state is the one an enabled Animator enters.</summary>
+        public static RuntimeAnimatorController AnimatorController(string name)
+        {
+            return new RuntimeAnimatorController { name = name };
+        }
+
+        /// <summary>A state of length seconds; when it ends the animator goes on to next (if given).</summary>
+        public static void AddAnimatorState(RuntimeAnimatorController controller, string state, float length, string next = null, params StateMachineBehaviour[] behaviours)
+        {
+            controller.states.Add(new RuntimeAnimatorController.State { name = state, length = length, next = next, behaviours = behaviours });
+        }
+
+        /// <summary>An animation event: at time seconds into the state, the method is called on the animator's object.</summary>
+        public static void AddAnimatorEvent(RuntimeAnimatorController controller, string state, float time, string method)
+        {
+            controller.Find(state).events.Add(new KeyValuePair<float, string>(time, method));
+        }
+
+        /// <summary>SetTrigger(trigger) takes the animator from state "from" (null: any state) to state "to".</summary>
+        public static void AddAnimatorTransition(RuntimeAnimatorController controller, string from, string trigger, string to)
+        {
+            controller.transitions.Add(new[] { from, trigger, to });
+        }
+
         /// <summary>"Root/Child/Label".</summary>
         public static string PathOf(Transform t)
         {

@@ -21,7 +21,17 @@ namespace UnityEngine.EventSystems
         {
             List<T> handlers = Handlers<T>(target);
             foreach (T handler in handlers)
-                functor(handler, eventData);
+            {
+                // A handler that throws is logged and the event goes on, as in Unity.
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             return handlers.Count > 0;
         }
 
