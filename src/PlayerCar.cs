@@ -929,24 +929,24 @@ public class PlayerCar : MonoBehaviour  {
         double den = 0;
         for (int i = 0; i < ksTestableCars.Length; i++) {
             if (!PlayerData.Instance.IsItemUnlocked(ksTestableCars[i])) {
-                den +=  1.0 / MainMenu.Instance.GetCarPrefab(ksTestableCars[i], true).unlockPrice;
+                den +=  1.0 / GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[i]).unlockPrice;
             }
         }
         double rnd = UnityEngine.Random.value * den;
         if (den <= 0) {
-            return MainMenu.Instance.GetCarPrefab(ksTestableCars[UnityEngine.Random.Range(0, ksTestableCars.Length)], true);
+            return GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[UnityEngine.Random.Range(0, ksTestableCars.Length)]);
         }
         double starty = 0;
         for (int i = 0; i < ksTestableCars.Length; i++) {
             if (!PlayerData.Instance.IsItemUnlocked(ksTestableCars[i])) {
-                var t = MainMenu.Instance.GetCarPrefab(ksTestableCars[i], true);
+                var t = GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[i]);
                 starty += 1.0 / t.unlockPrice;
                 if (starty >= rnd) {
                     return t;
                 }
             }
         }
-        return MainMenu.Instance.GetCarPrefab(ksTestableCars[UnityEngine.Random.Range(0, ksTestableCars.Length)], true);
+        return GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[UnityEngine.Random.Range(0, ksTestableCars.Length)]);
     }
 
 
