@@ -19,42 +19,55 @@ namespace Host
         /// <summary>The player cars, in garage order; the first is the default car. A "Tank..." model gets the Tank component.</summary>
         static readonly (string model, int price, float speed, float gainPerMinute, float maxSpeed, float mass, Vector3 size)[] kCars =
         {
-            ("Coupe", 0, 40f, 10f, 70f, 1200f, new Vector3(1.8f, 1.3f, 4.2f)),
+            ("Compact", 0, 38f, 10f, 65f, 1000f, new Vector3(1.7f, 1.4f, 3.8f)),
+            ("Coupe", 600, 42f, 11f, 75f, 1250f, new Vector3(1.8f, 1.25f, 4.3f)),
             ("Pickup", 800, 38f, 12f, 75f, 1800f, new Vector3(2f, 1.8f, 5f)),
+            ("CopCar", 1000, 42f, 11f, 75f, 1400f, new Vector3(1.8f, 1.45f, 4.6f)),
+            ("IceTruck", 1200, 34f, 8f, 60f, 3200f, new Vector3(2.2f, 2.6f, 5.6f)),
+            ("Hackervan", 1800, 44f, 9f, 70f, 2400f, new Vector3(2f, 2.3f, 5f)),
+            ("Hovercraft", 2200, 40f, 10f, 70f, 1500f, new Vector3(2.4f, 1.5f, 5.5f)),
             ("Tank", 3000, 30f, 6f, 55f, 8000f, new Vector3(3f, 2.2f, 6f)),
         };
 
-        /// <summary>Paints per car model; the first of a car is its default; price 0 is free.</summary>
+        /// <summary>Paints per car model, cheapest first (the paint panel shows them in this order); the first of a car is its default; price 0 is free.</summary>
         static readonly (string model, string key, int price, Color primary, Color secondary)[] kPaints =
         {
-            ("Coupe", "red", 0, new Color(0.8f, 0.1f, 0.1f), Color.white),
-            ("Coupe", "blue", 0, new Color(0.1f, 0.2f, 0.8f), Color.white),
-            ("Coupe", "black", 150, Color.black, new Color(0.8f, 0.1f, 0.1f)),
-            ("Coupe", "gold", 400, new Color(0.9f, 0.75f, 0.2f), Color.black),
+            ("Compact", "red", 0, new Color(0.8f, 0.1f, 0.1f), Color.white),
+            ("Compact", "blue", 0, new Color(0.1f, 0.2f, 0.8f), Color.white),
+            ("Compact", "black", 150, Color.black, new Color(0.8f, 0.1f, 0.1f)),
+            ("Compact", "gold", 400, new Color(0.9f, 0.75f, 0.2f), Color.black),
+            ("Coupe", "yellow", 0, new Color(1f, 0.85f, 0.1f), Color.black),
+            ("Coupe", "graphite", 0, new Color(0.25f, 0.25f, 0.28f), Color.white),
+            ("Coupe", "purple", 250, new Color(0.45f, 0.1f, 0.6f), Color.white),
+            ("Coupe", "pearl", 500, new Color(0.95f, 0.95f, 0.9f), new Color(0.6f, 0.6f, 0.6f)),
             ("Pickup", "white", 0, Color.white, new Color(0.5f, 0.5f, 0.5f)),
             ("Pickup", "green", 0, new Color(0.1f, 0.5f, 0.2f), Color.white),
             ("Pickup", "orange", 200, new Color(1f, 0.5f, 0f), Color.black),
             ("Pickup", "silver", 350, new Color(0.75f, 0.75f, 0.8f), Color.black),
+            ("CopCar", "police", 0, Color.white, new Color(0.1f, 0.2f, 0.6f)),
+            ("IceTruck", "vanilla", 0, new Color(1f, 0.95f, 0.8f), new Color(1f, 0.6f, 0.7f)),
+            ("Hackervan", "grey", 0, new Color(0.5f, 0.5f, 0.5f), Color.black),
+            ("Hovercraft", "orange", 0, new Color(1f, 0.5f, 0f), Color.white),
             ("Tank", "olive", 0, new Color(0.4f, 0.45f, 0.2f), Color.black),
         };
 
-        /// <summary>Wheels; the first is the default; price 0 is free.</summary>
+        /// <summary>Wheels: the first is the default, the rest by name; price 0 is free. The wheel panel sorts them cheapest first.</summary>
         static readonly (string key, int price, float radius)[] kWheels =
         {
             ("Standard", 0, 0.35f),
-            ("Sport", 250, 0.38f),
             ("Chrome", 600, 0.4f),
             ("Offroad", 1200, 0.5f),
+            ("Sport", 250, 0.38f),
         };
 
-        /// <summary>Power-ups (the empty choice is PowerUpInfo.Empty); price 0 is free.</summary>
+        /// <summary>Power-ups by name (the empty choice is PowerUpInfo.Empty); price 0 is free. The power-up panel sorts them cheapest first.</summary>
         static readonly (string key, int price, Type component)[] kPowerUps =
         {
+            ("Blow", 1500, typeof(PowerUpBlow)),
+            ("Boost", 700, typeof(PowerUpBoost)),
+            ("Explosive", 2500, typeof(PowerUpExplosive)),
             ("Jump", 0, typeof(PowerUpJump)),
             ("Magnet", 300, typeof(PowerUpMagnet)),
-            ("Boost", 700, typeof(PowerUpBoost)),
-            ("Blow", 1500, typeof(PowerUpBlow)),
-            ("Explosive", 2500, typeof(PowerUpExplosive)),
         };
 
         /// <summary>Where the named children of a power-up prefab sit on each car (the same on every model here; a car's front is local -z).</summary>
@@ -84,8 +97,7 @@ namespace Host
             // PlayerData first, so it is enabled (and loads the save) before anything asks for PlayerData.Instance.
             PlayerData playerData = Make.Asset<PlayerData>("PlayerData").Set("m_Coins", kStartCoins);
 
-            TitleData titleData = Make.Asset<TitleData>("TitleData")
-                .Set("m_TitleData", new PlayerDataModels.TitleData { Store = new PlayerDataModels.Store { Items = new List<PlayerDataModels.StoreItem>(), Listings = new List<PlayerDataModels.StoreListing>() } });
+            TitleData titleData = StoreParts.NewTitleData();
             SocialData socialData = Make.Asset<SocialData>("SocialData")
                 .Set("m_Achievements", new SocialData.SocialId[0])
                 .Set("m_Leaderboards", new SocialData.SocialId[0]);
@@ -122,6 +134,7 @@ namespace Host
                 .Set("m_DamageFontMaterial", new Material(Shader.Find("GUI/Text Shader")) { name = "DamageFont" });
 
             RunAssets.Build();
+            PowerUpParts.Build();
         }
 
         static PrefabCollection.Entry Entry(string name, Component prefab)
@@ -154,6 +167,7 @@ namespace Host
             body.GetComponent<MeshRenderer>().sharedMaterials = new[] { paint };
             TextMesh plate = Make.Object("Plate", mesh.transform, typeof(TextMesh)).GetComponent<TextMesh>().Set("m_Text", model);
             plate.transform.localPosition = new Vector3(0f, 0.4f, size.z * 0.5f);
+            GarageParts.AddPaintPlate(mesh.transform, body.GetComponent<MeshRenderer>(), new Vector3(0f, size.y, 0f));
 
             GameObject colliders = Make.Object("Wheels", car.transform);
             var wheelColliders = new List<WheelCollider>();

@@ -54,7 +54,7 @@ namespace Host
                 .Set("m_GameData", gameData)
                 .Set("m_SpawnPools", true);
 
-            Make.Object("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
+            TvParts.NewEventSystem();
             Make.Object("CarMeshPool", null, typeof(CarMeshPool));
 
             GameObject camera = CameraRig();
@@ -70,7 +70,12 @@ namespace Host
                 .Set("m_GameStartAudio", kGameStartAudio);
 
             Hud();
+            PowerUpParts.AddToGame(autobahn);
+            AchievementParts.AddToGame();
             GameOver();
+            TvParts.AddToGame();
+            ToolParts.AddFpsCounter();
+            PauseAndVideoParts.AddToGame();
         }
 
         /// <summary>The rig the cars' camera code moves (CrashCamController and CircleTarget on it), with the camera.</summary>
@@ -169,6 +174,7 @@ namespace Host
             player.scoreLabel = damage;
             player.rocketPanel = rockets;
             player.rocketPanelText = rocketsText;
+            SettingsAndNetworkParts.AddToHud(hud.transform, player);
 
             GameObject hitList = Make.Ui("HitList", hud.transform, typeof(CanvasGroup), typeof(HitList));
             HitList list = hitList.GetComponent<HitList>();
@@ -255,6 +261,7 @@ namespace Host
             // Time stays locked after game over, so the screen's animators run on unscaled time.
             foreach (GameObject animated in new[] { canvas, achievement, bottom })
                 animated.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
+            GameOverAnimations.Add(over);
             canvas.SetActive(false);
 
             GameOverMenu gameOver = menu.GetComponent<GameOverMenu>();

@@ -5,9 +5,8 @@ namespace Host
 {
     /// <summary>
     /// The managers scene that GameDataManager.CreateManagersAndSpawnPools loads additively, once: the persistent
-    /// SpawnPools with the pools src asks for by name, and the TimeManager (GameSceneManager.Awake needs it).
-    /// TransitionManager is left out: its Transition is driven by Animator states (StateMachineEventTrigger), which
-    /// the Animator stand-in does not run; without one, TransitionManager.StartTransition calls back at once.
+    /// SpawnPools with the pools src asks for by name, the TimeManager (GameSceneManager.Awake needs it), and the
+    /// transition and rewarded video controller (host/PauseAndVideoParts.cs).
     /// </summary>
     public static class ManagersSceneBuilder
     {
@@ -21,6 +20,7 @@ namespace Host
                 Make.Object(name, pools.transform, typeof(SpawnPool)).GetComponent<SpawnPool>().Set("poolName", name);
 
             Make.Object("TimeManager", null, typeof(TimeManager));
+            PauseAndVideoParts.AddToManagers();
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Host
                 .Set("m_SpawnPools", true);
             Make.Object("MenuSceneManager", null, typeof(Solvaro.SceneManager), typeof(MenuSceneManager)).GetComponent<MenuSceneManager>()
                 .Set("menuMixer", new AudioMixerSnapshot { name = "Menu" });
-            Make.Object("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
+            EventSystem events = TvParts.NewEventSystem();
 
             // The UI camera: orthographic over the 1920 x 1080 canvas in front of it.
             Camera uiCamera = Make.Object("MenuCamera", null, typeof(Camera), typeof(AudioListener)).GetComponent<Camera>();
@@ -55,11 +55,15 @@ namespace Host
             NewButton("GarageButton", mainMenu.transform, "Garage").onClick.AddListener(() => screens.OpenPanel("CarMenu"));
 
             CarMenu(canvas.transform, platform, uiCamera);
+            AchievementParts.AddToMenu(screens, mainMenu.transform, uiCamera);
+            ToolParts.AddFpsCounter();
+            SettingsAndNetworkParts.AddToMenu(canvas.transform, mainMenu.transform);
+            TvParts.AddToMainScreen(mainMenu.transform, events);
         }
 
         /// <summary>
-        /// The car menu panel. CarPlatformController is added before CarMenuScreen so that it starts first: it puts
-        /// a car on the platform, which CarMenuScreen.Start's first power-up selection already configures.
+        /// The car menu panel: CarPlatformController (the car on the platform) and CarMenuScreen, which puts
+        /// GameDataManager.SelectedCar there and joins the tabs, panels and buttons to it.
         /// </summary>
         static void CarMenu(Transform canvas, CarPlatform platform, Camera uiCamera)
         {
@@ -200,7 +204,8 @@ namespace Host
                 .Set("buttonLeft", NewButton(prefix + "PagePrev", go.transform, "<"))
                 .Set("buttonRight", NewButton(prefix + "PageNext", go.transform, ">"))
                 .Set("selectItemAudioId", kSelectItemAudio)
-                .Set("itemsPerPage", kItemsPerPage);
+                .Set("itemsPerPage", kItemsPerPage)
+                .Set("multiPageIndicator", ToolParts.NewPageDots(go.transform));
         }
 
         static Button NewTab(string name, string label, TabController tabs, UnlockPanel page)
@@ -250,6 +255,7 @@ namespace Host
     /// <summary>
     /// The host's stand-in for a garage slot's artwork (a paint swatch or an icon, blank here): the slot takes its
     /// item's key as its name, so `tap KEY` finds it, and shows the key on a label. The empty power-up is "NoPowerUp".
+    /// The panel draws its selected slot enlarged (scale 1.2, the others 0.9); the label marks that one "(selected)".
     /// </summary>
     public class ItemNameplate : MonoBehaviour
     {
@@ -258,11 +264,12 @@ namespace Host
 
         void Start()
         {
-            slot.item.Where(item => item != null).Subscribe(item =>
-            {
-                name = string.IsNullOrEmpty(item.key) ? "NoPowerUp" : item.key;
-                label.text = name;
-            }).AddTo(this);
+            slot.item.Where(item => item != null).Subscribe(item => name = string.IsNullOrEmpty(item.key) ? "NoPowerUp" : item.key).AddTo(this);
+        }
+
+        void LateUpdate()
+        {
+            label.text = transform.localScale.x > 1f ? name + " (selected)" : name;
         }
     }
 }

@@ -7,6 +7,7 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            SettingsAndNetworkParts.StartEchoServer();
             Boot.Start();
             Commands.Run(Console.In);
             return 0;

@@ -16,6 +16,8 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 	private static readonly List<string> mUnLocksThisRound = new List<string>();
 
 	public void OnEnable() {
+		// The manager lives as long as the program, so the player is signed in once.
+		GameScene.SignIn();
 		this.SubscribeToPlayerStatistics();
 	}
 

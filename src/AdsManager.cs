@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class AdsManager
 {
-	static readonly string ksRewardedVideoPlacement = "rewarded";
+	static readonly string ksRewardedVideoPlacement = GameGlobals.unityAdsRewardedVideoPlacementId;
 
 	static AdsManager msInstance;
 

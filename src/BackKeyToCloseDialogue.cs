@@ -4,8 +4,10 @@ using InControl;
 public class BackKeyToCloseDialogue : MonoBehaviour {
 	void Update()
 	{
-		// Releasing Escape, controller Action2 or Start opens the quit confirmation.
-		if (Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.Start).WasReleased)
+		// Releasing Escape, controller Action2 or Start opens the quit confirmation, unless another
+		// handler already took this press (e.g. the one that just went back to this screen).
+		if ((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.Start).WasReleased)
+			&& !GameScene.BackKeyHandled)
 		{
 			GameScene.ShowMessageBoxOKCancel(
 				"Alert".l()

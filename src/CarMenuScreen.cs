@@ -54,12 +54,6 @@ public class CarMenuScreen : MonoBehaviour
             powerUpPanel.SelectedItem = PowerUpInfo.Empty;
         }
 
-		powerUpPanel.SelectedItemAsObservable.Subscribe(selection => 
-		{
-			carPlatform.ChangePowerup( selection.key );
-
-		});
-
 		carPlatform.selectedCar = GameDataManager.Active.SelectedCar;
 		
 		var configuredCarStream = carPlatform.selectedCarAsObservable
@@ -103,6 +97,14 @@ public class CarMenuScreen : MonoBehaviour
 			light.ambientColor = (carInfo.blackOut ? Color.black : (Color)lockedCarAmbientColor);
 			light.intensity = (carInfo.blackOut ? 0f : lockedCarLightIntensity);
 		}).AddTo(this);
+
+		// Subscribed once the car on show has picked its stored power-up, so the panel's first
+		// (empty) choice does not overwrite that car's saved one.
+		powerUpPanel.SelectedItemAsObservable.Subscribe(selection => 
+		{
+			carPlatform.ChangePowerup( selection.key );
+
+		});
 
 		// Switch drops the unlock stream of the previous car, so only the car on show sets the
 		// footer.

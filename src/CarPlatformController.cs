@@ -244,7 +244,9 @@ public class CarPlatformController : MonoBehaviour
     {
         if(mLastUnlockedCar != null)
         {
-            mSelectedCar.Value = mLastUnlockedCar;
+            // The car comes back with its stored configuration, which may have changed since it
+            // was remembered.
+            mSelectedCar.Value = new CarSelection(mLastUnlockedCar.modelName);
         }
 
         var car = SelectedCarInfo;

@@ -145,6 +145,30 @@ public static class GameScene
 
 	#region social
 
+	/// <summary>
+	/// The platform's social provider: Play Games where its define is set. Elsewhere there is none (the null
+	/// provider), and Unity's Social API, which every report of the game goes through, is the platform's service.
+	/// </summary>
+	static readonly ISocialProvider msSocialProvider =
+#if UNITY_ANDROID
+		new SocialProviderGoogle();
+#else
+		new SocialProviderNull();
+#endif
+
+	/// <summary>
+	/// Signs the player in without asking: through the provider where the platform has one, else through Unity's
+	/// Social API. Once signed in, the unlocks saved meanwhile are reported (AchievementManager.SynchUp).
+	/// </summary>
+	public static void SignIn()
+	{
+		msSocialProvider.Activate();
+		if (msSocialProvider.IsPlatformSupported())
+			msSocialProvider.Authenticate(user => AchievementManager.SynchUp(), () => { }, true);
+		else
+			Social.localUser.Authenticate(success => AchievementManager.SynchUp());
+	}
+
 	public static string gpgHighestDamage { get { return GPGSIds.leaderboard_most_damage; } }
 
 	/// <summary>

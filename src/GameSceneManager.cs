@@ -18,10 +18,11 @@ public class GameSceneManager : MonoBehaviour
 	public static GameSceneManager Active { get { return msActive.Value; } }
 
 	public static IObservable<GameSceneManager> Instance {
-		// Emits the first non-null active manager and then completes. Because the source is a
+		// Emits every non-null active manager: each game scene load brings a new one, and the
+		// AchievementManager, which lives on, watches each run through it. Because the source is a
 		// ReactiveProperty, a subscriber that arrives after Awake still gets the current manager
 		// at once.
-		get { return msActive.Where(instance => instance != null).First(); }
+		get { return msActive.Where(instance => instance != null); }
 	}
 
 	#endregion
@@ -224,6 +225,8 @@ public class GameSceneManager : MonoBehaviour
                             {
                                 PlayerData.Instance.Dynamite.PurchaseItem(rewardAmount,null,0L);                                          
                             }   
+                            // The run's coins were saved at game over, before the video: save the reward too.
+                            PlayerData.Instance.Synchronize();
                             TVPanel.Instance.OnSuccess(); 
                             // Goes through Active rather than this, so it uses whichever manager
                             // is current when the video returns.

@@ -36,7 +36,8 @@ public class IceTruck : MonoBehaviour
 	void Awake ()
 	{
 		mPlayerCar = GetComponent<PlayerCar> ();
-		if (PlayerPrefs.GetInt(TooltipName, 0) == 0)
+		// The car menu's preview truck has no tooltip to show it in.
+		if (PlayerPrefs.GetInt(TooltipName, 0) == 0 && Tooltip.Instance != null)
 		{
 			if (GamePlatform.IsButtonRemoteTV)
 			{

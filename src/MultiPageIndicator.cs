@@ -11,11 +11,21 @@ public class MultiPageIndicator : MonoBehaviour
     public ReactiveProperty<int> indicatedPage = new ReactiveProperty<int>();
 
     Transform selectedIndicator;
+    IDisposable mPageSubscription;
     private int numPages = 3;
 
+    /// <summary>
+    /// Called again whenever the panel's items change: the dots and the subscription of the last
+    /// call are replaced. With no pages there is no dot to move.
+    /// </summary>
     public void Init(int numPages, int initiallySelected = 0)
     {
         this.numPages = numPages;
+        for (int i = transform.childCount - 1; i >= 0; i--)
+            DestroyImmediate(transform.GetChild(i).gameObject);
+        selectedIndicator = null;
+        if (mPageSubscription != null)
+            mPageSubscription.Dispose();
 
         for (int i = 0; i < numPages; i++)
         {
@@ -28,7 +38,7 @@ public class MultiPageIndicator : MonoBehaviour
                 selectedIndicator = go.transform;
         }
 
-        indicatedPage.Subscribe(page =>
+        mPageSubscription = indicatedPage.Where(_ => selectedIndicator != null).Subscribe(page =>
         {
             // Moving the single selected dot to sibling index page places it at that slot among
             // the unselected dots.

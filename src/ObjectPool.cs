@@ -85,8 +85,11 @@ public abstract class ObjectPool<T> : SingletonObject<T>, IObjectPool where T : 
             return;
         }
 
-        if (!mSpawned.Remove (obj))
+        // Despawned twice (a pool's DespawnAll, then the owner's own despawn): it stays available and hidden.
+        if (!mSpawned.Remove (obj)) {
+            obj.gameObject.SetActive (false);
             return;
+        }
         mDespawned.Add (obj);
 
         obj.BroadcastMessage ("OnDespawned", this, SendMessageOptions.DontRequireReceiver);

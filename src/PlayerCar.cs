@@ -587,12 +587,13 @@ public class PlayerCar : MonoBehaviour  {
             horizontalSnap = false;
         }
 
+		// Taps and swipes are broadcast: the power-up sits on the car's "PowerUp" child (Car.ReplacePowerUp).
 		if (Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.UpArrow)  ||
 			InputManager.ActiveControllerDevice.GetControl(InputControlType.DPadUp).WasPressed ||
 			InputManager.ActiveDevice.GetControl(InputControlType.Action1).WasPressed ||
 			InputManager.ActiveDevice.GetControl(InputControlType.Action3).WasPressed ||
             InputManager.ActiveControllerDevice.RightTrigger.WasPressed) {
-			SendMessage("HandleTap", SendMessageOptions.DontRequireReceiver);
+			BroadcastMessage("HandleTap", SendMessageOptions.DontRequireReceiver);
 		}
 
 		if (Input.GetKeyDown(KeyCode.Return) ||
@@ -627,7 +628,7 @@ public class PlayerCar : MonoBehaviour  {
 							}
 							else {
 								if (motion.y > 0f) {
-									SendMessage("OnSwipeUp", SendMessageOptions.DontRequireReceiver);
+									BroadcastMessage("OnSwipeUp", SendMessageOptions.DontRequireReceiver);
 								}
 							}
 							mTouches.RemoveAt(index);
@@ -647,10 +648,10 @@ public class PlayerCar : MonoBehaviour  {
 						if (curTime - startTouch.startTime < 0.3f &&
 								curTime - mLastSwipeAction > 0.3f) {
 								if (t.tapCount == 2) {
-									SendMessage("HandleDoubleTap", SendMessageOptions.DontRequireReceiver);
+									BroadcastMessage("HandleDoubleTap", SendMessageOptions.DontRequireReceiver);
 								}
 								else {
-									SendMessage("HandleTap", SendMessageOptions.DontRequireReceiver);
+									BroadcastMessage("HandleTap", SendMessageOptions.DontRequireReceiver);
 								}
 							}
 						}

@@ -141,6 +141,8 @@ public class PlayerData : ReactivePropertyContainer<PlayerData>
 		);
 		numWoodTrucks = new Counter(mDataContainer, "numWoodTrucks");
 		numCarsUnderwater = new Counter(mDataContainer, "numCarsUnderwater");
+		// The remote values saved for this player (GameVars) are read once, for the first player data of the run.
+		GameVars.Init(mDataContainer.dataId);
 	}
 
 	public bool IsItemUnlocked(string itemId)

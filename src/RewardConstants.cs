@@ -1,11 +1,9 @@
-using System;
-using UnityEngine;
 using UniRx;
 
 /// <summary>
-/// Rules for the rewarded-video offers. Offers are spaced by games played: each kind waits some
-/// games after it was last shown, at most one offer is shown per game, and a turned-down video
-/// holds every offer back for a few games. The records are kept in PlayerData (its vault).
+/// Rules for the rewarded-video offers. Each offer kind is made at most once per game played, and a
+/// video the player turned down holds every offer back for the rest of that game. The records
+/// (PlayerData's vault) hold the number of games played from which an offer may come again.
 /// </summary>
 public static class RewardConstants
 {
@@ -15,26 +13,20 @@ public static class RewardConstants
 		Dynamite
 	}
 
-	// Games an offer kind waits after it was shown. As the records start at game 0, they also
-	// delay the first offers.
-	static readonly int kPostGameInterval = 2;
-	static readonly int kPreGameInterval = 3;
-	static readonly int kMenuInterval = 3;
-	// Games without any offer after the player turned a video down.
-	static readonly int kDeniedPause = 3;
+	/// <summary>
+	/// Dynamite sticks a video pays. No caller names a number: one, as the menu sells them.
+	/// </summary>
+	static readonly int kDynamiteReward = 1;
 
-	static readonly int kMinCoinReward = 50;
-	static readonly int kDynamiteReward = 3;
-
-	static readonly string ksPostGameShown = "Reward.PostGameShown";
-	static readonly string ksPreGameShown = "Reward.PreGameShown";
-	static readonly string ksMenuShown = "Reward.MenuShown";
-	static readonly string ksDeniedUntil = "Reward.DeniedUntil";
-	static readonly string ksTvFirstKey = "Reward.tvFirst";
+	static readonly string ksPostGameRecord = "Reward.PostGame";
+	static readonly string ksPreGameRecord = "Reward.PreGame";
+	static readonly string ksMenuRecord = "Reward.Menu";
+	static readonly string ksDeniedRecord = "Reward.Denied";
 
 	/// <summary>
-	/// Players who bought from the store see no interstitial ads; the menu then offers a rewarded
-	/// video in their place.
+	/// No caller says for whom; the one player status a purchase gives is PayingUser, so paying
+	/// players see no interstitials and the menu offers them a video instead
+	/// (RewardedVideoController.CheckMenuRewardedVideoAvailability).
 	/// </summary>
 	public static bool InterstitialsDisabled
 	{
@@ -42,24 +34,14 @@ public static class RewardConstants
 	}
 
 	/// <summary>
-	/// Whether the offer panels put the TV before the promo text. Drawn once per installation and
-	/// kept in PlayerPrefs, so a player always sees the same layout.
+	/// The offer panels put the TV before the promo text when set; nothing sets it, so the promo
+	/// text comes first.
 	/// </summary>
-	public static bool tvFirst
-	{
-		get
-		{
-			if (!PlayerPrefs.HasKey(ksTvFirstKey))
-			{
-				PlayerPrefs.SetInt(ksTvFirstKey, UnityEngine.Random.value < 0.5f ? 1 : 0);
-			}
-			return PlayerPrefs.GetInt(ksTvFirstKey, 0) != 0;
-		}
-	}
+	public static bool tvFirst;
 
 	/// <summary>
-	/// Fills the reward even when no offer is due: dynamite when the player has none left,
-	/// otherwise coins matching the game's collected coins (at least kMinCoinReward).
+	/// After a game: dynamite when the player has none left, otherwise the game's collected coins
+	/// once more, which needs a game that collected some.
 	/// </summary>
 	public static bool CheckForPostGameRewardOffer(int coinsCollected, out RewardType type, out int amount)
 	{
@@ -71,42 +53,42 @@ public static class RewardConstants
 		else
 		{
 			type = RewardType.Coins;
-			amount = Math.Max(kMinCoinReward, coinsCollected);
+			amount = coinsCollected;
 		}
-		return MayOffer(ksPostGameShown, kPostGameInterval);
+		return amount > 0 && MayOffer(ksPostGameRecord);
 	}
 
 	/// <summary>
-	/// A test drive is offered only while a testable car is locked and no test drive is pending.
+	/// A test drive is offered while a testable car is still locked.
 	/// </summary>
 	public static bool CheckForPreGameRewardOffer()
 	{
-		return CanOfferTestDrive() && MayOffer(ksPreGameShown, kPreGameInterval);
+		return PlayerCar.CanTestDriveCar() && MayOffer(ksPreGameRecord);
 	}
 
 	public static bool CheckForMenuRewardOffer()
 	{
-		return CanOfferTestDrive() && MayOffer(ksMenuShown, kMenuInterval);
+		return PlayerCar.CanTestDriveCar() && MayOffer(ksMenuRecord);
 	}
 
 	public static void PostGameRewardOfferShown()
 	{
-		Record(ksPostGameShown).Value = GamesPlayed;
+		HoldBack(ksPostGameRecord);
 	}
 
 	public static void PreGameRewardOfferShown()
 	{
-		Record(ksPreGameShown).Value = GamesPlayed;
+		HoldBack(ksPreGameRecord);
 	}
 
 	public static void MenuRewardOfferShown()
 	{
-		Record(ksMenuShown).Value = GamesPlayed;
+		HoldBack(ksMenuRecord);
 	}
 
 	public static void RewardVideoDenied()
 	{
-		Record(ksDeniedUntil).Value = GamesPlayed + kDeniedPause;
+		HoldBack(ksDeniedRecord);
 	}
 
 	static long GamesPlayed
@@ -119,21 +101,17 @@ public static class RewardConstants
 		return PlayerData.Instance.GetLongProperty(name);
 	}
 
-	static bool CanOfferTestDrive()
+	/// <summary>
+	/// No more offers of the record's kind until another game has been played.
+	/// </summary>
+	static void HoldBack(string record)
 	{
-		return PlayerCar.CanTestDriveCar() && string.IsNullOrEmpty(PlayerData.Instance.TestDrive.Value);
+		Record(record).Value = GamesPlayed + 1;
 	}
 
-	static bool MayOffer(string shownRecord, int interval)
+	static bool MayOffer(string record)
 	{
 		long games = GamesPlayed;
-		if (games < Record(ksDeniedUntil).Value || games - Record(shownRecord).Value < interval)
-		{
-			return false;
-		}
-		// One offer per game.
-		return Record(ksPostGameShown).Value != games
-			&& Record(ksPreGameShown).Value != games
-			&& Record(ksMenuShown).Value != games;
+		return games >= Record(record).Value && games >= Record(ksDeniedRecord).Value;
 	}
 }

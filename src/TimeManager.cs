@@ -221,7 +221,8 @@ public class TimeManager : MonoBehaviour {
     }
 
     void LateUpdate () {
-        var dt = Time.deltaTime;
+        // Unscaled: a held lock stops scaled time, so its timeout and alive checks would never come.
+        var dt = Time.unscaledDeltaTime;
         // Iterates backwards because expired locks are removed in place. The bounds check guards
         // against a delegate that unlocks other locks during the loop.
         for (int i = mLocks.Count - 1; i >= 0; --i) {

@@ -25,10 +25,10 @@ namespace Tests
             string first = run.Start("tap GarageButton", "screen", "tap NextCarButton", "screen", "tap UnlockButton", "tap PlayButton", "wait 1", "quit");
             string second = run.Start("tap GarageButton", "screen");
 
-            Assert.Contains("Coupe(Clone)/Mesh/Plate: Coupe", first);
-            Assert.Contains("[screen] Canvas/CarMenu/FooterPurchase/UnlockButton/Price: 800", first);
-            Assert.Contains("Pickup(Clone)/Mesh/Plate: Pickup", second);
-            Assert.Contains("[screen] Canvas/CarMenu/Coins: 200", second);
+            Assert.Contains("Compact(Clone)/Mesh/Plate: Compact", first);
+            Assert.Contains("[screen] Canvas/CarMenu/FooterPurchase/UnlockButton/Price: 600", first);
+            Assert.Contains("Coupe(Clone)/Mesh/Plate: Coupe", second);
+            Assert.Contains("[screen] Canvas/CarMenu/Coins: 400", second);
             Assert.Contains("[screen] Canvas/CarMenu/Footer/PlayButton/Label: Play", second);
         }
 

@@ -26,7 +26,7 @@ namespace UnityEngine
             internal string name;
             internal float length;
             internal string next;
-            internal readonly List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
+            internal readonly List<(float time, string method, object value)> events = new List<(float time, string method, object value)>();
             internal StateMachineBehaviour[] behaviours;
         }
 
@@ -135,10 +135,10 @@ namespace UnityEngine
         void FireEvents(float from, float to)
         {
             RuntimeAnimatorController.State state = mState;
-            foreach (KeyValuePair<float, string> e in state.events.ToArray())
+            foreach (var e in state.events.ToArray())
             {
-                if (e.Key > from && e.Key <= to && mState == state)
-                    SendMessage(e.Value, SendMessageOptions.DontRequireReceiver);
+                if (e.time > from && e.time <= to && mState == state)
+                    SendMessage(e.method, e.value, SendMessageOptions.DontRequireReceiver);
             }
         }
 

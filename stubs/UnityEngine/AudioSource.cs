@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AudioSource: its settings, and isPlaying from Play (or PlayScheduled) until Stop or the clip's end.
+// Stand-in for UnityEngine's AudioSource: its settings, a played clip printed, and isPlaying from Play (or PlayScheduled) until Stop or the clip's end.
 namespace UnityEngine
 {
     public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
@@ -40,9 +40,11 @@ namespace UnityEngine
 
         public void Play() { PlayScheduled(AudioSettings.dspTime); }
 
-        /// <summary>Starts at the given audio-clock time; it counts as playing from the call on.</summary>
+        /// <summary>Starts at the given audio-clock time; it counts as playing from the call on. A clip prints "[sound] name".</summary>
         public void PlayScheduled(double time)
         {
+            if (clip != null)
+                System.Console.WriteLine("[sound] " + clip.name);
             mPlaying = true;
             mStartTime = time;
         }

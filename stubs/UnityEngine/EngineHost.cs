@@ -22,6 +22,7 @@ namespace UnityEngine
         static readonly List<Component> sUpdate = new List<Component>();
         static readonly List<Component> sFixedUpdate = new List<Component>();
         static readonly List<Component> sLateUpdate = new List<Component>();
+        static readonly List<Component> sOnGUI = new List<Component>();
         /// <summary>Live (non-asset) components by their exact type, in the order they were made.</summary>
         static readonly Dictionary<Type, List<Component>> sByType = new Dictionary<Type, List<Component>>();
         static readonly Dictionary<Type, List<Type>> sTypesAssignableTo = new Dictionary<Type, List<Type>>();
@@ -87,6 +88,12 @@ namespace UnityEngine
             {
                 if (IsRunning(c))
                     Call(c, Messages(c.GetType()).LateUpdate);
+            }
+            Render();
+            foreach (Component c in sOnGUI.ToArray())
+            {
+                if (IsRunning(c))
+                    GUI.Draw(c, Messages(c.GetType()).OnGUI);
             }
             RunCoroutines(Coroutine.Wait.EndOfFrame);
             FlushDestroys();
@@ -162,10 +169,11 @@ namespace UnityEngine
             controller.states.Add(new RuntimeAnimatorController.State { name = state, length = length, next = next, behaviours = behaviours });
         }
 
-        /// <summary>An animation event: at time seconds into the state, the method is called on the animator's object.</summary>
-        public static void AddAnimatorEvent(RuntimeAnimatorController controller, string state, float time, string method)
+        /// <summary>An animation event: at time seconds into the state, the method is called on the animator's object
+        /// (with the event's parameter, if it has one).</summary>
+        public static void AddAnimatorEvent(RuntimeAnimatorController controller, string state, float time, string method, object parameter = null)
         {
-            controller.Find(state).events.Add(new KeyValuePair<float, string>(time, method));
+            controller.Find(state).events.Add((time, method, parameter));
         }
 
         /// <summary>SetTrigger(trigger) takes the animator from state "from" (null: any state) to state "to".</summary>
@@ -399,6 +407,8 @@ namespace UnityEngine
                 sFixedUpdate.Add(c);
             if (m.LateUpdate != null)
                 sLateUpdate.Add(c);
+            if (m.OnGUI != null)
+                sOnGUI.Add(c);
         }
 
         internal static void Unregister(Component c)
@@ -415,6 +425,8 @@ namespace UnityEngine
                 sFixedUpdate.Remove(c);
             if (m.LateUpdate != null)
                 sLateUpdate.Remove(c);
+            if (m.OnGUI != null)
+                sOnGUI.Remove(c);
         }
 
         /// <summary>Live components of the type (or derived from it, or implementing it).</summary>
@@ -441,7 +453,7 @@ namespace UnityEngine
 
         internal sealed class MessageSet
         {
-            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDisable, OnDestroy, OnApplicationQuit;
             public readonly Dictionary<string, List<MethodInfo>> byName = new Dictionary<string, List<MethodInfo>>();
         }
 
@@ -458,6 +470,7 @@ namespace UnityEngine
             m.Update = FindMessage(t, m, "Update");
             m.FixedUpdate = FindMessage(t, m, "FixedUpdate");
             m.LateUpdate = FindMessage(t, m, "LateUpdate");
+            m.OnGUI = FindMessage(t, m, "OnGUI");
             m.OnDisable = FindMessage(t, m, "OnDisable");
             m.OnDestroy = FindMessage(t, m, "OnDestroy");
             m.OnApplicationQuit = FindMessage(t, m, "OnApplicationQuit");

@@ -1,0 +1,113 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The achievement and social parts of the scenes. Menu: the main screen's achievements and leaderboard buttons
+    /// and the achievements screen (a ScreenManager panel holding AchievementUI, which lists one row per achievement
+    /// from the earned and locked row prefabs). Game: the in-game toast (NotificationPanel) with its chime.
+    /// The classic MainMenu, whose achievements toggle AchievementUI's back key and the game-over Me button call, is in
+    /// no scene; the screen's back button goes back through the ScreenManager, as the car menu's does.
+    /// </summary>
+    public static class AchievementParts
+    {
+        // ---- plain data ----
+
+        const string kPanel = "Achievements";
+        const string kTitle = "Achievements";
+        /// <summary>TrackImpression's event, sent each time the achievements screen opens.</summary>
+        const string kImpressionEvent = "menu.achievements";
+        const string kEarned = "Earned";
+        const string kLocked = "Locked";
+        const string kToastText = "Achievement unlocked";
+        const float kChimeSeconds = 1f;
+
+        static GameObject msEarnedRow;
+        static GameObject msLockedRow;
+
+        /// <summary>The main screen's buttons and the achievements screen under the menu's ScreenManager.</summary>
+        public static void AddToMenu(ScreenManager screens, Transform mainMenu, Camera uiCamera)
+        {
+            Button achievements = NewButton("AchievementsButton", mainMenu, "Achievements");
+            achievements.onClick.AddListener(() => screens.OpenPanel(kPanel));
+            Button leaderboard = NewButton("LeaderboardButton", mainMenu, "Leaderboard");
+            leaderboard.onClick.AddListener(GameScene.ShowLeaderboards);
+
+            GameObject panel = Make.Ui(kPanel, screens.transform, typeof(Animator), typeof(TrackImpression));
+            panel.GetComponent<TrackImpression>().eventName = kImpressionEvent;
+            NewLabel("Title", panel.transform, kTitle);
+            RectTransform top = (RectTransform)Make.Ui("Top", panel.transform).transform;
+            Button back = NewButton("AchievementsBackButton", panel.transform, "Back");
+            back.onClick.AddListener(screens.GoBackOneScreen);
+            Scrollbar scrollbar = Make.Ui("Scrollbar", panel.transform, typeof(Image), typeof(Scrollbar)).GetComponent<Scrollbar>();
+
+            BuildRows();
+            Make.Ui("List", panel.transform, typeof(AchievementUI)).GetComponent<AchievementUI>()
+                .Set("AchievementUnLockedPrefab", msEarnedRow)
+                .Set("AchievementLockedPrefab", msLockedRow)
+                .Set("BackButton", back)
+                .Set("AchButton", achievements)
+                .Set("UICam", uiCamera)
+                .Set("scrollBar", scrollbar)
+                .Set("panelTop", top)
+                .Set("remembererBottom", back.gameObject.AddComponent<SelectionRememberer>())
+                .Set("remembererTop", achievements.gameObject.AddComponent<SelectionRememberer>())
+                .Set("remembererTop2", leaderboard.gameObject.AddComponent<SelectionRememberer>());
+        }
+
+        /// <summary>The toast NotificationPanel flips in and out (its own root, over the HUD) and its chime.</summary>
+        public static void AddToGame()
+        {
+            GameObject root = Make.Ui("Notification", null, typeof(NotificationPanel));
+            GameObject toast = Make.Ui("Toast", root.transform, typeof(CanvasRenderer), typeof(Image));
+            NewLabel("Text", toast.transform, kToastText);
+            AudioSource chime = Make.Object("Chime", root.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+            chime.playOnAwake = false;
+            chime.clip = AudioClip.Create("Chime", (int)(kChimeSeconds * 44100), 1, 44100, false);
+            root.GetComponent<NotificationPanel>().panel = toast.GetComponent<CanvasRenderer>();
+            root.GetComponent<NotificationPanel>().chime = chime;
+        }
+
+        /// <summary>The row prefabs, made once: an earned row, and a locked row with its coins and progress bar.</summary>
+        static void BuildRows()
+        {
+            if (msEarnedRow != null)
+                return;
+            EngineHost.BuildAssets(() =>
+            {
+                msEarnedRow = NewRow("AchievementEarned", kEarned).gameObject;
+                AchievementUIElement locked = NewRow("AchievementLocked", kLocked);
+                locked.coinsLabel = NewLabel("Coins", locked.transform, "");
+                locked.coinFill = Make.Ui("CoinFill", locked.transform, typeof(Image)).GetComponent<Image>();
+                locked.progress = NewLabel("Progress", locked.transform, "");
+                msLockedRow = locked.gameObject;
+            });
+        }
+
+        static AchievementUIElement NewRow(string name, string state)
+        {
+            GameObject row = Make.Ui(name, null, typeof(Image), typeof(Button), typeof(LayoutElement), typeof(AchievementUIElement));
+            AchievementUIElement element = row.GetComponent<AchievementUIElement>();
+            element.title1 = Make.Ui("Title1", row.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            element.title2 = Make.Ui("Title2", row.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            element.textLabel = NewLabel("Text", row.transform, "");
+            element.Badge = Make.Ui("Badge", row.transform, typeof(Image)).GetComponent<Image>();
+            NewLabel("State", row.transform, state);
+            return element;
+        }
+
+        static Button NewButton(string name, Transform parent, string label)
+        {
+            GameObject go = Make.Ui(name, parent, typeof(Image), typeof(Button));
+            NewLabel("Label", go.transform, label);
+            return go.GetComponent<Button>();
+        }
+
+        static Text NewLabel(string name, Transform parent, string text)
+        {
+            return Make.Ui(name, parent, typeof(Text)).GetComponent<Text>().Set("m_Text", text);
+        }
+    }
+}

@@ -1,0 +1,225 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Issue 3's jobs, each from the start command with typed input, then the rules the run rests on. The first run
+    /// of a new player is the tutorial: the car starts in lane 3 (the right-hand lane), the right-hand lanes get no
+    /// traffic and the three first coins lie in lane 3. Lane 0 is the centre strip (a barrier where the road is
+    /// closed); a change past lane 3 leaves the road.
+    /// </summary>
+    public class RunTests
+    {
+        const long kStartCoins = 1000;
+
+        static readonly string[] kPlay = { "tap GarageButton", "tap PlayButton", "wait 2" };
+
+        /// <summary>A first run: two lanes to the left end the tutorial, the third runs into the centre barrier.</summary>
+        static readonly string[] kTutorialToGameOver = kPlay.Concat(new[] { "key A", "wait 1", "key A", "wait 1", "key A", "wait 15" }).ToArray();
+
+        static readonly string[] kNormalRunToGameOver = { "tap PlayAgainButton", "wait 2", "key A", "wait 1", "key A", "wait 15" };
+
+        const string kHint = "HUD/Tooltip/SwitchLaneArrow/Hint:";
+        const string kCrashed = "Analytics.CustomEvent player.crashed";
+
+        /// <summary>A start with no ad fill, so the video offers after a game and before the next (issue 6) stay away.</summary>
+        static HostRun NewRun()
+        {
+            HostRun run = new HostRun();
+            run.Environment["ADS_NO_FILL"] = "1";
+            return run;
+        }
+
+        /// <summary>What came back from the n-th "screen" command (0: from the start) up to the next one: that screen's
+        /// lines, then what the commands after it printed.</summary>
+        static string Part(string output, int n)
+        {
+            return output.Split("> screen\n")[n];
+        }
+
+        /// <summary>The last number the pattern's group catches.</summary>
+        static long Number(string output, string pattern)
+        {
+            return long.Parse(Regex.Matches(output, pattern).Last().Groups[1].Value.Replace(",", ""));
+        }
+
+        /// <summary>The player data the program saved (read with the game's own container).</summary>
+        static (long coins, long played, long time, double bestCrash) Saved(HostRun run)
+        {
+            JsonObject prefs = JsonNode.Parse(File.ReadAllText(run.PrefsFile)).AsObject();
+            var data = new PlayerDataContainer(new ReaderDevice(), new MemorySaveProvider());
+            var coins = new PlayerBalance(data, "Coins", kStartCoins);
+            var played = new PlayerStatistic(data, "GamesPlayed", 0);
+            var time = new PlayerStatistic(data, "GameTime", 0);
+            var best = new PlayerValue(data, "BestCrash");
+            data.LoadFromBase64((string)prefs[GameGlobals.playerDataPrefsKey]);
+            return (coins.TotalValue, played.TotalValue, time.TotalValue, best.Value);
+        }
+
+        sealed class ReaderDevice : IDeviceManager
+        {
+            public string GetDeviceId() { return "reader"; }
+            public string ForceDeviceChange() { return "reader"; }
+            public long GetTicks() { return 0; }
+        }
+
+        // ---- the jobs ----
+
+        [Fact]
+        public void PlayStartsARunWithTheSelectedCarThatDrivesOnAlongTheRoad()
+        {
+            string output = NewRun().Start(new[] { "tap GarageButton", "tap blue", "tap PlayButton", "wait 3", "screen", "wait 60", "screen" });
+
+            Assert.Matches(@"game\.start \{car=\w+, car\.color=blue, car\.wheels=Standard, num=0", output);
+            Assert.Contains("OnGameStart triggered", output);
+            Assert.Contains("[screen] HUD/InGame/Coins: 0", Part(output, 1));
+            // A minute of driving is over 2 km; the road laid at the start is a few hundred metres.
+            Assert.Contains("[screen] HUD/InGame/Coins: 3", Part(output, 2));
+            Assert.DoesNotContain(kCrashed, output);
+            Assert.DoesNotContain("[exception]", output);
+        }
+
+        [Fact]
+        public void KeysArrowsAndSwipesChangeOneLaneAtATime()
+        {
+            string output = NewRun().Start(kPlay.Concat(new[]
+            {
+                "swipe left", "wait 1", "screen",          // lane 2
+                "swipe right", "wait 1", "screen",         // lane 3: back from lane 2 ends the tutorial
+                "key LeftArrow", "wait 1", "key A", "wait 1", "key D", "wait 1", "key RightArrow", "wait 1", "screen",
+                "key RightArrow", "wait 1",                // lane 4: off the road
+            }).ToArray());
+
+            Assert.Contains(kHint, Part(output, 1));
+            Assert.DoesNotContain(kHint, Part(output, 2));
+            Assert.DoesNotContain(kCrashed, Part(output, 0) + Part(output, 1) + Part(output, 2));
+            Assert.Contains(kCrashed, Part(output, 3));
+        }
+
+        [Fact]
+        public void TrafficInThePlayersLaneIsRunIntoCrashedAndCountedOnce()
+        {
+            HostRun run = NewRun();
+            run.Start(kTutorialToGameOver);
+
+            string output = run.Start(kPlay.Concat(new[] { "wait 60", "screen" }).ToArray());
+
+            // The car ahead in the lane is crashed when the player's front reaches it, then the contacts go on.
+            Assert.Matches(@"\[ui\] SpawnPools/Vehicles/\w+\(Clone\)/.*DamageIndicator: [\d,]+ \$", output);
+            Assert.Single(Regex.Matches(Part(output, 1), @"HitListItem\(Clone\)/Count: "));
+            Assert.Contains("[screen] HUD/HitList/Row0/HitListItem(Clone)/Count: 1", Part(output, 1));
+            Assert.Matches(@"game\.end \{.*nc=1,", output);
+        }
+
+        [Fact]
+        public void CoinsDrivenThroughAreCollectedAndCounted()
+        {
+            // The tutorial's first three coins lie in the car's lane, the next ones in lane 2.
+            string output = NewRun().Start(kPlay.Concat(new[] { "wait 60", "screen" }).ToArray());
+
+            Assert.Equal(3, Regex.Matches(output, @"\[sound\] Coin").Count);
+            Assert.Contains("[screen] HUD/InGame/Coins: 3", Part(output, 1));
+        }
+
+        [Fact]
+        public void ACrashEndsTheRunOnceTheCarRestsAndTheGameOverScreenCreditsTheCoins()
+        {
+            HostRun run = NewRun();
+            string output = run.Start(kTutorialToGameOver.Concat(new[] { "screen", "quit" }).ToArray());
+            string next = run.Start("screen");
+
+            long damage = Number(output, @"game\.end \{.*, d=(\d+),");
+            long coins = Number(output, @"\[screen\] HUD/InGame/Coins: (\d+)");
+            Assert.True(damage > 0);
+            Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Content/GameInfoPanel/DamageCaused: $ " + damage.ToString("#,0"), output);
+            Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Content/CoinsEarned: " + coins, output);
+            Assert.Contains("[screen] Canvas/MainMenu/Coins: " + (kStartCoins + coins), next);
+            var saved = Saved(run);
+            Assert.Equal((kStartCoins + coins, 1L, damage), (saved.coins, saved.played, (long)saved.bestCrash));
+            Assert.True(saved.time > 0);
+        }
+
+        [Fact]
+        public void FromGameOverPlayAgainStartsANewRunAndBackReturnsToTheMenuWithTheNewBalance()
+        {
+            string output = NewRun().Start(kTutorialToGameOver.Concat(new[] { "screen" }).Concat(kNormalRunToGameOver)
+                .Concat(new[] { "screen", "tap BackButton", "wait 2", "screen", "tap GarageButton", "screen" }).ToArray());
+
+            long coins = Number(Part(output, 1), @"\[screen\] .*CoinsEarned: (\d+)") + Number(Part(output, 2), @"\[screen\] .*CoinsEarned: (\d+)");
+            Assert.Matches(@"game\.start \{.*num=1,", Part(output, 1));
+            Assert.Contains("[screen] Canvas/MainMenu/Coins: " + (kStartCoins + coins), Part(output, 3));
+            Assert.Contains("[screen] Canvas/CarMenu/Coins: " + (kStartCoins + coins), Part(output, 4));
+            Assert.DoesNotContain("DamageIndicator", Part(output, 3));
+        }
+
+        [Fact]
+        public void TheFirstRunIsTheTutorialAndTheNextIsNot()
+        {
+            HostRun run = NewRun();
+            string first = run.Start(kPlay.Concat(new[] { "screen", "wait 60", "screen" }).Concat(kTutorialToGameOver.Skip(kPlay.Length)).ToArray());
+            long gameTime = Saved(run).time;
+            string next = run.Start(kPlay.Concat(new[] { "screen", "wait 60" }).ToArray());
+
+            Assert.Contains(kHint, Part(first, 1));
+            Assert.DoesNotContain(kCrashed, Part(first, 1));  // no traffic in the right-hand lanes
+            Assert.True(gameTime > 0);
+            Assert.DoesNotContain(kHint, Part(next, 1));
+            Assert.Contains(kCrashed, Part(next, 1));         // traffic in the start lane
+        }
+
+        // ---- the rules ----
+
+        [Fact]
+        public void TheLanesEndAtTheRoadsEdgeInTheTutorialAndPastItTheCarLeavesTheRoad()
+        {
+            HostRun run = NewRun();
+            string tutorial = run.Start(kPlay.Concat(new[] { "key D", "wait 30", "screen", "quit" }).ToArray());
+            run.Start(kTutorialToGameOver);
+            string normal = run.Start(kPlay.Concat(new[] { "key D", "wait 1", "screen", "key D", "wait 1" }).ToArray());
+
+            Assert.DoesNotContain(kCrashed, tutorial);
+            Assert.Contains("[screen] HUD/InGame/Coins: 3", tutorial);  // still in lane 3
+            Assert.DoesNotContain(kCrashed, Part(normal, 0));
+            Assert.Contains(kCrashed, Part(normal, 1));
+        }
+
+        [Fact]
+        public void PressesDuringALaneChangeAddOneMoreLaneAtMost()
+        {
+            string output = NewRun().Start(kPlay.Concat(new[] { "key A", "key A", "key A", "wait 3", "screen" }).ToArray());
+
+            // Three lanes to the left would reach the barrier; two end the tutorial in lane 1.
+            Assert.DoesNotContain(kCrashed, output);
+            Assert.DoesNotContain(kHint, Part(output, 1));
+        }
+
+        [Fact]
+        public void EachGameOverCreditsItsCoinsAndOnlyAHigherDamageReplacesTheBestCrash()
+        {
+            HostRun run = NewRun();
+            // Back to lane 3 ends the tutorial; past the river beside the road's first 420 m, leaving the road costs
+            // nothing, which is an achievement (its coins count up on the game-over screen).
+            string first = run.Start(kPlay.Concat(new[] { "wait 12", "key A", "wait 1", "key D", "wait 1", "key D", "wait 15", "screen",
+                "tap TapToContinue", "wait 2", "screen" }).ToArray());
+            var afterFirst = Saved(run);
+            string second = run.Start(kPlay.Concat(new[] { "wait 60", "screen" }).ToArray());
+            var afterSecond = Saved(run);
+            string third = run.Start(kPlay.Concat(new[] { "key A", "wait 1", "key A", "wait 15", "screen" }).ToArray());
+            var afterThird = Saved(run);
+
+            long[] damage = new[] { first, second, third }.Select(o => Number(o, @"game\.end \{.*, d=(\d+),")).ToArray();
+            long[] coins = new[] { first, second, third }.Select(o => Number(o, @"\[screen\] .*CoinsEarned: (\d+)")).ToArray();
+            Assert.True(damage[0] == 0 && damage[1] > 0 && damage[2] < damage[1]);
+            Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Achievement/Title1: Zero", Part(first, 1));
+            Assert.Equal(Number(first, @"\[screen\] HUD/InGame/Coins: (\d+)") + Number(first, @"Achievement/Coins: (\d+)"), coins[0]);
+            Assert.Equal((kStartCoins + coins[0], 0.0), (afterFirst.coins, afterFirst.bestCrash));
+            Assert.Equal((afterFirst.coins + coins[1], (double)damage[1]), (afterSecond.coins, afterSecond.bestCrash));
+            Assert.Equal((afterSecond.coins + coins[2], (double)damage[1]), (afterThird.coins, afterThird.bestCrash));
+        }
+    }
+}
