@@ -16,7 +16,7 @@ namespace Host
         /// <summary>Coins a new player starts with (PlayerData's default balance).</summary>
         const long kStartCoins = 1000;
 
-        /// <summary>The player cars, in garage order; the first is the default car. A "Tank..." model gets the Tank component.</summary>
+        /// <summary>The player cars, in garage order; the first is the default car. A "Tank..." model gets the Tank component; VehicleParts adds the other special cars' parts.</summary>
         static readonly (string model, int price, float speed, float gainPerMinute, float maxSpeed, float mass, Vector3 size)[] kCars =
         {
             ("Compact", 0, 38f, 10f, 65f, 1000f, new Vector3(1.7f, 1.4f, 3.8f)),

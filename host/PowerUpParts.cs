@@ -7,9 +7,10 @@ namespace Host
 {
     /// <summary>
     /// The power-up side of the assets and of the run: the explosion prefabs (a crash while boosting, the explosive
-    /// power-up and a pickup's detonation, dynamite, rockets, the gunship's hits), the blow power-up's sensor, the
-    /// rocket collectable and the rocket strike (GameSceneManager.rocketStrikeAction), the ice-cream cone the ice
-    /// truck finds on the road (Autobahn.conePrefab) and the floating "+ coins" text. Blank art; values in the tables.
+    /// power-up and a pickup's detonation, dynamite, rockets), the blow power-up's sensor, the rocket collectable and
+    /// the rocket strike (GameSceneManager.rocketStrikeAction: the helicopter), the ice-cream cone the ice truck finds
+    /// on the road (Autobahn.conePrefab), the floating "+ coins" text and the HUD's cooldown gauge; the special cars'
+    /// parts (VehicleParts) and the river and trees (WaterParts) are hooked in from here. Blank art; values in the tables.
     /// </summary>
     public static class PowerUpParts
     {
@@ -198,40 +199,14 @@ namespace Host
 
         /// <summary>
         /// The run's part: rockets among the road's collectables, the cone for the ice truck, the strike, the river and
-        /// trees, and the power-up's cooldown gauge on the in-game HUD.
+        /// trees.
         /// </summary>
         public static void AddToGame(Autobahn autobahn)
         {
-            PlayerHUD_uGUI hud = Object.FindObjectOfType<PlayerHUD_uGUI>();
-            GameObject gauge = Make.Ui("Cooldown", hud.playerHUDInGame.transform, typeof(Text), typeof(PowerUpCooldown));
-            gauge.GetComponent<PowerUpCooldown>().label = gauge.GetComponent<Text>();
             autobahn.collectables.Add(RocketPickup);
             autobahn.conePrefab = Cone;
             Object.FindObjectOfType<GameSceneManager>().rocketStrikeAction = Strike;
             WaterParts.AddToGame(autobahn.terrainPart, autobahn.cameraObj.GetComponent<Camera>());
-        }
-    }
-
-    /// <summary>
-    /// The HUD's gauge of the player car's power-up cooldown (IPowerUp.GetCooldown: 0 just used, 1 ready), shown in
-    /// steps of a tenth; empty for a power-up without one. The art's gauge is blank here, so a label stands in for it.
-    /// </summary>
-    public class PowerUpCooldown : MonoBehaviour
-    {
-        public Text label;
-
-        void Start()
-        {
-            GameSceneManager.Active.playerCar.Where(car => car != null).Subscribe(car =>
-            {
-                Transform child = car.transform.Find("PowerUp");
-                IPowerUp powerUp = child != null ? child.GetComponent<IPowerUp>() : null;
-                ReactiveProperty<float> cooldown = powerUp != null ? powerUp.GetCooldown() : null;
-                if (cooldown == null)
-                    return;
-                cooldown.Select(value => Mathf.Min(Mathf.FloorToInt(value * 10f), 10) * 10).DistinctUntilChanged()
-                    .Subscribe(percent => label.text = percent + "%").AddTo(this);
-            }).AddTo(this);
         }
     }
 }

@@ -36,8 +36,7 @@ public class IceTruck : MonoBehaviour
 	void Awake ()
 	{
 		mPlayerCar = GetComponent<PlayerCar> ();
-		// The car menu's preview truck has no tooltip to show it in.
-		if (PlayerPrefs.GetInt(TooltipName, 0) == 0 && Tooltip.Instance != null)
+		if (PlayerPrefs.GetInt(TooltipName, 0) == 0)
 		{
 			if (GamePlatform.IsButtonRemoteTV)
 			{

@@ -22,8 +22,8 @@ public class Pickup : MonoBehaviour
     {
         mPlayerCar = GetComponent<PlayerCar>();
         // The hint appears only until the player has detonated once; the PlayerPrefs flag persists
-        // that. The car menu's preview car has no tooltip to show it in.
-        if(mPlayerCar != null && PlayerPrefs.GetInt(TooltipName, 0) == 0 && Tooltip.Instance != null)
+        // that.
+        if(mPlayerCar != null && PlayerPrefs.GetInt(TooltipName, 0) == 0)
         {
             if(GamePlatform.IsButtonRemoteTV)
             {

@@ -1,0 +1,309 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// What issue 5's tests share. A test's player is one who has played before (no tutorial: the car starts in lane 2,
+    /// traffic in every lane) and may bring coins and dynamite: a save of the same player from another device, in the
+    /// game's own format, as the program finds it in PlayerPrefs at the start. The car menu shows the cars in the order
+    /// Compact, Coupe, Pickup, CopCar, IceTruck, Hackervan, Hovercraft, Tank.
+    /// </summary>
+    static class PowerUpPlay
+    {
+        public const string Crashed = "Analytics.CustomEvent player.crashed";
+
+        /// <summary>A player with this much more than the start's coins, this dynamite, and some time played.</summary>
+        public static HostRun Player(long coins = 0, int dynamite = 0)
+        {
+            HostRun run = new HostRun();
+            var save = new MemorySaveProvider();
+            var data = new PlayerDataContainer(new OtherDevice(), save);
+            var balance = new PlayerBalance(data, "Coins", 1000);
+            var sticks = new PlayerStackableItem(data, "Dynamite", 0);
+            var time = new PlayerStatistic(data, "GameTime", 0);
+            balance.CreditAmount(coins);
+            if (dynamite > 0)
+                data.PurchaseStackableItem(sticks.itemId, dynamite, null, 0);
+            time.AddAmount(100);
+            data.SaveToLocalStorage();
+            File.WriteAllText(run.PrefsFile, new JsonObject { [GameGlobals.playerDataPrefsKey] = save.ReadData() }.ToJsonString());
+            return run;
+        }
+
+        /// <summary>The statistic as the program saved it.</summary>
+        public static long Saved(HostRun run, string statistic)
+        {
+            var data = new PlayerDataContainer(new OtherDevice(), new MemorySaveProvider());
+            var value = new PlayerStatistic(data, statistic, 0);
+            data.LoadFromBase64((string)JsonNode.Parse(File.ReadAllText(run.PrefsFile))[GameGlobals.playerDataPrefsKey]);
+            return value.TotalValue;
+        }
+
+        sealed class OtherDevice : IDeviceManager
+        {
+            public string GetDeviceId() { return "other"; }
+            public string ForceDeviceChange() { return "other"; }
+            public long GetTicks() { return 1; }
+        }
+
+        /// <summary>The power-ups on the power-up panel's second page (it shows four, cheapest first).</summary>
+        static readonly string[] kSecondPage = { "Blow", "Explosive" };
+
+        /// <summary>To the garage, on to the n-th car, buy it, optionally buy and pick a power-up, play, and let the start pass.</summary>
+        public static string[] Play(int car, string powerUp = null)
+        {
+            var commands = new[] { "tap GarageButton" }.Concat(Enumerable.Repeat("tap NextCarButton", car));
+            if (car > 0)
+                commands = commands.Append("tap UnlockButton");
+            if (powerUp != null)
+                commands = commands.Concat(new[] { "tap PowerUpTab" })
+                    .Concat(kSecondPage.Contains(powerUp) ? new[] { "tap PowerUpPageNext" } : new string[0])
+                    .Concat(new[] { "tap " + powerUp, "tap PowerUpUnlockButton" });
+            return commands.Concat(new[] { "tap PlayButton", "wait 3" }).ToArray();
+        }
+
+        /// <summary>A double tap in the middle of the screen.</summary>
+        public static readonly string[] DoubleTap = { "touch 960 540", "touch 960 540" };
+
+        /// <summary>The text after the first line that contains the mark.</summary>
+        public static string After(string output, string mark)
+        {
+            int at = output.IndexOf(mark, StringComparison.Ordinal);
+            Assert.True(at >= 0, "no \"" + mark + "\" in the output");
+            return output.Substring(at + mark.Length);
+        }
+
+        /// <summary>The text before the first line that contains the mark (all of it without one).</summary>
+        public static string Before(string output, string mark)
+        {
+            int at = output.IndexOf(mark, StringComparison.Ordinal);
+            return at >= 0 ? output.Substring(0, at) : output;
+        }
+
+        /// <summary>A car of the traffic took damage (its indicator shows).</summary>
+        public const string TrafficDamaged = @"\[ui\] SpawnPools/Vehicles/\w+\(Clone\)/Mesh/DamageIndicator: [\d,]+ \$";
+
+        /// <summary>Seconds ("wait 1" commands) until the player crashed.</summary>
+        public static int SecondsToCrash(string output)
+        {
+            string before = output.Substring(0, output.IndexOf(Crashed, StringComparison.Ordinal));
+            return Regex.Matches(before, "> wait 1\n").Count;
+        }
+    }
+
+    /// <summary>Issue 5's jobs of the power-ups, the dynamite, the rockets and the water, then the rules they rest on.</summary>
+    public class PowerUpTests
+    {
+        static string Run(HostRun run, string[] start, params string[] commands)
+        {
+            return run.Start(start.Concat(commands).ToArray());
+        }
+
+        // ---- the jobs ----
+
+        [Fact]
+        public void BoostFiresNitroOnADoubleTapAndACrashWhileBoostingExplodes()
+        {
+            // The start lane's next car is a truck: at nitro speed the car runs into it at once.
+            string output = Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 3" }).ToArray());
+
+            string boost = PowerUpPlay.After(output, "[sound] Nitro");
+            Assert.Contains("[sound] Explosion", PowerUpPlay.After(boost, PowerUpPlay.Crashed));
+        }
+
+        [Fact]
+        public void JumpSpinsTheCarOnASwipeUpOnceAtATime()
+        {
+            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 0.2", "swipe up", "wait 3");
+
+            Assert.Single(Regex.Matches(output, @"\[sound\] Jump\n"));
+            Assert.DoesNotContain(PowerUpPlay.Crashed, output);
+        }
+
+        [Fact]
+        public void ExplosiveBlowsTheCarUpOnADoubleTap()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 2500), PowerUpPlay.Play(0, "Explosive"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
+
+            Assert.Contains("[sound] Explosion", PowerUpPlay.After(output, PowerUpPlay.Crashed));
+        }
+
+        [Fact]
+        public void BlowCrashesTheTrafficItBlowsAt()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 1500), PowerUpPlay.Play(0, "Blow"), "key A", "wait 20");
+
+            // Blown, not hit by the rocket strike the rockets in lane 1 bring on, nor run into.
+            string blown = PowerUpPlay.Before(PowerUpPlay.Before(output, "[sound] RocketLaunch"), PowerUpPlay.Crashed);
+            Assert.Matches(PowerUpPlay.TrafficDamaged, blown);
+        }
+
+        [Fact]
+        public void MagnetBringsTheCarAheadCloserSoTheCarReachesItSooner()
+        {
+            string[] seconds = Enumerable.Repeat("wait 1", 40).ToArray();
+            string without = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), seconds);
+            string with = Run(PowerUpPlay.Player(coins: 300), PowerUpPlay.Play(0, "Magnet"), seconds);
+
+            Assert.True(PowerUpPlay.SecondsToCrash(with) < PowerUpPlay.SecondsToCrash(without));
+        }
+
+        [Fact]
+        public void DynamiteIsShownInTheRunAndItsButtonBlowsUpTheCrashedCarWithOneStickLess()
+        {
+            // Two lanes to the left run into the centre barrier; the button shows once the car has crashed.
+            string output = Run(PowerUpPlay.Player(dynamite: 2), PowerUpPlay.Play(0), "key A", "wait 1", "key A", "wait 1", "screen", "tap DynamiteButton", "wait 1");
+
+            Assert.Contains("[screen] HUD/DynamiteButton/Count: 2", output);
+            string used = PowerUpPlay.After(output, "> tap DynamiteButton");
+            Assert.Contains("[ui] HUD/DynamiteButton/Count: 1", used);
+            Assert.Contains("[sound] TntBlast", used);
+            Assert.Contains("Analytics.CustomEvent dynamite.used", used);
+        }
+
+        [Fact]
+        public void ThreeRocketsLaunchTheHelicopterStrikeOnTheCarsAhead()
+        {
+            // The right-hand lane has no car ahead for a while, and rockets lie in it.
+            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), "key D", "wait 30");
+
+            Assert.Contains("[ui] HUD/InGame/RocketPanel/Rockets: 1/3", output);
+            string strike = PowerUpPlay.After(PowerUpPlay.After(output, "Rockets: 2/3"), "Analytics.CustomEvent game.action.rocketstrike");
+            Assert.Contains("[sound] RocketLaunch", strike);
+            Assert.Contains("[sound] RocketBlast", strike);
+            Assert.Matches(PowerUpPlay.TrafficDamaged, strike);
+        }
+
+        [Fact]
+        public void ACarThatLeavesTheRoadIntoTheRiverSplashesAndCountsAsUnderwater()
+        {
+            HostRun run = PowerUpPlay.Player();
+            // Past lane 3 the car leaves the road on the right, where the river runs.
+            string output = Run(run, PowerUpPlay.Play(0), "key D", "wait 0.5", "key D", "wait 15");
+
+            string water = PowerUpPlay.After(output, "[sound] Splash");
+            Assert.Contains("[sound] Bubbles", water);
+            Assert.Equal(1, PowerUpPlay.Saved(run, "numCarsUnderwater"));
+        }
+
+        // ---- the rules ----
+
+        [Fact]
+        public void TheBoostRefillsInTwoSecondsAndTheJumpAsItsSpinEnds()
+        {
+            string boost = Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"),
+                new[] { "key D", "wait 2" }.Concat(PowerUpPlay.DoubleTap).Concat(new[] { "wait 1" }).Concat(PowerUpPlay.DoubleTap)
+                    .Concat(new[] { "wait 1.1" }).Concat(PowerUpPlay.DoubleTap).ToArray());
+            string jump = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 3", "swipe up", "wait 1");
+
+            Assert.Equal(2, Regex.Matches(boost, @"\[sound\] Nitro\n").Count);
+            Assert.Equal(2, Regex.Matches(jump, @"\[sound\] Jump\n").Count);
+        }
+
+        [Fact]
+        public void TheRocketCountStartsAgainAfterAStrike()
+        {
+            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), "key D", "wait 30");
+
+            string after = PowerUpPlay.After(output, "Analytics.CustomEvent game.action.rocketstrike");
+            Assert.StartsWith("1/3", PowerUpPlay.After(after, "[ui] HUD/InGame/RocketPanel/Rockets: "));
+        }
+
+        [Fact]
+        public void WithNoDynamiteLeftTheButtonGoesAndTheReturnKeyOnlySoundsAFailure()
+        {
+            string output = Run(PowerUpPlay.Player(dynamite: 1), PowerUpPlay.Play(0), "key A", "wait 1", "key A", "wait 1",
+                "tap DynamiteButton", "wait 1", "tap DynamiteButton", "key Return", "wait 1");
+
+            string none = PowerUpPlay.After(output, "[ui] HUD/DynamiteButton/Count: 0");
+            Assert.Contains("[host] nothing active named DynamiteButton", none);
+            Assert.Contains("[sound] FailedSound", none);
+            Assert.Single(Regex.Matches(output, @"\[sound\] TntBlast"));
+        }
+    }
+
+    /// <summary>Issue 5's special vehicles, each a car of the car menu, then the tank's lane rule.</summary>
+    public class VehicleTests
+    {
+        static string Run(HostRun run, string[] start, params string[] commands)
+        {
+            return run.Start(start.Concat(commands).ToArray());
+        }
+
+        [Fact]
+        public void ThePickupDetonatesItselfOnADoubleTap()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 800), PowerUpPlay.Play(2), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
+
+            Assert.Contains("[ui] HUD/Tooltip/Text: Swipe up to detonate", output);
+            Assert.Contains("[sound] Explosion", PowerUpPlay.After(output, PowerUpPlay.Crashed));
+        }
+
+        [Fact]
+        public void TheHackervanTakesOverTheCarAheadAndDrivesOnAsIt()
+        {
+            // With seed 9 the start lane's next car, reached after some seconds, is a car (not a truck).
+            HostRun run = PowerUpPlay.Player(coins: 1800);
+            run.Environment["UNITY_SEED"] = "9";
+            string[] tries = Enumerable.Range(0, 20).SelectMany(_ => PowerUpPlay.DoubleTap.Append("wait 1")).ToArray();
+            string output = Run(run, PowerUpPlay.Play(5), tries.Concat(new[] { "screen" }).ToArray());
+
+            string hacked = PowerUpPlay.After(PowerUpPlay.After(output, "[sound] HackInRange"), "Hacked");
+            Assert.DoesNotContain("Plate: Hackervan", hacked);
+            Assert.DoesNotContain(PowerUpPlay.Crashed, output);
+        }
+
+        [Fact]
+        public void TheHovercraftBlowsTheCarsItPassesAside()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 2200), PowerUpPlay.Play(6), "key A", "wait 20");
+
+            string blown = PowerUpPlay.Before(PowerUpPlay.Before(output, "[sound] RocketLaunch"), PowerUpPlay.Crashed);
+            Assert.Matches(PowerUpPlay.TrafficDamaged, blown);
+        }
+
+        [Fact]
+        public void TheIceTruckPlaysItsMusicJumpsOnASwipeUpAndPaysForTheConesItCollects()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 1200), PowerUpPlay.Play(4), "swipe up", "wait 40");
+
+            Assert.Contains("[sound] IceTruckMusic", output);
+            Assert.Contains("[sound] IceJump", PowerUpPlay.After(output, "> swipe up"));
+            Assert.Contains("[ui] SpawnPools/Text/CoinsEarnedText(Clone): + 10", PowerUpPlay.After(output, "[sound] IceCream"));
+        }
+
+        [Fact]
+        public void TheCopCarSoundsItsSirenOnADoubleTapAndItsHornOnATap()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 1000), PowerUpPlay.Play(3), new[] { "key Space" }.Concat(PowerUpPlay.DoubleTap).ToArray());
+
+            Assert.Contains("[sound] Honk", PowerUpPlay.After(output, "> key Space"));
+            Assert.Contains("[sound] Siren", PowerUpPlay.After(output, "> touch 960 540"));
+        }
+
+        [Fact]
+        public void TheTankDrivesThroughTheTrafficInItsLane()
+        {
+            string output = Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), "wait 40", "screen");
+
+            Assert.Contains("[screen] HUD/HitList/Row0/HitListItem(Clone)/Count: 1", output);
+            Assert.DoesNotContain(PowerUpPlay.Crashed, output);
+        }
+
+        [Fact]
+        public void TheTankKeepsOutOfTheCentreWhereTheRoadIsClosedWhereACarRunsIntoTheBarrier()
+        {
+            string[] twoLeft = { "key A", "wait 1", "key A", "wait 10" };
+            string car = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), twoLeft);
+            string tank = Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), twoLeft);
+
+            Assert.Contains(PowerUpPlay.Crashed, car);
+            Assert.DoesNotContain(PowerUpPlay.Crashed, tank);
+        }
+    }
+}
