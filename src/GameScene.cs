@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using StandIn.Dialogs;
 
 /// <summary>
 /// The game's front to the services around it: dialogs, analytics, ads, social, store review and the
@@ -26,7 +27,7 @@ public static class GameScene
 	}
 
 	/// <summary>
-	/// True while an ad covers the game. (The dialogs here close as soon as they are shown.)
+	/// True while an ad covers the game.
 	/// </summary>
 	public static bool InputBlocked
 	{
@@ -59,28 +60,19 @@ public static class GameScene
 	#region dialogs
 
 	/// <summary>
-	/// The platform dialog is not available here: the dialog is printed and closed with its only button.
+	/// The platform's message box with one button; onClose gets the button's caption.
 	/// </summary>
 	public static void ShowMessageBoxOK(string title, string message, string okButton, Action<string> onClose)
 	{
-		ShowMessageBox(title, message, new string[] { okButton }, okButton, onClose);
+		NativeDialog.Show(title, message, new string[] { okButton }, onClose);
 	}
 
 	/// <summary>
-	/// The platform dialog is not available here: the dialog is printed and, as nobody can choose in it,
-	/// dismissed with the cancel button.
+	/// The platform's message box with two buttons; onClose gets the caption of the one the player chose.
 	/// </summary>
 	public static void ShowMessageBoxOKCancel(string title, string message, string okButton, string cancelButton, Action<string> onClose)
 	{
-		ShowMessageBox(title, message, new string[] { okButton, cancelButton }, cancelButton, onClose);
-	}
-
-	static void ShowMessageBox(string title, string message, string[] buttons, string answer, Action<string> onClose)
-	{
-		Debug.Log("[dialog] " + title + ": " + message + " [" + string.Join("] [", buttons) + "] -> " + answer);
-
-		if (onClose != null)
-			onClose(answer);
+		NativeDialog.Show(title, message, new string[] { okButton, cancelButton }, onClose);
 	}
 
 	#endregion

@@ -38,12 +38,13 @@ namespace Tests
         [Fact]
         public void BackFromTheGarageReturnsToTheMainScreenAndOnlyBackThereAsksToQuit()
         {
-            string output = new HostRun().Start("tap GarageButton", "key Escape", "wait 0.2", "screen", "key Escape");
+            string output = new HostRun().Start("tap GarageButton", "key Escape", "wait 0.2", "screen", "key Escape", "tap Quit");
 
             Assert.Contains("[screen] Canvas/MainMenu/GarageButton/Label: Garage", output);
-            int asked = Regex.Matches(output, Regex.Escape("[dialog] Alert: Do you really want to quit? [Quit] [Return] -> Return")).Count;
+            int asked = Regex.Matches(output, Regex.Escape("[dialog] Alert: Do you really want to quit? [Quit] [Return]")).Count;
             Assert.Equal(1, asked);
             Assert.True(output.IndexOf("[dialog] Alert") > output.LastIndexOf("> key Escape"));
+            Assert.Contains("[platform] MoveTaskToBack", output.Substring(output.IndexOf("> tap Quit")));
         }
     }
 
