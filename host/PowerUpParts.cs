@@ -9,8 +9,8 @@ namespace Host
     /// The power-up side of the assets and of the run: the explosion prefabs (a crash while boosting, the explosive
     /// power-up and a pickup's detonation, dynamite, rockets), the blow power-up's sensor, the rocket collectable and
     /// the rocket strike (GameSceneManager.rocketStrikeAction: the helicopter), the ice-cream cone the ice truck finds
-    /// on the road (Autobahn.conePrefab), the floating "+ coins" text and the HUD's cooldown gauge; the special cars'
-    /// parts (VehicleParts) and the river and trees (WaterParts) are hooked in from here. Blank art; values in the tables.
+    /// on the road (Autobahn.conePrefab) and the floating "+ coins" text; the special cars' parts (VehicleParts) and
+    /// the river and trees (WaterParts) are hooked in from here. Blank art; values in the tables.
     /// </summary>
     public static class PowerUpParts
     {

@@ -34,7 +34,6 @@ public class AdsManager
 	IAdProvider mProvider;
 	bool mDenyNextAd;
 	bool mShowingAd;
-	string mRewardedVideoLocation = ksRewardedVideoPlacement;
 
 	AdsManager(IAdProvider provider)
 	{
@@ -89,11 +88,10 @@ public class AdsManager
 	}
 
 	/// <summary>
-	/// The location is the offer the video would pay for; the next video shown is reported for it.
+	/// The location is the offer the video would pay for; the one loaded video serves every offer.
 	/// </summary>
 	public bool IsRewardedVideoAvailable(string location)
 	{
-		mRewardedVideoLocation = location;
 		return AdNetwork.IsReady(AdFormat.RewardedVideo);
 	}
 
@@ -104,7 +102,7 @@ public class AdsManager
 	public void ShowRewardedVideo(Action<bool> finished)
 	{
 		mShowingAd = true;
-		bool shown = AdNetwork.Show(AdFormat.RewardedVideo, mRewardedVideoLocation, completed =>
+		bool shown = AdNetwork.Show(AdFormat.RewardedVideo, ksRewardedVideoPlacement, completed =>
 		{
 			mShowingAd = false;
 			finished(completed);

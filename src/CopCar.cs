@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The police car's action. It sounds the siren for sirenTime seconds while the lights H1..H5 flash
-/// in turn, each lit for duration seconds; meanwhile the car ahead in the player's lane moves a lane
-/// out of the way, and each car that does counts as a police escape. A tap sounds the horn.
+/// The police car's action. It sounds the siren while the lights H1..H5 flash in turn, each lit for
+/// duration seconds, until the car crashes. A tap sounds the horn.
 /// Hackervan adds this to a taken-over police car, fills the fields and calls Awake again.
 /// </summary>
 public class CopCar : MonoBehaviour
@@ -16,11 +15,6 @@ public class CopCar : MonoBehaviour
 	public GameObject h4;
 	public GameObject h5;
 	public float duration = 0.1f;
-	public float sirenTime = 5f;
-	/// <summary>
-	/// Gap ahead within which a car makes way.
-	/// </summary>
-	public float clearDistance = 40f;
 
 	private Car mCar;
 	private PlayerCar mPlayerCar;
@@ -28,7 +22,6 @@ public class CopCar : MonoBehaviour
 	private int mLight;
 	private float mLightTime;
 	private bool mSirenOn;
-	private float mSirenLeft;
 
 	public void Awake()
 	{
@@ -74,7 +67,6 @@ public class CopCar : MonoBehaviour
 			return;
 
 		mSirenOn = true;
-		mSirenLeft = sirenTime;
 		mLight = 0;
 		mLightTime = 0f;
 		ShowLight(mLight);
@@ -92,8 +84,6 @@ public class CopCar : MonoBehaviour
 		ShowLight(-1);
 		if (siren != null)
 			siren.Stop();
-		if (mPlayerCar != null && !mCar.HasCrashed)
-			mPlayerCar.hasAction.Value = true;
 	}
 
 	void Update()
@@ -108,12 +98,6 @@ public class CopCar : MonoBehaviour
 			mLight = (mLight + 1) % mLights.Length;
 			ShowLight(mLight);
 		}
-
-		ClearLane();
-
-		mSirenLeft -= Time.deltaTime;
-		if (mSirenLeft <= 0f)
-			StopSiren();
 	}
 
 	/// <summary>
@@ -126,35 +110,5 @@ public class CopCar : MonoBehaviour
 			if (mLights[i] != null)
 				mLights[i].SetActive(i == index);
 		}
-	}
-
-	/// <summary>
-	/// The car ahead in the player's lane moves one lane further from the centre, or back towards it
-	/// from the outer lane, if that lane is free next to it. Trucks keep their lane.
-	/// </summary>
-	void ClearLane()
-	{
-		Autobahn autobahn = mCar.Autobahn;
-		if (autobahn == null || mCar.ChangingLane != Car.LaneChangeDirection.None)
-			return;
-
-		Lane lane = autobahn.GetLane(mCar.Lane);
-		if (lane == null)
-			return;
-
-		Car ahead = lane.GetNextCar(mCar.BahnPosition);
-		if (ahead == null || ahead.HasCrashed || ahead.ChangingLane != Car.LaneChangeDirection.None || ahead.GetComponent<Truck>() != null)
-			return;
-		if (ahead.BahnPosition - ahead.length * 0.5f - mCar.BahnPosition > clearDistance)
-			return;
-
-		int side = ahead.Lane > 0 ? 1 : -1;
-		int target = Mathf.Abs(ahead.Lane) < 3 ? ahead.Lane + side : ahead.Lane - side;
-		Lane targetLane = autobahn.GetLane(target);
-		if (targetLane == null || targetLane.HasCarInRange(ahead.BahnPosition - ahead.length, ahead.BahnPosition + ahead.length))
-			return;
-
-		ahead.ChangeLane(target - ahead.Lane);
-		mPlayerCar.policeEscape.Value++;
 	}
 }

@@ -25,16 +25,7 @@ public class CrashCamController : MonoBehaviour
 	float m_TurnSpeed = 3f;
 
 	/// <summary>
-	/// Damage per second by which the remembered biggest hit fades, so newer hits take over the view.
-	/// </summary>
-	[SerializeField]
-	float m_DamageFade = 500f;
-
-	float mFocusDamage;
-	Vector3 mFocusPoint;
-
-	/// <summary>
-	/// Object the camera looks at; null lets it look at the latest big hit or the player's position.
+	/// Object the camera looks at; with none it looks at the biggest hit, else at playerPosition.
 	/// </summary>
 	public Transform target { get; set; }
 
@@ -79,28 +70,29 @@ public class CrashCamController : MonoBehaviour
 		carTarget = car;
 	}
 
+	float mBiggestDamage;
+	Vector3 mBiggestDamagePosition;
+
 	/// <summary>
-	/// Remembers where the biggest recent hit happened.
+	/// A hit on a crashed car, as Car reports it: the biggest one is kept, and the view looks there
+	/// while it follows no object.
 	/// </summary>
 	public void recordDamage(float damage, Vector3 position)
 	{
-		if (damage >= mFocusDamage)
-		{
-			mFocusDamage = damage;
-			mFocusPoint = position;
-		}
+		if (damage <= mBiggestDamage)
+			return;
+		mBiggestDamage = damage;
+		mBiggestDamagePosition = position;
 	}
 
 	void LateUpdate()
 	{
-		mFocusDamage = Mathf.Max(0f, mFocusDamage - m_DamageFade * Time.deltaTime);
-
 		if (!crashStarted)
 			return;
 
 		transform.position = Vector3.Lerp(transform.position, targetPos, Mathf.Min(1f, m_FollowSpeed * Time.deltaTime));
 
-		Vector3 focus = target != null ? target.position : (mFocusDamage > 0f ? mFocusPoint : playerPosition);
+		Vector3 focus = target != null ? target.position : mBiggestDamage > 0f ? mBiggestDamagePosition : playerPosition;
 		Vector3 direction = focus - transform.position;
 		if (direction.sqrMagnitude > 0.01f)
 		{

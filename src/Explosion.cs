@@ -6,13 +6,11 @@ using System.Collections.Generic;
 /// A blast: it plays its sound and particles, wrecks the cars within radius (Car.CrashByExplosion),
 /// pushes every body there away from its centre, damages crashed cars and sends OnExplode(this) to
 /// what it hits. Force and damage fade to zero at the radius.
-/// An explosion prefab that is instantiated blows up on Start and removes itself effectLength seconds
-/// later; ExplodeAt does that with a copy at another place. Explode blows up this object where it is
-/// (e.g. a crate carrying one, with explodeOnStart off).
+/// An explosion blows up on Start and removes itself effectLength seconds later; ExplodeAt does that
+/// with a copy at another place. Explode blows up this object where it is.
 /// </summary>
 public class Explosion : MonoBehaviour
 {
-	public bool explodeOnStart = true;
 	public float radius = 10f;
 	/// <summary>
 	/// Velocity change given to a body at the centre.
@@ -31,9 +29,6 @@ public class Explosion : MonoBehaviour
 
 	IEnumerator Start()
 	{
-		if (!explodeOnStart)
-			yield break;
-
 		Explode();
 		yield return new WaitForSeconds(effectLength);
 		Destroy(gameObject);
@@ -49,7 +44,6 @@ public class Explosion : MonoBehaviour
 		copy.mExploded = false;
 		copy.transform.localScale = transform.localScale * scale;
 		// The copy removes itself through Start.
-		copy.explodeOnStart = true;
 		copy.Explode();
 	}
 

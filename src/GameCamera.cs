@@ -26,10 +26,9 @@ public class GameCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// File the queued screenshot is written to.
+	/// File the queued screenshot is written to: the name the game's TakeScreenshot uses.
 	/// </summary>
-	[SerializeField]
-	string m_ScreenshotFile = "Crash.png";
+	const string kScreenshotFile = "Screen.png";
 
 	Camera mCamera;
 
@@ -72,6 +71,6 @@ public class GameCamera : MonoBehaviour
 	{
 		// The frame must be rendered completely before it is captured.
 		yield return new WaitForEndOfFrame();
-		Application.CaptureScreenshot(m_ScreenshotFile, 1);
+		Application.CaptureScreenshot(kScreenshotFile, 1);
 	}
 }

@@ -6,24 +6,12 @@ using UnityEngine;
 public static class GameSession
 {
 	/// <summary>
-	/// Devices with less memory (MB) or fewer cores are legacy devices: costly effects are left out
-	/// there and the quality level is not adapted.
+	/// On a legacy (older) device costly effects are left out and the quality level is not adapted: one
+	/// with less than 1 GB of memory or a single core.
 	/// </summary>
-	static readonly int ksLegacyMemorySize = 1024;
-	static readonly int ksLegacyProcessorCount = 2;
-
-	static bool msDeviceChecked;
-	static bool msIsLegacyDevice;
-
 	public static bool IsLegacyDevice()
 	{
-		if (!msDeviceChecked)
-		{
-			msIsLegacyDevice = SystemInfo.systemMemorySize < ksLegacyMemorySize
-				|| SystemInfo.processorCount < ksLegacyProcessorCount;
-			msDeviceChecked = true;
-		}
-		return msIsLegacyDevice;
+		return SystemInfo.systemMemorySize < 1024 || SystemInfo.processorCount < 2;
 	}
 
 	/// <summary>

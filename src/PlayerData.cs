@@ -51,7 +51,6 @@ public class PlayerData : ReactivePropertyContainer<PlayerData>
 	[SerializeField] long m_Coins;
 	public PlayerBalance Coins;
 
-	[SerializeField] long m_Dynamite;
 	public PlayerStackableItem Dynamite;
 
 	#endregion

@@ -2,9 +2,8 @@ using UnityEngine;
 using UniRx;
 
 /// <summary>
-/// Persistent host of the settings as reactive properties for the UI. Muted is the same PlayerPrefs
-/// setting as GameSettings.Muted: changes here are stored there, and changes made through
-/// GameSettings show here on the next frame.
+/// Persistent host of the settings as reactive properties for the UI. Muted starts from
+/// GameSettings.Muted, and its changes are stored there.
 /// </summary>
 public class PlayerPrefsManager : MonoBehaviour
 {
@@ -47,14 +46,6 @@ public class PlayerPrefsManager : MonoBehaviour
 		if (msInstance == null)
 		{
 			msInstance = this;
-		}
-	}
-
-	void Update()
-	{
-		if (Muted.Value != GameSettings.Muted)
-		{
-			Muted.Value = GameSettings.Muted;
 		}
 	}
 

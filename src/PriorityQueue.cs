@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Values ordered by key, smallest key first (a binary heap). Declared in the global namespace, so it
-/// is the PriorityQueue that files importing System.Collections.Generic get.
+/// is the PriorityQueue that files importing System.Collections.Generic get. Nothing in the game
+/// enqueues (Autobahn only peeks and dequeues), so there is no Enqueue.
 /// </summary>
 public class PriorityQueue<TKey, TValue>
 {
@@ -12,22 +13,6 @@ public class PriorityQueue<TKey, TValue>
 	public bool IsEmpty
 	{
 		get { return mHeap.Count == 0; }
-	}
-
-	public void Enqueue(TKey key, TValue value)
-	{
-		mHeap.Add(new KeyValuePair<TKey, TValue>(key, value));
-
-		// Sift up: the new entry rises while its key is below its parent's.
-		int i = mHeap.Count - 1;
-		while (i > 0)
-		{
-			int parent = (i - 1) / 2;
-			if (!Less(i, parent))
-				break;
-			Swap(i, parent);
-			i = parent;
-		}
 	}
 
 	/// <summary>

@@ -12,9 +12,4 @@ public class SocialLocalUser
 	{
 		mUser = user;
 	}
-
-	public bool authenticated
-	{
-		get { return mUser.authenticated; }
-	}
 }

@@ -4,15 +4,11 @@ using UniRx;
 
 /// <summary>
 /// The armoured player vehicle. Car gives it a shield, so it drives through traffic; every car that
-/// crashes into it counts in CarsDestroyed. Explosions only wreck it once their damage adds up to
-/// its armour.
+/// crashes into it counts in CarsDestroyed. Explosions don't wreck it.
 /// </summary>
 public class Tank : MonoBehaviour
 {
-	public float armour = 100000f;
-
 	private Car mCar;
-	private float mExplosionDamage;
 	private ReactiveProperty<int> mCarsDestroyed = new ReactiveProperty<int>(0);
 
 	public IObservable<int> CarsDestroyed { get { return mCarsDestroyed; } }
@@ -24,7 +20,6 @@ public class Tank : MonoBehaviour
 
 	void OnSpawned()
 	{
-		mExplosionDamage = 0f;
 		mCarsDestroyed.Value = 0;
 	}
 
@@ -35,18 +30,10 @@ public class Tank : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns whether the tank is wrecked.
+	/// Returns whether the tank is wrecked, which an explosion doesn't change.
 	/// </summary>
 	public bool CrashByExplosion(float expDamage)
 	{
-		if (mCar.HasCrashed)
-			return true;
-
-		mExplosionDamage += expDamage;
-		if (mExplosionDamage < armour)
-			return false;
-
-		mCar.Crash(0f);
-		return true;
+		return mCar.HasCrashed;
 	}
 }

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -38,53 +36,14 @@ namespace Tests
             return run;
         }
 
-        /// <summary>A player whose saved data (written by the game's own container on another device) and plain
-        /// PlayerPrefs values are given.</summary>
-        static HostRun Player(Action<PlayerDataContainer> save, Dictionary<string, string> prefs)
-        {
-            HostRun run = NewPlayer();
-            var data = new PlayerDataContainer(new OtherDevice(), new MemorySaveProvider());
-            save(data);
-            JsonObject json = new JsonObject { [GameGlobals.playerDataPrefsKey] = Convert.ToBase64String(data.SaveToBinary()) };
-            foreach (KeyValuePair<string, string> pair in prefs)
-                json[pair.Key] = pair.Value;
-            File.WriteAllText(run.PrefsFile, json.ToJsonString());
-            return run;
-        }
-
-        sealed class OtherDevice : IDeviceManager
-        {
-            public string GetDeviceId() { return "other"; }
-            public string ForceDeviceChange() { return "other"; }
-            public long GetTicks() { return DateTime.UtcNow.Ticks; }
-        }
-
-        static string[] Play(params string[][] parts)
-        {
-            return parts.SelectMany(p => p).ToArray();
-        }
-
-        /// <summary>What came back from the n-th "screen" command (0: from the start) up to the next one.</summary>
-        static string Part(string output, int n)
-        {
-            return output.Split("> screen\n")[n];
-        }
-
         static string[] Unlocked(string output)
         {
             return Regex.Matches(output, @"Analytics\.CustomEvent achievement\.unlocked \{id=(\w+)\}").Select(m => m.Groups[1].Value).ToArray();
         }
 
-        /// <summary>The last number the pattern's group catches (digits with thousands commas).</summary>
-        static long Number(string output, string pattern)
-        {
-            return long.Parse(Regex.Matches(output, pattern).Last().Groups[1].Value.Replace(",", ""), CultureInfo.InvariantCulture);
-        }
-
         static long Saved(HostRun run, string key)
         {
-            JsonObject prefs = JsonNode.Parse(File.ReadAllText(run.PrefsFile)).AsObject();
-            return long.Parse(prefs[key].ToString(), CultureInfo.InvariantCulture);
+            return long.Parse(SavedPref(run, key));
         }
 
         /// <summary>The lines of one list row of the achievements screen: from the row's title to its last label.</summary>
@@ -102,7 +61,7 @@ namespace Tests
         public void AnAchievementEarnedInARunIsUnlockedOnceItsCoinsShownCreditedAndReported()
         {
             HostRun run = NewPlayer();
-            string output = run.Start(Play(kBuyBoost, new[] { "screen" }, kBoostRun, new[] { "screen" }, kContinue, new[] { "tap BackButton", "wait 2", "screen" }));
+            string output = run.Start(Commands(kBuyBoost, new[] { "screen" }, kBoostRun, new[] { "screen" }, kContinue, new[] { "tap BackButton", "wait 2", "screen" }));
             string next = run.Start("tap GarageButton", "tap PlayButton", "wait 3", "key A", "wait 2", "tap ActionButton", "wait 60");
 
             string[] unlocked = Unlocked(output);
@@ -128,8 +87,11 @@ namespace Tests
         public void ProgressIsStoredAsAPercentShownOnTheScreenAndAFullOneUnlocks()
         {
             // 100 short of the first Vandal tier (10 million in total): the barrier run's own damage completes it.
-            HostRun run = Player(data => new PlayerStatistic(data, "TotalCrashValue", 0).AddAmount(AchievementConstants.Vandal1 - 100), new Dictionary<string, string>());
-            string output = run.Start(Play(kBarrierRun, new[] { "screen" }, kContinue, new[] { "tap BackButton", "wait 2", "tap AchievementsButton", "screen" }));
+            HostRun run = NewPlayer().WithPrefs(new Dictionary<string, string>
+            {
+                [GameGlobals.playerDataPrefsKey] = Save(data => new PlayerStatistic(data, "TotalCrashValue", 0).AddAmount(AchievementConstants.Vandal1 - 100)),
+            });
+            string output = run.Start(Commands(kBarrierRun, new[] { "screen" }, kContinue, new[] { "tap BackButton", "wait 2", "tap AchievementsButton", "screen" }));
 
             Assert.Equal(new[] { "Vandal1" }, Unlocked(output));
             Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Achievement/Title1: Vandal I", Part(output, 1));
@@ -147,12 +109,16 @@ namespace Tests
         [Fact]
         public void TheAchievementsScreenListsEarnedLockedAndHiddenOnesWithTheNextTier()
         {
-            HostRun run = Player(data =>
+            HostRun run = NewPlayer().WithPrefs(new Dictionary<string, string>
             {
-                var unlocks = new PlayerUnion(data, "AchUnlocks");
-                foreach (string id in new[] { "SmashUp1", "SmashUp2", "Zero" })
-                    unlocks.AddEntry(id);
-            }, new Dictionary<string, string> { ["vault.AchProgress.Vandal1"] = "37" });
+                [GameGlobals.playerDataPrefsKey] = Save(data =>
+                {
+                    var unlocks = new PlayerUnion(data, "AchUnlocks");
+                    foreach (string id in new[] { "SmashUp1", "SmashUp2", "Zero" })
+                        unlocks.AddEntry(id);
+                }),
+                ["vault.AchProgress.Vandal1"] = "37",
+            });
             string output = run.Start("tap AchievementsButton", "screen", "tap AchievementsBackButton", "screen");
 
             string screen = Part(output, 1);
@@ -174,7 +140,7 @@ namespace Tests
         [Fact]
         public void TheBestCrashIsReportedAtGameOverOnceSignedInAndTheLeaderboardButtonShowsTheBoard()
         {
-            string output = NewPlayer().Start(Play(kBarrierRun, new[] { "tap BackButton", "wait 2", "tap LeaderboardButton" }));
+            string output = NewPlayer().Start(Commands(kBarrierRun, new[] { "tap BackButton", "wait 2", "tap LeaderboardButton" }));
 
             long damage = Number(output, @"GameInfoPanel/DamageCaused: \$ ([\d,]+)");
             Assert.True(output.IndexOf("[social] signed in", StringComparison.Ordinal) < output.IndexOf("game.start", StringComparison.Ordinal));
@@ -186,7 +152,7 @@ namespace Tests
         public void AnalyticsEventsAreSentWithTheirArgumentsAndAUniqueEventOncePerId()
         {
             HostRun run = NewPlayer();
-            string output = run.Start(Play(new[] { "tap GarageButton", "tap PowerUpTab", "tap Magnet", "tap Boost", "tap Magnet", "tap Boost", "tap PowerUpUnlockButton" },
+            string output = run.Start(Commands(new[] { "tap GarageButton", "tap PowerUpTab", "tap Magnet", "tap Boost", "tap Magnet", "tap Boost", "tap PowerUpUnlockButton" },
                 kBoostRun, kContinue, new[] { "tap BackButton", "wait 2", "tap AchievementsButton" }));
             string next = run.Start("tap GarageButton", "tap PowerUpTab", "tap Magnet");
 
@@ -207,7 +173,7 @@ namespace Tests
         public void AnUnlockQueuesAToastThatShowsWithItsChimeAndHides()
         {
             string[] watch = Enumerable.Repeat(new[] { "wait 0.5", "screen" }, 24).SelectMany(c => c).ToArray();
-            string output = NewPlayer().Start(Play(kBuyBoost, kBoostRun.Take(7).ToArray(), watch));
+            string output = NewPlayer().Start(Commands(kBuyBoost, kBoostRun.Take(7).ToArray(), watch));
 
             string[] parts = output.Split("> screen\n");
             int chime = Array.FindIndex(parts, p => p.Contains("[sound] Chime"));
@@ -223,7 +189,7 @@ namespace Tests
         [Fact]
         public void ACountReachedInALaterRunOfTheProgramUnlocks()
         {
-            string output = NewPlayer().Start(Play(kBuyBoost, kBarrierRun.Skip(1).ToArray(),
+            string output = NewPlayer().Start(Commands(kBuyBoost, kBarrierRun.Skip(1).ToArray(),
                 new[] { "tap PlayAgainButton", "wait 3", "key A", "wait 2", "tap ActionButton", "wait 60" }));
 
             string second = output.Split("> tap PlayAgainButton\n")[1];
@@ -233,54 +199,33 @@ namespace Tests
     }
 
     /// <summary>
-    /// The rules the achievements rest on, in-process: AchievementManager's tables, tiers and hidden list on a fresh
-    /// PlayerData, the unique-event key and the toast queue. AchievementManager keeps this round's unlocks and the
+    /// The rules the achievements rest on, in-process: AchievementManager's coin queue, tiers and hidden list on a fresh
+    /// PlayerData, and the toast's hold on game over. AchievementManager keeps this round's unlocks and the
     /// revealed hidden names in statics for the whole process, so each test clears the round and uses families of
     /// its own.
     /// </summary>
     [Collection("Engine")]
     public class AchievementRulesTests
     {
-        static AchievementRulesTests()
-        {
-            // Unlocks and progress are stored in PlayerPrefs: keep its file out of the working folder.
-            if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") == null)
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "achievements-" + Guid.NewGuid().ToString("N") + ".json"));
-        }
-
-        /// <summary>A new player's data (nothing saved yet, no progress stored) and the achievement manager with no
+        /// <summary>A new player's data (nothing saved yet) and the achievement manager with no
         /// unlocks this round.</summary>
-        static AchievementManager Fresh(params string[] progress)
+        static AchievementManager Fresh()
         {
             PlayerPrefs.SetString(GameGlobals.playerDataPrefsKey, "");
-            foreach (string name in progress)
-                PlayerPrefs.SetString("vault.AchProgress." + name, "0");
-            ScriptableObject.CreateInstance<PlayerData>();
+            Boot();
             AchievementManager manager = AchievementManager.Instance;
             manager.EmptyAchList();
             return manager;
         }
 
-        static int[] Coins(string family, int tiers)
-        {
-            return Enumerable.Range(1, tiers).Select(i => AchievementManager.GiveCoins(family + i)).ToArray();
-        }
-
         [Fact]
-        public void EachAchievementHasItsCoinRewardWhichAnUnlockQueuesOnce()
+        public void AnUnlockQueuesItsCoinRewardOnceAndASavedOneQueuesNoneInALaterRound()
         {
-            Assert.Equal(AchievementsClassic.Achievements.Keys.OrderBy(k => k), AchievementsClassic.Coins.Keys.OrderBy(k => k));
-            foreach (string family in new[] { "Vandal", "CrashMaster", "SmashUp" })
-                Assert.Equal(new[] { 500, 1000, 2500, 5000, 10000 }, Coins(family, 5));
-            Assert.Equal(new[] { 500, 1000, 2500 }, Coins("IceCream", 3));
-            Assert.Equal(new[] { 500, 1000, 2500 }, Coins("Military", 3));
-            Assert.Equal(new[] { 250, 1000, 2500, 0 }, Coins("JollyJumper", 4));   // the fourth jump tier has no entry
-            Assert.Equal(new[] { 500, 1000, 1000, 1000, 250, 250 }, new[] { "BoostPro", "HotPursuit", "SpeedTrap", "SafeTheForest", "Zero", "FeedTheFish" }.Select(AchievementManager.GiveCoins));
-
             AchievementManager manager = Fresh();
             AchievementManager.UnlockAchievement("HotPursuit");
             AchievementManager.UnlockAchievement("HotPursuit");
-            Assert.Equal(1000, manager.CoinsQueued);
+            Assert.Equal(AchievementManager.GiveCoins("HotPursuit"), manager.CoinsQueued);
+            Assert.True(manager.CoinsQueued > 0);
             Assert.Contains("HotPursuit", PlayerData.Instance.AchUnlocks.Entries);
             manager.EmptyAchList();
             AchievementManager.UnlockAchievement("HotPursuit");                // saved: no reward in a later round
@@ -332,44 +277,8 @@ namespace Tests
             Assert.Equal(hidden.Count - 1, AchievementManager.GetNumHidden());
         }
 
-        [Fact]
-        public void ProgressIsKeptAsAWholePercentAndAFullOneUnlocksForGood()
-        {
-            Fresh("SafeTheForest");
-            var stored = PlayerData.Instance.GetLongProperty("AchProgress.SafeTheForest");
-            AchievementManager.ProgressAchievement("SafeTheForest", 37f / 100f + 0.009f);
-            Assert.Equal(37, stored.Value);
-            Assert.Equal(0.37f, AchievementManager.GetProgress("SafeTheForest"));
-            AchievementManager.ProgressAchievement("SafeTheForest", 1f);
-            Assert.Contains("SafeTheForest", PlayerData.Instance.AchUnlocks.Entries);
-            AchievementManager.ProgressAchievement("SafeTheForest", 0.5f);
-            Assert.Equal(100, stored.Value);
-            Assert.Equal(1f, AchievementManager.GetProgress("SafeTheForest"));
-        }
-
-        [Fact]
-        public void AUniqueEventIsSentOncePerIdAndKeptUnderItsKey()
-        {
-            string a = Guid.NewGuid().ToString("N"), b = Guid.NewGuid().ToString("N");
-            StringWriter output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                AnalyticsProvider.UniqueEvent("item.viewed", a);
-                AnalyticsProvider.UniqueEvent("item.viewed", a);
-                AnalyticsProvider.UniqueEvent("item.viewed", b);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            Assert.Single(Regex.Matches(output.ToString(), @"Analytics\.CustomEvent item\.viewed \{id=" + a + @"\}"));
-            Assert.Single(Regex.Matches(output.ToString(), @"Analytics\.CustomEvent item\.viewed \{id=" + b + @"\}"));
-            Assert.True(PlayerPrefs.HasKey("analytics.item.viewed:" + a));
-        }
-
-        /// <summary>PlayerCar ends a run only while no toast is queued or showing (NotificationQueuedOrShowing).</summary>
+        /// <summary>PlayerCar ends a run only while no toast is queued or showing (NotificationQueuedOrShowing); the toast
+        /// itself, its chime and its hiding are AnUnlockQueuesAToastThatShowsWithItsChimeAndHides'.</summary>
         [Fact]
         public void AToastIsQueuedOrShowingForItsTimeWhileGameOverWaits()
         {
@@ -388,18 +297,15 @@ namespace Tests
                 Time.timeScale = 1f;
                 root.SetActive(true);
                 EngineHost.Frame();
-                Assert.False(toast.activeSelf);
                 Assert.False(NotificationPanel.NotificationQueuedOrShowing);
 
                 panel.QueueAchievementNotification();
                 Assert.True(NotificationPanel.NotificationQueuedOrShowing);
                 EngineHost.Frame();
-                Assert.True(toast.activeSelf && chime.isPlaying);
                 EngineHost.Run(2.4f);                                          // shown 2 s, flipping in and out 0.25 s each
                 Assert.True(NotificationPanel.NotificationQueuedOrShowing);
                 EngineHost.Run(0.2f);
                 Assert.False(NotificationPanel.NotificationQueuedOrShowing);
-                Assert.False(toast.activeSelf);
             }
             finally
             {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -27,9 +28,9 @@ namespace Tests
 
             Assert.Contains("Compact(Clone)/Mesh/Plate: Compact", first);
             Assert.Contains("[screen] Canvas/CarMenu/FooterPurchase/UnlockButton/Price: 600", first);
+            // Shown at once (no NextCarButton), with the balance saved; the unlock's own test is GarageTests'.
             Assert.Contains("Coupe(Clone)/Mesh/Plate: Coupe", second);
             Assert.Contains("[screen] Canvas/CarMenu/Coins: 400", second);
-            Assert.Contains("[screen] Canvas/CarMenu/Footer/PlayButton/Label: Play", second);
         }
 
         [Fact]
@@ -37,9 +38,9 @@ namespace Tests
         {
             HostRun run = new HostRun();
             run.Start("tap GarageButton", "tap NextCarButton", "tap UnlockButton", "quit");
-            JsonObject prefs = JsonNode.Parse(File.ReadAllText(run.PrefsFile)).AsObject();
+            JsonObject prefs = Prefs(run);
             byte[] save = Convert.FromBase64String((string)prefs["PlayerData0"]);
-            save[save.Length - 1] ^= 0x55;
+            save[2] ^= 0x55;                             // the data stays whole, the checksum (bytes 2-17) no longer fits it
             prefs["PlayerData0"] = Convert.ToBase64String(save);
             File.WriteAllText(run.PrefsFile, prefs.ToJsonString());
 

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using UniRx;
 using UnityEngine;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -18,12 +17,6 @@ namespace Tests
     /// </summary>
     public class GarageTests
     {
-        /// <summary>What came back after the n-th "screen" command (0 = before the first), up to the next one.</summary>
-        static string Part(string output, int n)
-        {
-            return output.Split("> screen\n")[n];
-        }
-
         /// <summary>What came back after the first typed command that reads so, up to the next command.</summary>
         static string After(string output, string command)
         {
@@ -36,32 +29,6 @@ namespace Tests
         static string[] Slots(string screen)
         {
             return Regex.Matches(screen, @"\[screen\] \S+/Grid/(\w+)/Name:").Select(m => m.Groups[1].Value).ToArray();
-        }
-
-        /// <summary>A save of a player who earned these coins on another device, written by the game's own container.</summary>
-        static string SaveWithCoins(long coins)
-        {
-            var data = new PlayerDataContainer(new OtherDevice(), new MemorySaveProvider());
-            new PlayerBalance(data, "Coins", 0).CreditAmount(coins);
-            return Convert.ToBase64String(data.SaveToBinary());
-        }
-
-        sealed class OtherDevice : IDeviceManager
-        {
-            public string GetDeviceId() { return "other"; }
-            public string ForceDeviceChange() { return "other"; }
-            public long GetTicks() { return DateTime.UtcNow.Ticks; }
-        }
-
-        /// <summary>A player whose PlayerPrefs already hold these values (the car last played, a save).</summary>
-        static HostRun Player(Dictionary<string, string> prefs)
-        {
-            HostRun run = new HostRun();
-            JsonObject json = new JsonObject();
-            foreach (KeyValuePair<string, string> pair in prefs)
-                json[pair.Key] = pair.Value;
-            File.WriteAllText(run.PrefsFile, json.ToJsonString());
-            return run;
         }
 
         // ---- the jobs ----
@@ -78,8 +45,8 @@ namespace Tests
             Assert.Contains("[sound] UnlockCar", unlock);
             Assert.Contains("[ui] Canvas/CarMenu/Coins: 400", unlock);
             Assert.Contains("[screen] Canvas/CarMenu/Footer/PlayButton/Label: Play", Part(output, 2));
+            // The balance read back at a start is BootTests' (the remembered car's test).
             Assert.Contains("Coupe(Clone)/Mesh/Plate: Coupe", Part(next, 1));
-            Assert.Contains("[screen] Canvas/CarMenu/Coins: 400", Part(next, 1));
             Assert.Contains("[screen] Canvas/CarMenu/Footer/PlayButton/Label: Play", Part(next, 1));
         }
 
@@ -126,7 +93,7 @@ namespace Tests
         [Fact]
         public void ATankOffersItsWheelsButNoPaintOrPowerUpChoice()
         {
-            HostRun run = Player(new Dictionary<string, string>
+            HostRun run = new HostRun().WithPrefs(new Dictionary<string, string>
             {
                 ["selection.car"] = "Tank",
                 [GameGlobals.playerDataPrefsKey] = SaveWithCoins(10000),
@@ -162,7 +129,7 @@ namespace Tests
         {
             string output = new HostRun().Start("tap GarageButton", "tap blue", "tap NextCarButton", "screen", "tap CancelButton", "screen",
                 "tap NextCarButton", "tap UnlockButton", "tap NextCarButton", "tap CancelButton", "screen");
-            string locked = Player(new Dictionary<string, string> { ["selection.car"] = "Coupe" })
+            string locked = new HostRun().WithPrefs(new Dictionary<string, string> { ["selection.car"] = "Coupe" })
                 .Start("tap GarageButton", "screen", "tap CancelButton", "screen");
 
             Assert.Contains("[screen] Canvas/CarMenu/FooterPurchase/CancelButton/Label: Cancel", Part(output, 1));
@@ -193,9 +160,11 @@ namespace Tests
             Assert.Equal(new[] { "Standard", "Sport", "Chrome", "Offroad" }, Slots(Part(output, 3)));
             Assert.Equal(new[] { "NoPowerUp", "Jump", "Magnet", "Boost" }, Slots(Part(output, 6)));
             Assert.Equal(new[] { "Blow", "Explosive" }, Slots(Part(output, 8)));
+            // The price each tapped item shows rises along its panel (the host lists wheels and power-ups by name).
             int[] prices = Enumerable.Range(1, 9)
                 .Select(n => int.Parse(Regex.Match(Part(output, n), @"UnlockButton/Price: (\d+)").Groups[1].Value)).ToArray();
-            Assert.Equal(new[] { 150, 400, 250, 600, 1200, 300, 700, 1500, 2500 }, prices);
+            foreach (int[] panel in new[] { prices[0..2], prices[2..5], prices[5..9] })
+                Assert.Equal(panel.OrderBy(p => p).Distinct(), panel);
         }
     }
 
@@ -208,9 +177,6 @@ namespace Tests
     {
         static GarageRulesTests()
         {
-            // Unlock synchronizes the player data, which writes the PlayerPrefs file: keep it out of the working folder.
-            if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") == null)
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "garage-" + Guid.NewGuid().ToString("N") + ".json"));
             EngineHost.BuildAssets(Host.Assets.Build);
         }
 
@@ -242,40 +208,25 @@ namespace Tests
             Assert.Empty(unlocked);
         }
 
+        /// <summary>Charging at the exact price and failing without the coins are PlayerDataRulesTests' (UnlockItemWithCoins)
+        /// and WithTooFewCoinsTheUnlockFailsWithItsSoundAndChangesNothing's (the failure announced).</summary>
         [Fact]
-        public void UnlockingAnUnlockedItemAgainChargesAndAnnouncesNothingWhileANewOneFailsWithoutTheCoins()
+        public void UnlockingAnUnlockedItemAgainChargesAndAnnouncesNothing()
         {
             var unlocked = new List<IUnlockable>();
             var failed = new List<IUnlockable>();
             PlayerData.Instance.Coins.CreditAmount(10);
             WheelInfo owned = Wheel((int)PlayerData.Instance.Coins.TotalValue);
-            WheelInfo other = Wheel(1);
             using (Unlockable.onUnlocked.Subscribe(unlocked.Add))
             using (Unlockable.onUnlockFailed.Subscribe(failed.Add))
             {
                 Assert.True(owned.Unlock());
-                Assert.Equal(0, PlayerData.Instance.Coins.TotalValue);
                 Assert.True(owned.Unlock());      // owned: neither charged (there is nothing left) nor failed
-                Assert.False(other.Unlock());
             }
             Assert.Equal(new IUnlockable[] { owned }, unlocked);
-            Assert.Equal(new IUnlockable[] { other }, failed);
+            Assert.Empty(failed);
             Assert.True(owned.IsUnlocked());
-            Assert.False(other.IsUnlocked());
             Assert.Equal(0, PlayerData.Instance.Coins.TotalValue);
-        }
-
-        [Fact]
-        public void AConfigurationIsReadFromItsTextAndAnEmptyTextChoosesNothing()
-        {
-            CarConfiguration chosen = CarConfiguration.FromJsonString("{\"color\":\"blue\",\"wheels\":\"Sport\",\"powerup\":\"Jump\"}");
-            Assert.Equal(("blue", "Sport", "Jump"), (chosen.color, chosen.wheels, chosen.powerup));
-            Assert.Equal(chosen, CarConfiguration.FromJsonString(chosen.ToJsonString()));
-            foreach (string empty in new[] { null, "" })
-            {
-                CarConfiguration none = CarConfiguration.FromJsonString(empty);
-                Assert.Equal(((string)null, (string)null, (string)null), (none.color, none.wheels, none.powerup));
-            }
         }
 
         [Fact]

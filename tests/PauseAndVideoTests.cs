@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using StandIn.Ads;
 using UnityEngine;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -21,26 +19,10 @@ namespace Tests
         /// <summary>The game-over screen's queued panels (the video reward, achievements), each tapped away.</summary>
         static readonly string[] kTapThrough = { "tap TapToContinue", "wait 3", "tap TapToContinue", "wait 3", "tap TapToContinue", "wait 3" };
 
-        /// <summary>What came back after the n-th "screen" command (0 = before the first), up to the next one.</summary>
-        static string Part(string output, int n)
-        {
-            return output.Split("> screen\n")[n];
-        }
-
-        static long Number(string output, string pattern)
-        {
-            return long.Parse(Regex.Matches(output, pattern).Last().Groups[1].Value.Replace(",", ""));
-        }
-
-        static string[] Concat(params string[][] parts)
-        {
-            return parts.SelectMany(p => p).ToArray();
-        }
-
         [Fact]
         public void PauseStopsTheRunAndResumeRestartAndHomeDoWhatTheySay()
         {
-            string output = new HostRun().Start(Concat(kPlay, new[]
+            string output = new HostRun().Start(Commands(kPlay, new[]
             {
                 "tap PauseButton", "screen", "wait 5", "screen",
                 "tap ResumeButton", "wait 5", "screen",
@@ -68,7 +50,7 @@ namespace Tests
         public void AWatchedPostGameVideoPaysDynamiteOrTheRunsCoinsOnTopAndKeepsThem()
         {
             HostRun run = new HostRun();
-            string output = run.Start(Concat(kFirstGameOver, new[] { "tap WatchVideoButton", "wait 4", "screen" }, kTapThrough, new[]
+            string output = run.Start(Commands(kFirstGameOver, new[] { "tap WatchVideoButton", "wait 4", "screen" }, kTapThrough, new[]
             {
                 "screen", "tap PlayAgainButton", "tap DeclineTestDriveButton", "wait 10", "key D", "wait 1", "key D", "wait 15",
                 "tap WatchVideoButton", "wait 4", "screen",
@@ -93,7 +75,7 @@ namespace Tests
         [Fact]
         public void ADeclinedPostGameOfferGoesOnToGameOverAndHoldsTheTestDriveOfferBack()
         {
-            string output = new HostRun().Start(Concat(kFirstGameOver, new[] { "tap DeclineVideoButton", "wait 3", "screen", "tap PlayAgainButton", "wait 2" }));
+            string output = new HostRun().Start(Commands(kFirstGameOver, new[] { "tap DeclineVideoButton", "wait 3", "screen", "tap PlayAgainButton", "wait 2" }));
 
             Assert.Contains("CustomEvent reward.offered {location=postgame, type=dynamite}", Part(output, 0));
             Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Content/Bottom/PlayAgainButton/Caption: Play", Part(output, 1));
@@ -107,33 +89,25 @@ namespace Tests
         public void APreGameVideoRecordsATestDriveOfALockedTestableCarAndLaunchesTheGame()
         {
             HostRun run = new HostRun();
-            string output = run.Start(Concat(kFirstGameOver, new[] { "tap WatchVideoButton", "wait 4" }, kTapThrough,
+            string output = run.Start(Commands(kFirstGameOver, new[] { "tap WatchVideoButton", "wait 4" }, kTapThrough,
                 new[] { "tap PlayAgainButton", "screen", "tap WatchTestDriveButton", "wait 2", "quit" }));
 
-            JsonObject prefs = JsonNode.Parse(File.ReadAllText(run.PrefsFile)).AsObject();
-            string car = (string)prefs["vault.TestDrive"];
+            string car = SavedPref(run, "vault.TestDrive");
             Assert.Contains("[screen] VideoOffers/TestDriveOfferPanel/PromoTextPanel/PromoText1: Watch a video to test drive a new car!", Part(output, 1));
             Assert.Contains("CustomEvent reward.completed {location=pregame, type=car}", Part(output, 1));
             Assert.Matches(@"game\.start \{.*num=1,", Part(output, 1));
             Assert.Contains(car, PlayerCar.ksTestableCars);
-            Assert.Equal("True", (string)prefs["vault.TestDriveAlert"]);
+            Assert.Equal("True", SavedPref(run, "vault.TestDriveAlert"));
             // A test drive unlocks nothing.
-            var saved = new PlayerDataContainer(new ReaderDevice(), new MemorySaveProvider());
-            Assert.True(saved.LoadFromBase64((string)prefs[GameGlobals.playerDataPrefsKey]));
+            var saved = Container();
+            Assert.True(saved.LoadSave(run));
             Assert.False(saved.IsItemUnlocked(car));
-        }
-
-        sealed class ReaderDevice : IDeviceManager
-        {
-            public string GetDeviceId() { return "reader"; }
-            public string ForceDeviceChange() { return "reader"; }
-            public long GetTicks() { return 0; }
         }
 
         [Fact]
         public void AnInterstitialIsCachedAtGameOverAndNoneIsShownOnTheWayBackToTheCarMenu()
         {
-            string output = new HostRun().Start(Concat(kFirstGameOver, new[] { "tap DeclineVideoButton", "wait 3", "tap BackButton", "wait 2", "tap GarageButton" }));
+            string output = new HostRun().Start(Commands(kFirstGameOver, new[] { "tap DeclineVideoButton", "wait 3", "tap BackButton", "wait 2", "tap GarageButton" }));
 
             Assert.Contains("[ads] Interstitial requested for menu: loaded", output);
             // The one place that shows an interstitial is the classic MainMenu, which no scene holds.
@@ -145,7 +119,7 @@ namespace Tests
         {
             HostRun run = new HostRun();
             run.Environment["ADS_NO_FILL"] = "1";
-            string output = run.Start(Concat(kFirstGameOver, new[] { "wait 3", "screen", "tap PlayAgainButton", "wait 2", "quit" }));
+            string output = run.Start(Commands(kFirstGameOver, new[] { "wait 3", "screen", "tap PlayAgainButton", "wait 2", "quit" }));
 
             Assert.Contains("[ads] RewardedVideo requested for rewardedVideo: no fill", output);
             Assert.DoesNotContain("reward.", output);
@@ -163,18 +137,6 @@ namespace Tests
     [Collection("Engine")]
     public class PauseAndVideoRulesTests
     {
-        static PauseAndVideoRulesTests()
-        {
-            if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") == null)
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "offers-" + Guid.NewGuid().ToString("N") + ".json"));
-        }
-
-        /// <summary>The player data as a start loads it from the save (nothing unlocked in memory by an earlier test).</summary>
-        static PlayerData Boot()
-        {
-            return ScriptableObject.CreateInstance<PlayerData>();
-        }
-
         /// <summary>A new game after one in which every offer was shown and turned down.</summary>
         static PlayerData NextGame()
         {

@@ -1,9 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using UniRx;
-using UnityEngine;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -15,13 +14,6 @@ namespace Tests
     [Collection("Engine")]
     public class PlayerDataRulesTests
     {
-        static PlayerDataRulesTests()
-        {
-            // PlayerData.Synchronize writes the PlayerPrefs file: keep it out of the working folder.
-            if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") == null)
-                Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "rules-" + NewId() + ".json"));
-        }
-
         static string NewId()
         {
             return Guid.NewGuid().ToString("N");
@@ -32,17 +24,6 @@ namespace Tests
         {
             new PlayerPrefsDeviceManager().ForceDeviceChange();
             return new PlayerDataContainer(new PlayerPrefsDeviceManager(), save);
-        }
-
-        /// <summary>The player data asset as a start enables it: it loads the save in PlayerPrefs.</summary>
-        static PlayerData Boot()
-        {
-            return ScriptableObject.CreateInstance<PlayerData>();
-        }
-
-        static byte[] StoredSave()
-        {
-            return Convert.FromBase64String(PlayerPrefs.GetString(GameGlobals.playerDataPrefsKey));
         }
 
         static string Snapshot(PlayerData data, string item)
@@ -167,21 +148,6 @@ namespace Tests
             data.Synchronize();                               // merging the older stored copy changes nothing
             Assert.Equal(expected, Snapshot(data, item));
             Assert.Equal(expected, Snapshot(Boot(), item));
-        }
-
-        [Fact]
-        public void SaveWhoseChecksumDoesNotMatchIsRefusedWhole()
-        {
-            PlayerData data = Boot();
-            data.Synchronize();
-            byte[] honest = StoredSave();
-            data.Coins.CreditAmount(1000);
-            data.Synchronize();
-            byte[] forged = StoredSave();
-            Buffer.BlockCopy(honest, 2, forged, 2, 16);      // the richer data under the older checksum
-            PlayerPrefs.SetString(GameGlobals.playerDataPrefsKey, Convert.ToBase64String(forged));
-
-            Assert.Equal(0, Boot().Coins.TotalValue);       // nothing loaded: the start balance
         }
 
         [Fact]

@@ -1,9 +1,9 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -20,35 +20,23 @@ namespace Tests
         /// <summary>A player with this much more than the start's coins, this dynamite, and some time played.</summary>
         public static HostRun Player(long coins = 0, int dynamite = 0)
         {
-            HostRun run = new HostRun();
-            var save = new MemorySaveProvider();
-            var data = new PlayerDataContainer(new OtherDevice(), save);
-            var balance = new PlayerBalance(data, "Coins", 1000);
-            var sticks = new PlayerStackableItem(data, "Dynamite", 0);
-            var time = new PlayerStatistic(data, "GameTime", 0);
-            balance.CreditAmount(coins);
-            if (dynamite > 0)
-                data.PurchaseStackableItem(sticks.itemId, dynamite, null, 0);
-            time.AddAmount(100);
-            data.SaveToLocalStorage();
-            File.WriteAllText(run.PrefsFile, new JsonObject { [GameGlobals.playerDataPrefsKey] = save.ReadData() }.ToJsonString());
-            return run;
+            return new HostRun().WithPrefs(new Dictionary<string, string>
+            {
+                [GameGlobals.playerDataPrefsKey] = Save(data =>
+                {
+                    new PlayerBalance(data, "Coins", 1000).CreditAmount(coins);
+                    var sticks = new PlayerStackableItem(data, "Dynamite", 0);
+                    if (dynamite > 0)
+                        data.PurchaseStackableItem(sticks.itemId, dynamite, null, 0);
+                    new PlayerStatistic(data, "GameTime", 0).AddAmount(100);
+                }),
+            });
         }
 
-        /// <summary>The statistic as the program saved it.</summary>
-        public static long Saved(HostRun run, string statistic)
+        /// <summary>The player's run: the start's commands, then these.</summary>
+        public static string Run(HostRun run, string[] start, params string[] commands)
         {
-            var data = new PlayerDataContainer(new OtherDevice(), new MemorySaveProvider());
-            var value = new PlayerStatistic(data, statistic, 0);
-            data.LoadFromBase64((string)JsonNode.Parse(File.ReadAllText(run.PrefsFile))[GameGlobals.playerDataPrefsKey]);
-            return value.TotalValue;
-        }
-
-        sealed class OtherDevice : IDeviceManager
-        {
-            public string GetDeviceId() { return "other"; }
-            public string ForceDeviceChange() { return "other"; }
-            public long GetTicks() { return 1; }
+            return run.Start(start.Concat(commands).ToArray());
         }
 
         /// <summary>The power-ups on the power-up panel's second page (it shows four, cheapest first).</summary>
@@ -99,18 +87,13 @@ namespace Tests
     /// <summary>Issue 5's jobs of the power-ups, the dynamite, the rockets and the water, then the rules they rest on.</summary>
     public class PowerUpTests
     {
-        static string Run(HostRun run, string[] start, params string[] commands)
-        {
-            return run.Start(start.Concat(commands).ToArray());
-        }
-
         // ---- the jobs ----
 
         [Fact]
         public void BoostFiresNitroOnADoubleTapAndACrashWhileBoostingExplodes()
         {
             // The start lane's next car is a truck: at nitro speed the car runs into it at once.
-            string output = Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 3" }).ToArray());
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 3" }).ToArray());
 
             string boost = PowerUpPlay.After(output, "[sound] Nitro");
             Assert.Contains("[sound] Explosion", PowerUpPlay.After(boost, PowerUpPlay.Crashed));
@@ -119,7 +102,7 @@ namespace Tests
         [Fact]
         public void JumpSpinsTheCarOnASwipeUpOnceAtATime()
         {
-            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 0.2", "swipe up", "wait 3");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 0.2", "swipe up", "wait 3");
 
             Assert.Single(Regex.Matches(output, @"\[sound\] Jump\n"));
             Assert.DoesNotContain(PowerUpPlay.Crashed, output);
@@ -128,7 +111,7 @@ namespace Tests
         [Fact]
         public void ExplosiveBlowsTheCarUpOnADoubleTap()
         {
-            string output = Run(PowerUpPlay.Player(coins: 2500), PowerUpPlay.Play(0, "Explosive"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 2500), PowerUpPlay.Play(0, "Explosive"), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
 
             Assert.Contains("[sound] Explosion", PowerUpPlay.After(output, PowerUpPlay.Crashed));
         }
@@ -136,7 +119,7 @@ namespace Tests
         [Fact]
         public void BlowCrashesTheTrafficItBlowsAt()
         {
-            string output = Run(PowerUpPlay.Player(coins: 1500), PowerUpPlay.Play(0, "Blow"), "key A", "wait 20");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 1500), PowerUpPlay.Play(0, "Blow"), "key A", "wait 20");
 
             // Blown, not hit by the rocket strike the rockets in lane 1 bring on, nor run into.
             string blown = PowerUpPlay.Before(PowerUpPlay.Before(output, "[sound] RocketLaunch"), PowerUpPlay.Crashed);
@@ -147,36 +130,42 @@ namespace Tests
         public void MagnetBringsTheCarAheadCloserSoTheCarReachesItSooner()
         {
             string[] seconds = Enumerable.Repeat("wait 1", 40).ToArray();
-            string without = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), seconds);
-            string with = Run(PowerUpPlay.Player(coins: 300), PowerUpPlay.Play(0, "Magnet"), seconds);
+            string without = PowerUpPlay.Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), seconds);
+            string with = PowerUpPlay.Run(PowerUpPlay.Player(coins: 300), PowerUpPlay.Play(0, "Magnet"), seconds);
 
             Assert.True(PowerUpPlay.SecondsToCrash(with) < PowerUpPlay.SecondsToCrash(without));
         }
 
         [Fact]
-        public void DynamiteIsShownInTheRunAndItsButtonBlowsUpTheCrashedCarWithOneStickLess()
+        public void DynamiteIsShownInTheRunAndItsButtonBlowsUpTheCrashedCarWithOneStickLessAndWithNoneLeftTheButtonGoesAndTheReturnKeyOnlySoundsAFailure()
         {
             // Two lanes to the left run into the centre barrier; the button shows once the car has crashed.
-            string output = Run(PowerUpPlay.Player(dynamite: 2), PowerUpPlay.Play(0), "key A", "wait 1", "key A", "wait 1", "screen", "tap DynamiteButton", "wait 1");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(dynamite: 1), PowerUpPlay.Play(0), "key A", "wait 1", "key A", "wait 1", "screen",
+                "tap DynamiteButton", "wait 1", "tap DynamiteButton", "key Return", "wait 1");
 
-            Assert.Contains("[screen] HUD/DynamiteButton/Count: 2", output);
+            Assert.Contains("[screen] HUD/DynamiteButton/Count: 1", output);
             string used = PowerUpPlay.After(output, "> tap DynamiteButton");
-            Assert.Contains("[ui] HUD/DynamiteButton/Count: 1", used);
+            Assert.Contains("[ui] HUD/DynamiteButton/Count: 0", used);
             Assert.Contains("[sound] TntBlast", used);
             Assert.Contains("Analytics.CustomEvent dynamite.used", used);
+            string none = PowerUpPlay.After(used, "[ui] HUD/DynamiteButton/Count: 0");
+            Assert.Contains("[host] nothing active named DynamiteButton", none);
+            Assert.Contains("[sound] FailedSound", none);
+            Assert.Single(Regex.Matches(output, @"\[sound\] TntBlast"));
         }
 
         [Fact]
-        public void ThreeRocketsLaunchTheHelicopterStrikeOnTheCarsAhead()
+        public void ThreeRocketsLaunchTheHelicopterStrikeOnTheCarsAheadAndTheRocketCountStartsAgainAfterAStrike()
         {
             // The right-hand lane has no car ahead for a while, and rockets lie in it.
-            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), "key D", "wait 30");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), "key D", "wait 30");
 
             Assert.Contains("[ui] HUD/InGame/RocketPanel/Rockets: 1/3", output);
             string strike = PowerUpPlay.After(PowerUpPlay.After(output, "Rockets: 2/3"), "Analytics.CustomEvent game.action.rocketstrike");
             Assert.Contains("[sound] RocketLaunch", strike);
             Assert.Contains("[sound] RocketBlast", strike);
             Assert.Matches(PowerUpPlay.TrafficDamaged, strike);
+            Assert.StartsWith("1/3", PowerUpPlay.After(strike, "[ui] HUD/InGame/RocketPanel/Rockets: "));
         }
 
         [Fact]
@@ -184,11 +173,11 @@ namespace Tests
         {
             HostRun run = PowerUpPlay.Player();
             // Past lane 3 the car leaves the road on the right, where the river runs.
-            string output = Run(run, PowerUpPlay.Play(0), "key D", "wait 0.5", "key D", "wait 15");
+            string output = PowerUpPlay.Run(run, PowerUpPlay.Play(0), "key D", "wait 0.5", "key D", "wait 15");
 
             string water = PowerUpPlay.After(output, "[sound] Splash");
             Assert.Contains("[sound] Bubbles", water);
-            Assert.Equal(1, PowerUpPlay.Saved(run, "numCarsUnderwater"));
+            Assert.Equal(1, SavedStatistic(run, "numCarsUnderwater"));
         }
 
         // ---- the rules ----
@@ -196,49 +185,24 @@ namespace Tests
         [Fact]
         public void TheBoostRefillsInTwoSecondsAndTheJumpAsItsSpinEnds()
         {
-            string boost = Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"),
+            string boost = PowerUpPlay.Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"),
                 new[] { "key D", "wait 2" }.Concat(PowerUpPlay.DoubleTap).Concat(new[] { "wait 1" }).Concat(PowerUpPlay.DoubleTap)
                     .Concat(new[] { "wait 1.1" }).Concat(PowerUpPlay.DoubleTap).ToArray());
-            string jump = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 3", "swipe up", "wait 1");
+            string jump = PowerUpPlay.Run(PowerUpPlay.Player(), PowerUpPlay.Play(0, "Jump"), "key D", "wait 2", "swipe up", "wait 3", "swipe up", "wait 1");
 
             Assert.Equal(2, Regex.Matches(boost, @"\[sound\] Nitro\n").Count);
             Assert.Equal(2, Regex.Matches(jump, @"\[sound\] Jump\n").Count);
         }
 
-        [Fact]
-        public void TheRocketCountStartsAgainAfterAStrike()
-        {
-            string output = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), "key D", "wait 30");
-
-            string after = PowerUpPlay.After(output, "Analytics.CustomEvent game.action.rocketstrike");
-            Assert.StartsWith("1/3", PowerUpPlay.After(after, "[ui] HUD/InGame/RocketPanel/Rockets: "));
-        }
-
-        [Fact]
-        public void WithNoDynamiteLeftTheButtonGoesAndTheReturnKeyOnlySoundsAFailure()
-        {
-            string output = Run(PowerUpPlay.Player(dynamite: 1), PowerUpPlay.Play(0), "key A", "wait 1", "key A", "wait 1",
-                "tap DynamiteButton", "wait 1", "tap DynamiteButton", "key Return", "wait 1");
-
-            string none = PowerUpPlay.After(output, "[ui] HUD/DynamiteButton/Count: 0");
-            Assert.Contains("[host] nothing active named DynamiteButton", none);
-            Assert.Contains("[sound] FailedSound", none);
-            Assert.Single(Regex.Matches(output, @"\[sound\] TntBlast"));
-        }
     }
 
     /// <summary>Issue 5's special vehicles, each a car of the car menu, then the tank's lane rule.</summary>
     public class VehicleTests
     {
-        static string Run(HostRun run, string[] start, params string[] commands)
-        {
-            return run.Start(start.Concat(commands).ToArray());
-        }
-
         [Fact]
         public void ThePickupDetonatesItselfOnADoubleTap()
         {
-            string output = Run(PowerUpPlay.Player(coins: 800), PowerUpPlay.Play(2), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 800), PowerUpPlay.Play(2), PowerUpPlay.DoubleTap.Concat(new[] { "wait 2" }).ToArray());
 
             Assert.Contains("[ui] HUD/Tooltip/Text: Swipe up to detonate", output);
             Assert.Contains("[sound] Explosion", PowerUpPlay.After(output, PowerUpPlay.Crashed));
@@ -251,7 +215,7 @@ namespace Tests
             HostRun run = PowerUpPlay.Player(coins: 1800);
             run.Environment["UNITY_SEED"] = "9";
             string[] tries = Enumerable.Range(0, 20).SelectMany(_ => PowerUpPlay.DoubleTap.Append("wait 1")).ToArray();
-            string output = Run(run, PowerUpPlay.Play(5), tries.Concat(new[] { "screen" }).ToArray());
+            string output = PowerUpPlay.Run(run, PowerUpPlay.Play(5), tries.Concat(new[] { "screen" }).ToArray());
 
             string hacked = PowerUpPlay.After(PowerUpPlay.After(output, "[sound] HackInRange"), "Hacked");
             Assert.DoesNotContain("Plate: Hackervan", hacked);
@@ -261,7 +225,7 @@ namespace Tests
         [Fact]
         public void TheHovercraftBlowsTheCarsItPassesAside()
         {
-            string output = Run(PowerUpPlay.Player(coins: 2200), PowerUpPlay.Play(6), "key A", "wait 20");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 2200), PowerUpPlay.Play(6), "key A", "wait 20");
 
             string blown = PowerUpPlay.Before(PowerUpPlay.Before(output, "[sound] RocketLaunch"), PowerUpPlay.Crashed);
             Assert.Matches(PowerUpPlay.TrafficDamaged, blown);
@@ -270,7 +234,7 @@ namespace Tests
         [Fact]
         public void TheIceTruckPlaysItsMusicJumpsOnASwipeUpAndPaysForTheConesItCollects()
         {
-            string output = Run(PowerUpPlay.Player(coins: 1200), PowerUpPlay.Play(4), "swipe up", "wait 40");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 1200), PowerUpPlay.Play(4), "swipe up", "wait 40");
 
             Assert.Contains("[sound] IceTruckMusic", output);
             Assert.Contains("[sound] IceJump", PowerUpPlay.After(output, "> swipe up"));
@@ -280,7 +244,7 @@ namespace Tests
         [Fact]
         public void TheCopCarSoundsItsSirenOnADoubleTapAndItsHornOnATap()
         {
-            string output = Run(PowerUpPlay.Player(coins: 1000), PowerUpPlay.Play(3), new[] { "key Space" }.Concat(PowerUpPlay.DoubleTap).ToArray());
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 1000), PowerUpPlay.Play(3), new[] { "key Space" }.Concat(PowerUpPlay.DoubleTap).ToArray());
 
             Assert.Contains("[sound] Honk", PowerUpPlay.After(output, "> key Space"));
             Assert.Contains("[sound] Siren", PowerUpPlay.After(output, "> touch 960 540"));
@@ -289,7 +253,7 @@ namespace Tests
         [Fact]
         public void TheTankDrivesThroughTheTrafficInItsLane()
         {
-            string output = Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), "wait 40", "screen");
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), "wait 40", "screen");
 
             Assert.Contains("[screen] HUD/HitList/Row0/HitListItem(Clone)/Count: 1", output);
             Assert.DoesNotContain(PowerUpPlay.Crashed, output);
@@ -299,8 +263,8 @@ namespace Tests
         public void TheTankKeepsOutOfTheCentreWhereTheRoadIsClosedWhereACarRunsIntoTheBarrier()
         {
             string[] twoLeft = { "key A", "wait 1", "key A", "wait 10" };
-            string car = Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), twoLeft);
-            string tank = Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), twoLeft);
+            string car = PowerUpPlay.Run(PowerUpPlay.Player(), PowerUpPlay.Play(0), twoLeft);
+            string tank = PowerUpPlay.Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), twoLeft);
 
             Assert.Contains(PowerUpPlay.Crashed, car);
             Assert.DoesNotContain(PowerUpPlay.Crashed, tank);

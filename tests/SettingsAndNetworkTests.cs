@@ -4,12 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using UniRx;
 using UnityEngine;
 using Xunit;
+using static Tests.TestSaves;
 
 namespace Tests
 {
@@ -46,8 +48,7 @@ namespace Tests
         [Fact]
         public void TheIceTrucksMusicButtonMutesItsMusicAndTheNextRunReadsItBack()
         {
-            HostRun run = new HostRun();
-            File.WriteAllText(run.PrefsFile, "{\"" + GameGlobals.playerDataPrefsKey + "\": \"" + SaveWithCoins(5000) + "\"}");
+            HostRun run = new HostRun().WithPrefs(new Dictionary<string, string> { [GameGlobals.playerDataPrefsKey] = SaveWithCoins(5000) });
             string first = run.Start("tap GarageButton", "tap NextCarButton", "tap NextCarButton", "tap NextCarButton", "tap NextCarButton",
                 "tap UnlockButton", "tap PlayButton", "wait 4", "tap SoundIceButton", "quit");
             string second = run.Start("tap GarageButton", "tap PlayButton", "wait 4", "tap SoundIceButton");
@@ -118,8 +119,7 @@ namespace Tests
         /// <summary>A run whose player ("player1") has the two promos saved as remote values, with images on the server.</summary>
         static HostRun SavedPromos(ImageServer server)
         {
-            HostRun run = new HostRun();
-            File.WriteAllText(run.PrefsFile, "{\"deviceId\": \"player1\"}");
+            HostRun run = new HostRun().WithPrefs(new Dictionary<string, string> { ["deviceId"] = "player1" });
             server.Files["/alpha.png"] = Png(300, 200);
             server.Files["/beta.png"] = Png(500, 400);
             string promos = "{\"MoreGames\": ["
@@ -129,21 +129,6 @@ namespace Tests
             // The file is the player's blocks one after the other.
             File.WriteAllBytes(Path.Combine(run.Folder, "files", "player1.vars"), Block("{\"News\": \"none\"}").Concat(Block(promos)).ToArray());
             return run;
-        }
-
-        /// <summary>A save of a player who earned these coins on another device, written by the game's own container.</summary>
-        static string SaveWithCoins(long coins)
-        {
-            PlayerDataContainer data = new PlayerDataContainer(new OtherDevice(), new MemorySaveProvider());
-            new PlayerBalance(data, "Coins", 0).CreditAmount(coins);
-            return Convert.ToBase64String(data.SaveToBinary());
-        }
-
-        sealed class OtherDevice : IDeviceManager
-        {
-            public string GetDeviceId() { return "other"; }
-            public string ForceDeviceChange() { return "other"; }
-            public long GetTicks() { return DateTime.UtcNow.Ticks; }
         }
 
         static string Promo(string id, string name, string imageUrl)
@@ -353,10 +338,11 @@ namespace Tests
                 try
                 {
                     Time.timeScale = 1f;
-                    // The setting is read when the manager is made; other tests start the program meanwhile, so only for that moment.
-                    Environment.SetEnvironmentVariable("PING_PORT", ((IPEndPoint)server.Client.LocalEndPoint).Port.ToString());
+                    // Other tests start the program meanwhile, which reads the process's environment: rather than set the
+                    // ping's address there, point this manager at the server before its first Update pings.
                     manager = new GameObject("ConnectionManager", typeof(ConnectionManager));
-                    Environment.SetEnvironmentVariable("PING_PORT", null);
+                    typeof(ConnectionManager).GetField("mServerAddress", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(manager.GetComponent<ConnectionManager>(), server.Client.LocalEndPoint);
                     EngineHost.Run(6f);
                     int pings = 0;
                     IPEndPoint client = null;

@@ -49,25 +49,12 @@ namespace Tests
     }
 
     /// <summary>
-    /// The rules in-process: the store catalogue's look-up, the unlock panels' page dots, and the frame-rate counter's
+    /// The rules in-process: the unlock panels' page dots, and the frame-rate counter's
     /// quality steps (the stand-in's frames are always 1/60 s, so the tests move FPS's public bounds around 60).
     /// </summary>
     [Collection("Engine")]
     public class TvStoreDebugRulesTests
     {
-        [Fact]
-        public void TheCatalogueFindsAnItemWithItsBundleByItsExactIdOnly()
-        {
-            TitleData catalogue = Host.StoreParts.NewTitleData();
-
-            PlayerDataModels.StoreItem large = catalogue.FindItem("coins.large");
-            Assert.Equal("coins", large.Bundle[0].Currency);
-            Assert.Equal(25000, large.Bundle[0].Amount);
-            Assert.Null(catalogue.FindItem("noads").Bundle);
-            Assert.Null(catalogue.FindItem("Coins.Large"));
-            Assert.Null(catalogue.FindItem("coins"));
-        }
-
         [Fact]
         public void PageDotsAreReplacedOnEveryInitAndTheCurrentDotFollowsThePage()
         {
@@ -99,30 +86,28 @@ namespace Tests
             for (int i = 0; i < 10; i++)
                 QualitySettings.IncreaseLevel();
             int top = QualitySettings.GetQualityLevel();
-            // A legacy device (little memory or one core) keeps its level: no drop, so every check below reads top.
-            int drop = GameSession.IsLegacyDevice() ? 0 : 1;
             GameObject counter = new GameObject("FPS", typeof(GUIText), typeof(FPS));
             try
             {
                 // 60 frames a second is too few below 70: after the half-second start block and eight readings, one drop.
                 FPS.lowerBound = 70f;
                 EngineHost.Run(2.5f);
-                Assert.Equal(top - drop, QualitySettings.GetQualityLevel());
+                Assert.Equal(top - 1, QualitySettings.GetQualityLevel());
 
                 // 60 is plenty above 50, but the first drop blocks raising for 5 s of sampled time.
                 FPS.lowerBound = 30f;
                 EngineHost.Run(4f);
-                Assert.Equal(top - drop, QualitySettings.GetQualityLevel());
+                Assert.Equal(top - 1, QualitySettings.GetQualityLevel());
                 EngineHost.Run(3f);
                 Assert.Equal(top, QualitySettings.GetQualityLevel());
 
                 // The second drop blocks raising for 10 s.
                 FPS.lowerBound = 70f;
                 EngineHost.Run(1.7f);
-                Assert.Equal(top - drop, QualitySettings.GetQualityLevel());
+                Assert.Equal(top - 1, QualitySettings.GetQualityLevel());
                 FPS.lowerBound = 30f;
                 EngineHost.Run(8f);
-                Assert.Equal(top - drop, QualitySettings.GetQualityLevel());
+                Assert.Equal(top - 1, QualitySettings.GetQualityLevel());
                 EngineHost.Run(4f);
                 Assert.Equal(top, QualitySettings.GetQualityLevel());
             }

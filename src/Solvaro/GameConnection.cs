@@ -1,43 +1,18 @@
-using System.IO;
-using System.Net;
-
 namespace Solvaro.Connection
 {
 	/// <summary>
-	/// A session with the game server over the client's GameSocket. Messages are collected and go
-	/// out together as one datagram on Flush; a send the network refuses closes the session.
+	/// A session with the game server, as ConnectionManager flushes it and drops it once closed. Nothing in
+	/// the game opens one or gives it a message, so it holds nothing to send and never closes.
 	/// </summary>
 	public class GameConnection
 	{
-		readonly GameSocket mSocket;
-		readonly IPEndPoint mServer;
-		readonly MemoryStream mPending = new MemoryStream();
-
-		public GameConnection(GameSocket socket, IPEndPoint server)
-		{
-			mSocket = socket;
-			mServer = server;
-		}
-
-		public bool IsClosed { get; private set; }
-
-		public void Send(byte[] message)
-		{
-			if (!IsClosed)
-				mPending.Write(message, 0, message.Length);
-		}
+		public bool IsClosed { get; }
 
 		/// <summary>
-		/// Sends the collected messages; with nothing collected, only a forced flush sends (an empty
-		/// datagram that keeps the session alive).
+		/// Sends the messages collected since the last flush; no caller collects any.
 		/// </summary>
 		public void Flush(bool force)
 		{
-			if (IsClosed || (mPending.Length == 0 && !force))
-				return;
-			if (!mSocket.Send(mPending.ToArray(), mServer))
-				IsClosed = true;
-			mPending.SetLength(0);
 		}
 	}
 }

@@ -3,14 +3,9 @@ using UnityEngine;
 
 public class EasyFontTextMesh : MonoBehaviour, IScreenLabel
 {
-    public enum TEXT_ANCHOR
-    {
-        UpperLeft, UpperRight, UpperCenter,
-        MiddleLeft, MiddleRight, MiddleCenter,
-        LowerLeft, LowerRight, LowerCenter
-    }
+    public enum TEXT_ANCHOR { UpperLeft = 0, LowerCenter = 8 }
 
-    public enum TEXT_ALIGNMENT { left, right, center }
+    public enum TEXT_ALIGNMENT { left = 0, center = 2 }
 
     [SerializeField] string m_Text = "";
 

@@ -3,8 +3,7 @@ namespace InControl
 {
     public enum InputControlType
     {
-        None = 0,
-        LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
+        LeftStickUp = 1, LeftStickDown, LeftStickLeft, LeftStickRight,
         DPadUp, DPadDown, DPadLeft, DPadRight,
         Action1, Action2, Action3, Action4,
         RightTrigger,

@@ -24,10 +24,6 @@ namespace PathologicalGames
             }
         }
 
-        public bool ContainsKey(string poolName) { return mPools.ContainsKey(poolName); }
-
-        public bool TryGetValue(string poolName, out SpawnPool pool) { return mPools.TryGetValue(poolName, out pool); }
-
         internal void Add(SpawnPool pool) { mPools[pool.poolName] = pool; }
 
         internal void Remove(SpawnPool pool)

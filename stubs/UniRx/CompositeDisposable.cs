@@ -7,16 +7,6 @@ namespace UniRx
     public class CompositeDisposable : IDisposable
     {
         readonly List<IDisposable> mItems = new List<IDisposable>();
-        bool mDisposed;
-
-        /// <summary>After Dispose, an added item is disposed at once.</summary>
-        public void Add(IDisposable item)
-        {
-            if (mDisposed)
-                item.Dispose();
-            else
-                mItems.Add(item);
-        }
 
         /// <summary>Disposes and removes every item; the group stays usable.</summary>
         public void Clear()
@@ -29,7 +19,6 @@ namespace UniRx
 
         public void Dispose()
         {
-            mDisposed = true;
             Clear();
         }
     }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {
@@ -143,12 +143,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { mBools[name] = value; }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return mBools.TryGetValue(name, out value) && value;
-        }
 
         /// <summary>Triggers stay set until reset (no state graph is loaded to consume them).</summary>
         public void SetTrigger(string name) { mTriggers.Add(name); }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's AudioSource: its settings, a played clip printed, and isPlaying from Play (or PlayScheduled) until Stop or the clip's end.
 namespace UnityEngine
 {
-    public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
+    public enum AudioVelocityUpdateMode { Dynamic = 2 }
 
     public sealed class AudioSource : Behaviour
     {

@@ -59,8 +59,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
 
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 
         public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, options); }

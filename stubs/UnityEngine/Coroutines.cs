@@ -50,7 +50,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, FixedUpdate, EndOfFrame, Other }
 
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Routine;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         Wait m_Wait;
         double m_Until;
@@ -63,7 +62,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
             m_Stack.Push(routine);
         }
 

@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
 
-        public Scene scene { get { return new Scene(SceneOf()); } }
-
         public bool activeSelf { get { return m_ActiveSelf; } }
 
         public bool activeInHierarchy
@@ -271,8 +269,6 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 

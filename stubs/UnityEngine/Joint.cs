@@ -1,11 +1,7 @@
 // Stand-in for UnityEngine's Joint, HingeJoint and JointLimits: joint settings held on the component.
 namespace UnityEngine
 {
-    public struct JointLimits
-    {
-        public float min { get; set; }
-        public float max { get; set; }
-    }
+    public struct JointLimits { }
 
     /// <summary>The plain physics of this stand-in moves bodies on their own; joints do not pull them together.</summary>
     public class Joint : Component

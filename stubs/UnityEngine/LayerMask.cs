@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's LayerMask: layer names and bit masks.
+// Stand-in for UnityEngine's LayerMask: layer numbers by name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,11 +27,6 @@ namespace UnityEngine
             msLayers[name] = layer;
         }
 
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { value = intVal };
-
         /// <summary>The layer of a name; a new non-empty name takes the next free layer from 8 (-1 when all are taken).</summary>
         public static int NameToLayer(string layerName)
         {
@@ -46,19 +41,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? msNames[layer] ?? "" : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

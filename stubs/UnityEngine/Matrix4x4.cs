@@ -115,12 +115,6 @@ namespace UnityEngine
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
 
-        /// <summary>Direction through the 3x3 part (no translation).</summary>
-        public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-            m00 * v.x + m01 * v.y + m02 * v.z,
-            m10 * v.x + m11 * v.y + m12 * v.z,
-            m20 * v.x + m21 * v.y + m22 * v.z);
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 m = new Matrix4x4();
@@ -129,15 +123,6 @@ namespace UnityEngine
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
         }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
 
         public bool Equals(Matrix4x4 o)
         {

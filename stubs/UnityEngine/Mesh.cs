@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public Vector3[] vertices { get { return (Vector3[])mVertices.Clone(); } set { mVertices = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector3[] normals { get { return (Vector3[])mNormals.Clone(); } }
         public Bounds bounds { get; set; }
 
         /// <summary>Growing adds empty submeshes; shrinking drops the last ones.</summary>

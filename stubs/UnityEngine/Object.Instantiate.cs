@@ -9,18 +9,6 @@ namespace UnityEngine
 {
     public partial class Object
     {
-        public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Clone(original, null, false, Vector3.zero, Quaternion.identity);

@@ -41,7 +41,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() { return m_InstanceId; }
 
         public override string ToString()
         {
@@ -140,17 +139,6 @@ namespace UnityEngine
             {
                 if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy)
                     found.Add((T)(Object)c);
-            }
-            return found.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = new List<Object>();
-            foreach (Component c in EngineHost.LiveComponents(type))
-            {
-                if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy)
-                    found.Add(c);
             }
             return found.ToArray();
         }

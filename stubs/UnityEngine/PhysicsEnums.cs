@@ -18,7 +18,6 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
         FreezeRotation = 112,
         FreezeAll = 126
     }
@@ -32,9 +31,7 @@ namespace UnityEngine
 
     public enum CollisionDetectionMode
     {
-        Discrete = 0,
-        Continuous = 1,
-        ContinuousDynamic = 2
+        Continuous = 1
     }
 
     public enum QueryTriggerInteraction

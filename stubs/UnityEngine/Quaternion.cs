@@ -30,41 +30,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        /// <summary>Euler angles in degrees, each in 0..360, that Euler turns back into this rotation.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Rows of the rotation matrix that Euler builds as Ry * Rx * Rz.
-                float m02 = 2f * (x * z + w * y), m12 = 2f * (y * z - w * x), m22 = 1f - 2f * (x * x + y * y);
-                float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
-                float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                float sx = -m12;
-                float ex, ey, ez;
-                if (Math.Abs(sx) < 0.99999f)
-                {
-                    ex = (float)Math.Asin(sx);
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ex = (float)(Math.PI / 2 * Math.Sign(sx));
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-
-        private static float Wrap(float deg)
-        {
-            deg %= 360f;
-            if (deg < 0f) deg += 360f;
-            return deg >= 360f ? 0f : deg;
-        }
-
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
         /// <summary>Rotation whose z axis points along forward and whose y axis leans toward upwards.</summary>
@@ -129,19 +94,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        /// <summary>Angle in degrees between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
-        }
-
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -153,8 +105,6 @@ namespace UnityEngine
             float wa = (float)(Math.Sin((1 - t) * theta) / sin), wb = (float)(Math.Sin(t * theta) / sin);
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
         /// <summary>Component-wise blend along the shorter arc, normalized.</summary>
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -168,8 +118,6 @@ namespace UnityEngine
             float m = (float)Math.Sqrt(Dot(q, q));
             return m < 1e-10f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
-
-        public Quaternion normalized => Normalize(this);
 
         /// <summary>Rotation by b, then by a.</summary>
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -187,10 +135,6 @@ namespace UnityEngine
                 v.y + q.w * ty + (q.z * tx - q.x * tz),
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
-
-        /// <summary>Same rotation (within float error), as Unity compares.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object other) => other is Quaternion q && Equals(q);

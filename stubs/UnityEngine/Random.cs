@@ -14,9 +14,6 @@ namespace UnityEngine
             return int.TryParse(s, out int seed) ? seed : 0;
         }
 
-        /// <summary>Restarts the sequence from the given seed.</summary>
-        public static void InitState(int seed) { msRandom = new System.Random(seed); }
-
         /// <summary>0..1, both ends included.</summary>
         public static float value => msRandom.Next(0x1000001) / (float)0x1000000;
 

@@ -12,16 +12,12 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-        public Vector2 position => new Vector2(x, y);
         public Vector2 size => new Vector2(width, height);
         public Vector2 center => new Vector2(x + width * 0.5f, y + height * 0.5f);
         public float xMin => Mathf.Min(x, x + width);
         public float xMax => Mathf.Max(x, x + width);
         public float yMin => Mathf.Min(y, y + height);
         public float yMax => Mathf.Max(y, y + height);
-
-        /// <summary>True for a point inside, the lower edges included and the upper ones not.</summary>
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);

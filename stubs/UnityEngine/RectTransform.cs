@@ -84,12 +84,6 @@ namespace UnityEngine
             set { m_SizeDelta = value; }
         }
 
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { Vector2 a = anchoredPosition; m_Pivot = value; anchoredPosition = a; }
-        }
-
         /// <summary>The rectangle's corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray)
         {

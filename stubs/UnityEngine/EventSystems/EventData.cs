@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
         protected bool m_Used;
 
         public virtual bool used { get { return m_Used; } }
-        public virtual void Use() { m_Used = true; }
     }
 
     public class BaseEventData : AbstractEventData

@@ -33,16 +33,10 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(SceneData data) { m_Data = data; }
 
-        public string name { get { return m_Data == null ? null : m_Data.name; } }
-
         /// <summary>"Assets/Scenes/&lt;name&gt;.unity" for a registered scene.</summary>
         public string path { get { return m_Data == null ? null : m_Data.path; } }
 
-        public int buildIndex { get { return m_Data == null ? -1 : m_Data.buildIndex; } }
-
         public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
-
-        public int rootCount { get { return m_Data == null ? 0 : m_Data.roots.Count; } }
 
         public bool IsValid() { return m_Data != null; }
 
@@ -70,8 +64,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount { get { return sLoaded.Count; } }
 
         public static Scene GetSceneAt(int index) { return new Scene(sLoaded[index]); }
-
-        public static Scene GetActiveScene() { return new Scene(sActive); }
 
         public static Scene GetSceneByPath(string scenePath)
         {
