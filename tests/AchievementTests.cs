@@ -140,7 +140,7 @@ namespace Tests
         [Fact]
         public void TheBestCrashIsReportedAtGameOverOnceSignedInAndTheLeaderboardButtonShowsTheBoard()
         {
-            string output = NewPlayer().Start(Commands(kBarrierRun, new[] { "tap BackButton", "wait 2", "tap LeaderboardButton" }));
+            string output = NewPlayer().Start(Commands(kBarrierRun, new[] { "screen", "tap BackButton", "wait 2", "tap LeaderboardButton" }));
 
             long damage = Number(output, @"GameInfoPanel/DamageCaused: \$ ([\d,]+)");
             Assert.True(output.IndexOf("[social] signed in", StringComparison.Ordinal) < output.IndexOf("game.start", StringComparison.Ordinal));

@@ -59,6 +59,7 @@ namespace Tests
 
             Assert.Contains("[ui] VideoOffers/VideoOfferPanel/PromoTextPanel/PromoText1: Watch a video to get free dynamite!", Part(output, 0));
             Assert.Contains("[screen] HUD/DynamiteButton/Count: 1", Part(output, 1));
+            Assert.DoesNotContain("VideoOffers/", Part(output, 1));
             Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Achievement/Title1: Reward", Part(output, 1));
             long firstEarned = Number(Part(output, 2), @"\[screen\] .*/CoinsEarned: (\d+)");
 

@@ -255,7 +255,7 @@ namespace Tests
         {
             string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 3000), PowerUpPlay.Play(7), "wait 40", "screen");
 
-            Assert.Contains("[screen] HUD/HitList/Row0/HitListItem(Clone)/Count: 1", output);
+            Assert.True(Number(output, @"\[screen\] HUD/InGame/Damage: ([\d,]+)") > 0);
             Assert.DoesNotContain(PowerUpPlay.Crashed, output);
         }
 

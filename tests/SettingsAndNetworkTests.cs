@@ -65,16 +65,18 @@ namespace Tests
             using (ImageServer server = new ImageServer())
             {
                 HostRun run = SavedPromos(server);
-                string first = run.Start("screen", "tap MoreGamesButton", "wait 0.1", "tap MoreGamesClose", "screen", "quit");
-                string second = run.Start("tap MoreGamesButton", "wait 0.1", "tap MoreGamesClose", "screen");
+                string first = run.Start("screen", "tap MoreGamesButton", "wait 0.1", "screen", "tap MoreGamesClose", "screen", "quit");
+                string second = run.Start("tap MoreGamesButton", "wait 0.1", "screen", "tap MoreGamesClose", "screen");
 
-                Assert.Contains("[screen] Canvas/MainMenu/MoreGamesButton/Badge/News: 2", first);
-                Assert.Contains("[ui] Canvas/MoreGames/Caption: Alpha Racer", first);
-                Assert.Contains("[ui] Canvas/MoreGames/Display/Picture: 300x200", first);
+                Assert.Contains("[screen] Canvas/MainMenu/MoreGamesButton/Badge/News: 2", Part(first, 1));
+                Assert.DoesNotContain("Canvas/MoreGames/", first.Substring(0, first.IndexOf("> tap")));
+                Assert.Contains("[screen] Canvas/MoreGames/Caption: Alpha Racer", Part(first, 2));
+                Assert.Contains("[screen] Canvas/MoreGames/Display/Picture: 300x200", Part(first, 2));
                 Assert.Contains("[ui] Canvas/MainMenu/MoreGamesButton/Badge/News: 1", first);
+                Assert.DoesNotContain("Canvas/MoreGames/", Part(first, 3));
                 // The next opening starts at the first promo not seen yet; once all are seen the badge goes.
-                Assert.Contains("[ui] Canvas/MoreGames/Caption: Beta Boats", second);
-                Assert.Contains("[ui] Canvas/MoreGames/Display/Picture: 500x400", second);
+                Assert.Contains("[screen] Canvas/MoreGames/Caption: Beta Boats", Part(second, 1));
+                Assert.Contains("[screen] Canvas/MoreGames/Display/Picture: 500x400", Part(second, 1));
                 Assert.DoesNotContain("Badge/News", second.Substring(second.LastIndexOf("> screen")));
             }
         }

@@ -25,6 +25,20 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>False when an enabled group on t or above it has alpha 0.</summary>
+        internal static bool Shows(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && group.m_Alpha <= 0f)
+                        return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>False when an enabled group on t or above it lets pointers pass through.</summary>
         internal static bool AllowsPointer(Transform t)
         {

@@ -126,12 +126,18 @@ namespace UnityEngine
         /// <summary>A label whose text changed: prints "[ui] Root/Child/Label: text" when the label is on screen.</summary>
         public static void ShowLabel(Component label, string text)
         {
-            if (label == null || (object)label.m_GameObject == null || label.m_GameObject.m_IsAsset || !label.m_GameObject.activeInHierarchy)
+            if (label == null || (object)label.m_GameObject == null || label.m_GameObject.m_IsAsset || !OnScreen(label))
                 return;
             Console.WriteLine("[ui] " + PathOf(label.transform) + ": " + text);
         }
 
-        /// <summary>"Root/Child/Label: text" for every active, enabled IScreenLabel, scene by scene, depth first.</summary>
+        /// <summary>What the player sees: the label's object is active, the label enabled, no CanvasGroup above it at alpha 0.</summary>
+        static bool OnScreen(Component label)
+        {
+            return label.m_GameObject.activeInHierarchy && (!(label is Behaviour b) || b.m_Enabled) && CanvasGroup.Shows(label.transform);
+        }
+
+        /// <summary>"Root/Child/Label: text" for every IScreenLabel on screen, scene by scene, depth first.</summary>
         public static List<string> ScreenTexts()
         {
             List<string> texts = new List<string>();
@@ -150,7 +156,7 @@ namespace UnityEngine
             foreach (Component c in t.m_GameObject.m_Components)
             {
                 IScreenLabel label = c as IScreenLabel;
-                if (label != null && (!(c is Behaviour b) || b.m_Enabled))
+                if (label != null && OnScreen(c))
                     texts.Add(PathOf(t) + ": " + label.ScreenText);
             }
             foreach (Transform child in t.m_Children)
