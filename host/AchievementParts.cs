@@ -5,11 +5,10 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// The achievement and social parts of the scenes. Menu: the main screen's achievements and leaderboard buttons
-    /// and the achievements screen (a ScreenManager panel holding AchievementUI, which lists one row per achievement
-    /// from the earned and locked row prefabs). Game: the in-game toast (NotificationPanel) with its chime.
-    /// The classic MainMenu, whose achievements toggle AchievementUI's back key and the game-over Me button call, is in
-    /// no scene; the screen's back button goes back through the ScreenManager, as the car menu's does.
+    /// The achievement and social parts of the scenes. Menu scene: the main screen's leaderboard button. Game scene:
+    /// the in-game toast (NotificationPanel) with its chime and, where MainMenu is the menu, its achievements and
+    /// leaderboard buttons and the achievements list (AchievementUI, one row per achievement from the earned and
+    /// locked row prefabs), which MainMenu opens and closes, as do the list's back button and back key.
     /// </summary>
     public static class AchievementParts
     {
@@ -27,20 +26,29 @@ namespace Host
         static GameObject msEarnedRow;
         static GameObject msLockedRow;
 
-        /// <summary>The main screen's buttons and the achievements screen under the menu's ScreenManager.</summary>
-        public static void AddToMenu(ScreenManager screens, Transform mainMenu, Camera uiCamera)
+        /// <summary>The menu scene's main screen: the leaderboard button.</summary>
+        public static void AddToMenu(Transform mainMenu)
         {
-            Button achievements = NewButton("AchievementsButton", mainMenu, "Achievements");
-            achievements.onClick.AddListener(() => screens.OpenPanel(kPanel));
-            Button leaderboard = NewButton("LeaderboardButton", mainMenu, "Leaderboard");
-            leaderboard.onClick.AddListener(GameScene.ShowLeaderboards);
+            NewButton("LeaderboardButton", mainMenu, "Leaderboard").onClick.AddListener(GameScene.ShowLeaderboards);
+        }
 
-            GameObject panel = Make.Ui(kPanel, screens.transform, typeof(Animator), typeof(TrackImpression));
+        /// <summary>
+        /// MainMenu's achievements and leaderboard buttons on its main group, and its achievements list (a root of its
+        /// own, so it shows over the game-over screen too; off until MainMenu.OnAchievementPressed turns it on).
+        /// </summary>
+        public static void AddToMainMenu(MainMenu menu, Transform mainGroup, Camera camera)
+        {
+            Button achievements = NewButton("AchievementsButton", mainGroup, "Achievements");
+            achievements.onClick.AddListener(menu.OnAchievementPressed);
+            Button leaderboard = NewButton("LeaderboardButton", mainGroup, "Leaderboard");
+            leaderboard.onClick.AddListener(menu.OnLeaderBoardPressed);
+
+            GameObject panel = Make.Ui(kPanel, null, typeof(TrackImpression));
             panel.GetComponent<TrackImpression>().eventName = kImpressionEvent;
             NewLabel("Title", panel.transform, kTitle);
             RectTransform top = (RectTransform)Make.Ui("Top", panel.transform).transform;
             Button back = NewButton("AchievementsBackButton", panel.transform, "Back");
-            back.onClick.AddListener(screens.GoBackOneScreen);
+            back.onClick.AddListener(menu.OnAchievementPressed);
             Scrollbar scrollbar = Make.Ui("Scrollbar", panel.transform, typeof(Image), typeof(Scrollbar)).GetComponent<Scrollbar>();
 
             BuildRows();
@@ -49,12 +57,15 @@ namespace Host
                 .Set("AchievementLockedPrefab", msLockedRow)
                 .Set("BackButton", back)
                 .Set("AchButton", achievements)
-                .Set("UICam", uiCamera)
+                .Set("UICam", camera)
                 .Set("scrollBar", scrollbar)
                 .Set("panelTop", top)
                 .Set("remembererBottom", back.gameObject.AddComponent<SelectionRememberer>())
                 .Set("remembererTop", achievements.gameObject.AddComponent<SelectionRememberer>())
                 .Set("remembererTop2", leaderboard.gameObject.AddComponent<SelectionRememberer>());
+            panel.SetActive(false);
+            menu.UIAchievements = panel;
+            menu.AchievementBackButton = back.gameObject;
         }
 
         /// <summary>The toast NotificationPanel flips in and out (its own root, over the HUD) and its chime.</summary>

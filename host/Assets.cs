@@ -124,7 +124,7 @@ namespace Host
                 .Set("m_PlayerData", playerData)
                 .Set("m_SocialData", socialData)
                 .Set("m_GameSceneName", Boot.GameScene)
-                .Set("m_MenuSceneName", Boot.MenuScene)
+                .Set("m_MenuSceneName", Boot.HasMenuScene ? Boot.MenuScene : "")
                 .Set("m_ManagerSceneName", Boot.ManagersScene)
                 .Set("m_CarGlobals", carGlobals)
                 .Set("m_PlayerCars", playerCars)
@@ -168,6 +168,17 @@ namespace Host
             TextMesh plate = Make.Object("Plate", mesh.transform, typeof(TextMesh)).GetComponent<TextMesh>().Set("m_Text", model);
             plate.transform.localPosition = new Vector3(0f, 0.4f, size.z * 0.5f);
             GarageParts.AddPaintPlate(mesh.transform, body.GetComponent<MeshRenderer>(), new Vector3(0f, size.y, 0f));
+            if (!Boot.HasMenuScene)
+            {
+                // MainMenu's colour buttons step the body through the car's paints.
+                MaterialChanger paints = body.AddComponent<MaterialChanger>();
+                foreach (var p in kPaints.Where(p => p.model == model))
+                {
+                    paints.materialNames.Add(p.key);
+                    paints.materials.Add(new Material(paint) { name = p.key, mainTexture = new Texture2D(256, 256) { name = model + "_" + p.key } });
+                }
+                body.GetComponent<MeshRenderer>().sharedMaterials = new[] { paints.materials[0] };
+            }
 
             GameObject colliders = Make.Object("Wheels", car.transform);
             var wheelColliders = new List<WheelCollider>();

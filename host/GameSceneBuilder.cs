@@ -11,8 +11,9 @@ namespace Host
     /// The game scene: the game data loader, GameSceneManager with its scene manager, the Autobahn on its terrain
     /// part (the road's layout), the camera rig, the car mesh pool, the HUD (coins, damage, multiplier, hit list,
     /// tooltip), the game-over menu with its canvas, and the event system.
-    /// GameSceneManager starts the run itself (m_TriggerStart): the game data names a menu scene, so the run is
-    /// reached from the car menu's Play (GameDataManager.LaunchGame) and the classic in-scene MainMenu is not here.
+    /// Where the game data names a menu scene, GameSceneManager starts the run itself (m_TriggerStart), reached from the
+    /// car menu's Play (GameDataManager.LaunchGame); where it names none, this scene also holds the TimeManager and
+    /// MainMenu (host/MainMenuParts.cs), which is the menu and starts each run.
     /// </summary>
     public static class GameSceneBuilder
     {
@@ -49,6 +50,10 @@ namespace Host
         public static void Build()
         {
             GameDataManager gameData = Assets.GameData;
+            // The first scene where it is the menu: GameSceneManager needs the TimeManager as it wakes (a later copy
+            // removes itself).
+            if (!Boot.HasMenuScene)
+                Make.Object("TimeManager", null, typeof(TimeManager));
 
             Make.Object("GameDataLoader", null, typeof(GameDataLoader)).GetComponent<GameDataLoader>()
                 .Set("m_GameData", gameData)
@@ -59,15 +64,18 @@ namespace Host
 
             GameObject camera = CameraRig();
             Autobahn autobahn = Road(camera);
+            if (!Boot.HasMenuScene)
+                MainMenuParts.AddToGame(autobahn, camera.transform.parent.gameObject);
 
             Make.Object("GameSceneManager", null, typeof(Solvaro.SceneManager), typeof(GameSceneManager)).GetComponent<GameSceneManager>()
                 .Set("m_GameData", gameData)
                 .Set("m_Autobahn", autobahn)
                 .Set("m_StartLane", kStartLane)
                 .Set("m_TutorialStartLane", kTutorialStartLane)
-                .Set("m_TriggerStart", true)
+                .Set("m_TriggerStart", Boot.HasMenuScene)
                 .Set("m_StartPosition", kStartPosition)
-                .Set("m_GameStartAudio", kGameStartAudio);
+                // Where MainMenu starts the run, the car plays the start sound (PlayerCar.PlayStartRaceSound).
+                .Set("m_GameStartAudio", Boot.HasMenuScene ? kGameStartAudio : null);
 
             Hud();
             PowerUpParts.AddToGame(autobahn);
@@ -204,7 +212,7 @@ namespace Host
         static void GameOver()
         {
             GameObject menu = Make.Ui("GameOverMenu", null, typeof(GameOverMenu));
-            GameObject canvas = Make.Ui("GameOverCanvas", menu.transform, typeof(Animator), typeof(GameOverCanvas));
+            GameObject canvas = Make.Ui("GameOverCanvas", menu.transform, typeof(CanvasGroup), typeof(Animator), typeof(GameOverCanvas));
             GameOverCanvas over = canvas.GetComponent<GameOverCanvas>();
 
             GameObject blackOut = Make.Ui("BlackOut", canvas.transform, typeof(Image), typeof(BlackOutImage));
@@ -241,6 +249,8 @@ namespace Host
             GameObject play = NewButton("PlayAgainButton", bottom.transform, "Play", over.PlayBtnClick);
             NewButton("BackButton", bottom.transform, "Back", over.BackBtnClick);
             GameObject me = NewButton("MeButton", bottom.transform, "Me", over.MeBtnClick);
+            // Its handler opens MainMenu's achievements: off where the menu scene is the menu.
+            me.SetActive(!Boot.HasMenuScene);
             content.SetActive(false);
 
             over.blackOutFinal = blackOut;

@@ -55,7 +55,7 @@ namespace Host
             NewButton("GarageButton", mainMenu.transform, "Garage").onClick.AddListener(() => screens.OpenPanel("CarMenu"));
 
             CarMenu(canvas.transform, platform, uiCamera);
-            AchievementParts.AddToMenu(screens, mainMenu.transform, uiCamera);
+            AchievementParts.AddToMenu(mainMenu.transform);
             ToolParts.AddFpsCounter();
             SettingsAndNetworkParts.AddToMenu(canvas.transform, mainMenu.transform);
             TvParts.AddToMainScreen(mainMenu.transform, events);

@@ -53,9 +53,7 @@ namespace Host
 
             mainMenu.Find(kTranslatedMenuLabel).gameObject.AddComponent<UGUITextTranslator>();
 
-            GameObject sound = Make.Ui("SoundToggle", mainMenu, typeof(Image), typeof(Toggle), typeof(SoundToggle));
-            sound.GetComponent<SoundToggle>().Set("soundOnMute", kMuteAudio).Set("soundOnUnMute", kUnmuteAudio);
-            Localized("Label", sound.transform, kSoundKey);
+            NewSoundToggle("SoundToggle", mainMenu);
 
             GameObject menu = Make.Ui("MoreGames", canvas, typeof(CanvasGroup), typeof(TimeLock), typeof(MoreGamesMenu));
             CanvasGroup group = menu.GetComponent<CanvasGroup>();
@@ -82,6 +80,15 @@ namespace Host
             games.NotificationButton = open;
             games.Caption = Label("Caption", menu.transform, "");
             games.News = Label("News", badge.transform, "");
+        }
+
+        /// <summary>A sound on/off toggle (SoundToggle) with its localized label.</summary>
+        public static GameObject NewSoundToggle(string name, Transform parent)
+        {
+            GameObject sound = Make.Ui(name, parent, typeof(Image), typeof(Toggle), typeof(SoundToggle));
+            sound.GetComponent<SoundToggle>().Set("soundOnMute", kMuteAudio).Set("soundOnUnMute", kUnmuteAudio);
+            Localized("Label", sound.transform, kSoundKey);
+            return sound;
         }
 
         /// <summary>The HUD's ice truck music button (PlayerHUD_uGUI shows it only for the ice truck, once it drives).</summary>

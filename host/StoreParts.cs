@@ -4,8 +4,8 @@ namespace Host
 {
     /// <summary>
     /// The TitleData asset: the store catalogue the game server would send (items with the coin bundles they grant,
-    /// and the listings that show them). Only StorePanelItem reads it (TitleData.FindItem), and nothing in the
-    /// program opens the shop screen that would hold those items.
+    /// and the listings that show them). StorePanelItem reads it (TitleData.FindItem), but nothing in the program
+    /// opens the shop screen that would hold those items; MainMenu's store shows the listings (host/MainMenuParts.cs).
     /// </summary>
     public static class StoreParts
     {
@@ -19,7 +19,7 @@ namespace Host
         };
 
         /// <summary>Store listings: item id, display name, image URL, promo id.</summary>
-        static readonly (string itemId, string name, string imageUrl, string promoId)[] kListings =
+        internal static readonly (string itemId, string name, string imageUrl, string promoId)[] kListings =
         {
             ("coins.small", "Pile of coins", "", ""),
             ("coins.large", "Chest of coins", "", "best"),

@@ -65,14 +65,15 @@ namespace Host
         public static void AddToGame()
         {
             Transform row = GameObject.Find("GameOverMenu").transform.Find(kGameOverRowPath);
-            for (int i = 0; i < kGameOverRow.Length; i++)
+            string[] buttons = System.Array.FindAll(kGameOverRow, name => row.Find(name).gameObject.activeSelf);
+            for (int i = 0; i < buttons.Length; i++)
             {
                 Navigation way = new Navigation();
                 if (i > 0)
-                    way.selectOnLeft = row.Find(kGameOverRow[i - 1]).GetComponent<Selectable>();
-                if (i + 1 < kGameOverRow.Length)
-                    way.selectOnRight = row.Find(kGameOverRow[i + 1]).GetComponent<Selectable>();
-                row.Find(kGameOverRow[i]).GetComponent<Selectable>().navigation = way;
+                    way.selectOnLeft = row.Find(buttons[i - 1]).GetComponent<Selectable>();
+                if (i + 1 < buttons.Length)
+                    way.selectOnRight = row.Find(buttons[i + 1]).GetComponent<Selectable>();
+                row.Find(buttons[i]).GetComponent<Selectable>().navigation = way;
             }
 
             foreach (var text in kTvTexts)

@@ -1222,6 +1222,7 @@ public class MainMenu : MonoBehaviour {
 		// missing coins, e.g. 50 cost with 30 coins asks for 20.
 		if (PlayerData.Instance.Dynamite.PurchaseItem(1, PlayerData.Instance.Coins, dynamiteCosts ) == 1) {
 			PlayerData.Instance.DynamiteTotal.AddAmount(1);
+			PlayerData.Instance.Synchronize();
 			PlayCashSound();
 			LeanTween.scale(DynamiteLabel, new Vector3(1.2f, 1.2f, 1.2f), 0.2f);
 			

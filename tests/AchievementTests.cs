@@ -12,7 +12,8 @@ namespace Tests
     /// Issue 8's jobs, each from the start command with typed input. The ad network reports no fill here, so no video
     /// offer comes between a run's end and the game-over screen. A new player has 1000 coins; the Boost power-up is
     /// bought in the car menu, and a boost used up without crashing earns "BoostPro" (500 coins). The first run is the
-    /// tutorial: a lane to the left and back ends it; three lanes to the left run into the centre barrier.
+    /// tutorial: a lane to the left and back ends it; three lanes to the left run into the centre barrier. The
+    /// achievements list is MainMenu's, in the start with no menu scene (NO_MENU_SCENE=1).
     /// </summary>
     public class AchievementTests
     {
@@ -23,6 +24,7 @@ namespace Tests
 
         /// <summary>A first run that ends at the centre barrier, with only the player's own car damaged.</summary>
         static readonly string[] kBarrierRun = { "tap GarageButton", "tap PlayButton", "wait 2", "key A", "wait 1", "key A", "wait 1", "key A", "wait 15" };
+        static readonly string[] kClassicBarrierRun = { "wait 1", "key Return", "wait 4", "key A", "wait 1", "key A", "wait 1", "key A", "wait 15" };
 
         /// <summary>Taps through the queued achievements of the game-over screen, then shows it.</summary>
         static readonly string[] kContinue = Enumerable.Repeat(new[] { "tap TapToContinue", "wait 2" }, 6).SelectMany(c => c).Append("screen").ToArray();
@@ -33,6 +35,14 @@ namespace Tests
         {
             HostRun run = new HostRun();
             run.Environment["ADS_NO_FILL"] = "1";
+            return run;
+        }
+
+        /// <summary>A new player of the start where MainMenu is the menu (its achievements list is there).</summary>
+        static HostRun ClassicPlayer()
+        {
+            HostRun run = NewPlayer();
+            run.Environment["NO_MENU_SCENE"] = "1";
             return run;
         }
 
@@ -87,11 +97,11 @@ namespace Tests
         public void ProgressIsStoredAsAPercentShownOnTheScreenAndAFullOneUnlocks()
         {
             // 100 short of the first Vandal tier (10 million in total): the barrier run's own damage completes it.
-            HostRun run = NewPlayer().WithPrefs(new Dictionary<string, string>
+            HostRun run = ClassicPlayer().WithPrefs(new Dictionary<string, string>
             {
                 [GameGlobals.playerDataPrefsKey] = Save(data => new PlayerStatistic(data, "TotalCrashValue", 0).AddAmount(AchievementConstants.Vandal1 - 100)),
             });
-            string output = run.Start(Commands(kBarrierRun, new[] { "screen" }, kContinue, new[] { "tap BackButton", "wait 2", "tap AchievementsButton", "screen" }));
+            string output = run.Start(Commands(kClassicBarrierRun, new[] { "screen" }, kContinue, new[] { "tap MeButton", "screen" }));
 
             Assert.Equal(new[] { "Vandal1" }, Unlocked(output));
             Assert.Contains("[screen] GameOverMenu/GameOverCanvas/Achievement/Title1: Vandal I", Part(output, 1));
@@ -109,7 +119,7 @@ namespace Tests
         [Fact]
         public void TheAchievementsScreenListsEarnedLockedAndHiddenOnesWithTheNextTier()
         {
-            HostRun run = NewPlayer().WithPrefs(new Dictionary<string, string>
+            HostRun run = ClassicPlayer().WithPrefs(new Dictionary<string, string>
             {
                 [GameGlobals.playerDataPrefsKey] = Save(data =>
                 {
@@ -119,7 +129,7 @@ namespace Tests
                 }),
                 ["vault.AchProgress.Vandal1"] = "37",
             });
-            string output = run.Start("tap AchievementsButton", "screen", "tap AchievementsBackButton", "screen");
+            string output = run.Start("wait 1", "tap AchievementsButton", "screen", "tap AchievementsBackButton", "screen", "tap AchievementsButton", "key Escape", "wait 0.5", "screen");
 
             string screen = Part(output, 1);
             Assert.Contains("/AchievementEarned(Clone)/State: Earned", Row(screen, "Smash Up II"));
@@ -134,7 +144,11 @@ namespace Tests
             Assert.DoesNotContain("Title1: Vandal II", screen);
             Assert.Contains("Title1: Hidden achievement", screen);
             Assert.Contains("Analytics.CustomEvent menu.achievements", output);
-            Assert.Contains("[screen] Canvas/MainMenu/AchievementsButton/Label: Achievements", Part(output, 2));
+            // Open, the list locks time, so MainMenu hides its buttons; its back button and the back key close it.
+            Assert.DoesNotContain("MainGroup/", screen);
+            Assert.Contains("[screen] MenuCanvas/MainGroup/AchievementsButton/Label: Achievements", Part(output, 2));
+            Assert.Contains("[screen] MenuCanvas/MainGroup/AchievementsButton/Label: Achievements", Part(output, 3));
+            Assert.DoesNotContain("Achievements/Title", Part(output, 3));
         }
 
         [Fact]
@@ -153,7 +167,7 @@ namespace Tests
         {
             HostRun run = NewPlayer();
             string output = run.Start(Commands(new[] { "tap GarageButton", "tap PowerUpTab", "tap Magnet", "tap Boost", "tap Magnet", "tap Boost", "tap PowerUpUnlockButton" },
-                kBoostRun, kContinue, new[] { "tap BackButton", "wait 2", "tap AchievementsButton" }));
+                kBoostRun, kContinue));
             string next = run.Start("tap GarageButton", "tap PowerUpTab", "tap Magnet");
 
             Assert.Single(Regex.Matches(output, @"Analytics\.CustomEvent item\.viewed \{id=powerups\.Magnet\}"));
@@ -166,7 +180,6 @@ namespace Tests
             Assert.Contains("Analytics.CustomEvent achievement.unlocked {id=BoostPro}", output);
             Assert.Matches(@"Analytics\.CustomEvent game\.end \{car=\w+, num=0, c=\d+, nc=\d+, d=\d+, t=\d+, tc=\d+, level=default, success=True\}", output);
             Assert.Contains("Analytics.CustomEvent menu.gameover", output);
-            Assert.Contains("Analytics.CustomEvent menu.achievements", output);
         }
 
         [Fact]
