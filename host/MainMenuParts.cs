@@ -132,6 +132,9 @@ namespace Host
             menu.ATVShopMenuGroup = Make.Ui("ATVShopGroup", canvas.transform);
             menu.ATVShopMenuGroup.SetActive(false);
             menu.ShopMenuItemsGroup = Make.Ui("ShopItems", canvas.transform, typeof(ShopElementsManager));
+            // Off until MainMenu shows the view they belong to.
+            foreach (GameObject group in new[] { menu.GarageMenuGroup, menu.GarageMenuItemsGroup, menu.ShopMenuGroup, menu.ShopMenuItemsGroup })
+                group.SetActive(false);
 
             // The car park: a space per player car, in car order, each with its parked car, lock and button.
             world.carPark = Make.Object("CarPark", anchor.transform);
