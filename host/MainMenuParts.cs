@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -55,7 +56,7 @@ namespace Host
         const float kCrateOpenSeconds = 0.7f;
 
         static GameObject msCrate;
-        static readonly System.Collections.Generic.Dictionary<string, GameObject> msParkedCars = new System.Collections.Generic.Dictionary<string, GameObject>();
+        static readonly Dictionary<string, GameObject> msParkedCars = new Dictionary<string, GameObject>();
 
         // ---- the scene's parts ----
 
@@ -81,13 +82,10 @@ namespace Host
             world.carDownBtn = WorldLabel("ColourDownButton", anchor.transform, kColourDown, "<").transform;
             world.carUpBtn = WorldLabel("ColourUpButton", anchor.transform, kColourUp, ">").transform;
             world.tapToRaceText = WorldLabel("TapToRace", anchor.transform, kSpawn + Vector3.up * 4f, "Tap to race").transform;
-            world.tapToRaceText.gameObject.AddComponent<SimpleAnimation>();
             world.bestScoreLabel = Make.Object("BestScore", anchor.transform, typeof(EasyFontTextMesh)).GetComponent<EasyFontTextMesh>();
             world.bestScoreLabel.transform.position = kBestScore;
             world.tntCrate = WorldLabel("TntCrate", anchor.transform, kDynamiteBox, "TNT");
             world.buyDynamiteButton = Make.Object("DynamiteBox", world.tntCrate.transform, typeof(Checkbox)).GetComponent<Checkbox>();
-            world.buyDynamiteButton.objectUnchecked = Make.Object("Up", world.buyDynamiteButton.transform);
-            world.buyDynamiteButton.objectChecked = Make.Object("Down", world.buyDynamiteButton.transform);
             world.buyDynamiteLabel = WorldLabel("BuyDynamite", world.tntCrate.transform, kDynamiteBox + Vector3.up * 2f, "Buy dynamite");
 
             Make.Object("AudioVolumeController", null, typeof(AudioVolumeController));
@@ -152,9 +150,8 @@ namespace Host
                 space.btn.onClick.AddListener(() => menu.PSpacePressed(space, true));
                 space.btn.gameObject.AddComponent<PictureLabel>().Set("image", space.btn.image).Set("label", Label("Mark", space.btn.transform, ""));
             }
-            world.padLock = Make.Object("Padlock", world.carPark.transform, typeof(BoxCollider), typeof(Rotating)).GetComponent<Rotating>();
+            world.padLock = Make.Object("Padlock", world.carPark.transform, typeof(Rotating)).GetComponent<Rotating>();
             world.padLock.transform.position = kPadlock;
-            world.padLock.speed = new Vector3(0f, 90f, 0f);
 
             // The store: an item per store listing, its meshes shown only in the shop view; a button for each.
             world.store = Make.Object("Store", anchor.transform);
