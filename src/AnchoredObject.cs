@@ -27,7 +27,8 @@ public class AnchoredObject : MonoBehaviour {
   void OnDestroy() {
     // No locking is needed here, since no code should be instantiating multiple
     // scenes at the same time...
-    if (Application.isPlaying && msObjects[mPath] == gameObject) {
+    GameObject registered;
+    if (Application.isPlaying && msObjects.TryGetValue(mPath, out registered) && registered == gameObject) {
       msObjects.Remove(mPath);
     }
   }

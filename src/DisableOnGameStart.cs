@@ -7,7 +7,7 @@ public class DisableOnGameStart : MonoBehaviour
 	void Awake()
 	{
 		// AddTo ends the subscription when this object is destroyed.
-		GameSceneManager.Instance.Select(manager => manager.OnGameStart).Subscribe(_ =>
+		GameSceneManager.Instance.Select(manager => manager.OnGameStart).Switch().Subscribe(_ =>
 		{
 			gameObject.SetActive(false);
 		}).AddTo(this);

@@ -17,9 +17,8 @@ public static class ObjectPools {
         for (var i = 0; i < msObjectPools.Count; ++i) {
             var pool = msObjectPools[i];
 
-            // Null entries are skipped, though a destroyed Unity object can still get past a plain
-            // null check on the interface.
-            if (pool != null) {
+            // Null entries are skipped, and so are pools destroyed with their scene (Unity's null check).
+            if (pool as UnityEngine.Object != null) {
                 pool.DespawnAll();
             }
         }

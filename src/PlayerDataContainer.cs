@@ -229,6 +229,7 @@ public partial class PlayerDataContainer
   public bool UnlockItem(string itemId, PlayerBalance balance, long amount = 0, string extraData = null)
   {
     if (itemId.Contains(",") || itemId.Contains(";") || itemId.Contains("$")) { return false; }
+    if (extraData != null && extraData.Contains(",")) { return false; }
 
     string balanceId = string.Empty;
     if (balance != null && amount != 0)

@@ -81,15 +81,14 @@ public class PlayerValue : IPlayerDataEntry
     }
 
     /// <summary>
-    /// Creating the subject stamps the default with the current ticks, so any stored value with
-    /// equal or newer ticks replaces it.
+    /// Creating the subject gives the default no ticks, so any stored value replaces it.
     /// </summary>
     private void _EnsureDefaultValue()
     {
         if (mValue == null)
         {
             mValue = new BehaviorSubject<double>(mDefaultValue);
-            mTicks = mContainer.deviceManager.GetTicks();
+            mTicks = 0;
         }
     }
 

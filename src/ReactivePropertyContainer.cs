@@ -189,9 +189,10 @@ public abstract class ReactivePropertyContainer<T> : ScriptableObject, IProperty
 	}
 
 	void OnDisable() {
-		// Clear disposes the current subscriptions and keeps the container usable for the next
+		// Clear disposes the current subscriptions; the properties are made again by the next
 		// enable.
 		mDisposables.Clear();
+		mProperties.Clear();
 	}
 
 	/// <summary>

@@ -120,9 +120,8 @@ public class RewardedVideoController : MonoBehaviour
 	public void StartPlaying(string ofLoc = "postgame")
 	{
 		string ofType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
-		// Only "pregame" maps to "car", so "menu" views are logged with the coins or dynamite
-		// type.
-		if(ofLoc == "pregame")
+		// The pre-game and menu offers are cars.
+		if(ofLoc == "pregame" || ofLoc == "menu")
 			ofType = "car";
 		AnalyticsProvider.CustomEvent("reward.shown",
 			"location", ofLoc,
@@ -132,7 +131,7 @@ public class RewardedVideoController : MonoBehaviour
 	public void RewardAccepted(string ofLoc = "postgame")
 	{
 		string ofType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
-		if(ofLoc == "pregame")
+		if(ofLoc == "pregame" || ofLoc == "menu")
 			ofType = "car";
 		AnalyticsProvider.CustomEvent("reward.completed",
 			"location", ofLoc,

@@ -25,9 +25,9 @@ public class TextureCache
 
     public string GetCachePath(System.Uri uri)
     {
-        // Flattens the path into one file name, e.g. "/img/a/b.png" becomes "img__a__b.png", so no
-        // subfolders are needed.
-        string subpath = uri.AbsolutePath.TrimStart(new char[] { '/' });
+        // Flattens the host, path and query into one file name, e.g. "http://host/img/a/b.png" becomes
+        // "host__img__a__b.png", so no subfolders are needed.
+        string subpath = (uri.Host + uri.PathAndQuery).TrimStart(new char[] { '/' });
         return Path.Combine(Application.temporaryCachePath, subpath.Replace("/", "__"));
     }
 
@@ -109,10 +109,12 @@ public class TextureCache
         // retried on the next call.
         if (!cachedTexture.IsCompleted && !mTextureProgress.TryGetValue(key, out progress))
         {
+            bool completed = false;
             Action completeProgress = () =>
             {
+                completed = true;
                 // Guards against the callback firing before Subscribe has returned and assigned
-                // progress.
+                // progress; then progress is never stored.
                 if (progress != null)
                 {
                     mTextureProgress.Remove(key);
@@ -155,7 +157,8 @@ public class TextureCache
             {
                 completeProgress();
             });
-            mTextureProgress.Add(key, progress);
+            if (!completed)
+                mTextureProgress.Add(key, progress);
         }
 
         return cachedTexture;

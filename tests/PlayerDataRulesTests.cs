@@ -91,6 +91,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AValueObservedBeforeTheSaveIsLoadedTakesTheSavedValue()
+        {
+            var save = new PlayerPrefsSaveProvider(NewId());
+            var a = Device(save);
+            new PlayerValue(a, "BestCrash").Value = 42;
+            a.SaveToLocalStorage();
+            var b = Device(save);
+            var bestB = new PlayerValue(b, "BestCrash");
+            double shown = -1;
+            bestB.AsObservable.Subscribe(v => shown = v);
+            b.SyncWithLocalStorage();
+            Assert.Equal(42, shown);
+        }
+
+        [Fact]
         public void UnlockingWithCoinsChargesThePriceOnceAndOnlyWhenTheCoinsSuffice()
         {
             PlayerData data = Boot();
@@ -102,6 +117,7 @@ namespace Tests
 
             Assert.False(data.UnlockItemWithCoins(car, (int)coins + 1));
             Assert.False(data.UnlockItemWithCoins(car + ";x", 1));
+            Assert.False(Container().UnlockItem(car, null, 0, "extra,data"));   // the save splits transactions at commas
             Assert.False(data.IsItemUnlocked(car) || data.IsItemUnlocked(car + ";x"));
             Assert.Equal(coins, data.Coins.TotalValue);
 

@@ -308,8 +308,8 @@ namespace Tests
                     Assert.Equal(2, Load(cache, url + "b.png").width);
                     Assert.Equal(0, server.Requests);
 
-                    // A download is kept in the cache under its path with "/" turned into "__".
-                    cached.Add(Path.Combine(Application.temporaryCachePath, own + "__c.png"));
+                    // A download is kept in the cache under its host and path with "/" turned into "__".
+                    cached.Add(Path.Combine(Application.temporaryCachePath, "127.0.0.1__" + own + "__c.png"));
                     Assert.Equal(3, Load(cache, url + "c.png").width);
                     Assert.True(File.Exists(cached[1]));
                     Assert.Equal(3, Load(cache, url + "c.png").width);
@@ -318,6 +318,10 @@ namespace Tests
                     // Other schemes are never downloaded.
                     Assert.Null(Load(cache, "ftp://127.0.0.1/" + own + "/d.png"));
                     Assert.Equal(1, server.Requests);
+
+                    // The same path with another query is another image: downloaded, not the cached one.
+                    cached.Add(cache.GetCachePath(new Uri(url + "b.png?v=2")));
+                    Assert.Equal(3, Load(cache, url + "b.png?v=2").width);
                 }
             }
             finally
