@@ -1596,9 +1596,10 @@ public class Autobahn : MonoBehaviour
 
 		tutorialMode = false;
 
-		// Unblock all lanes
+		// Unblock all lanes (before DoStart has made them, they are made unblocked)
 		for (int i = 3; i < mLanes.Length; i++)
-			mLanes[i].Blocked = false;
+			if (mLanes[i] != null)
+				mLanes[i].Blocked = false;
 
 		// Hide tooltips
 		if (Tooltip.Instance != null)
@@ -1871,7 +1872,7 @@ public class Autobahn : MonoBehaviour
 		var c = l.First;
 		while (c != null)
 		{
-			c.Car.speed = l.LaneSpeed;
+			c.Car.speed = Mathf.Abs(l.LaneSpeed);
 			c = c.Next;
 		}
 	}

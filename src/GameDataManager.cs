@@ -251,8 +251,7 @@ public class GameDataManager : SingletonDataObject< GameDataManager >
         
         // Replace the material
         UnlockableCarInfo.CarMaterial carMaterial = playerCar.unlockable.GetMaterialOrDefault( configuration.color );
-        // The null check is on m_Cars, while the material is created through m_PlayerCars.
-        if( carMaterial != null && m_Cars != null)
+        if( carMaterial != null && m_PlayerCars != null)
         {
             Material newMaterial = m_PlayerCars.CreateMaterial( carMaterial );
             playerCar.car.ReplaceMaterial( newMaterial );

@@ -212,8 +212,8 @@ public class GameSceneManager : MonoBehaviour
                 TVPanel.Instance.Show(()=>{
                     RewardedVideoController.Instance.StartPlaying("postgame");
                     GameScene.ShowRewardedVideo((bool success)=>{
-                        // The reward is credited, the achievement queued and processing finished
-                        // only when the video reports success.
+                        // The reward is credited and the achievement queued only when the video
+                        // reports success; processing finishes either way.
                         if(success)
                         {
                             if(rewardType == RewardConstants.RewardType.Coins)
@@ -232,6 +232,12 @@ public class GameSceneManager : MonoBehaviour
                             // is current when the video returns.
                             GameSceneManager.Active.QueueAchievement("_Reward");
                             RewardedVideoController.Instance.RewardAccepted("postgame");
+                            GameOverProcessed();
+                        }
+                        else
+                        {
+                            // Clears the blackout as after a watched video.
+                            TVPanel.Instance.OnSuccess();
                             GameOverProcessed();
                         }
                     });
@@ -341,14 +347,13 @@ public class GameSceneManager : MonoBehaviour
 			// Create player car and spawn it in the start lane
 			AutobahnPart part = autobahn.GetPart(m_StartPosition);
 
-            float lane = m_StartLane;
             // A player with no recorded game time starts in the tutorial lane. For example,
             // TotalValue 0 gives m_TutorialStartLane.
             int laneIndex = PlayerData.Instance.GameTime.TotalValue > 0 ? m_StartLane : m_TutorialStartLane;
 
             Dictionary<string, object> gameArgs = new Dictionary<string, object>();
 
-            Vector3 carPos = part.GetCarPosition(m_StartPosition, lane);
+            Vector3 carPos = part.GetCarPosition(m_StartPosition, laneIndex);
             Quaternion carRot = part.GetCarRotation(m_StartPosition);
 
 			PlayerCar playerCar = null;

@@ -285,6 +285,9 @@ public class Lane
 				Entry e = mEntries[mid];
 				if (object.ReferenceEquals(entry, e))
 					return mid;
+				// Entries at the same position may stand on either side: look through the list.
+				if (entry.Position == e.Position)
+					return mEntries.IndexOf(entry);
 				if (entry.Position < e.Position)
 					hi = mid - 1;
 				else

@@ -189,5 +189,19 @@ namespace Tests
             Assert.True(damage[0] == 0 && damage[1] > 0 && damage[2] < damage[1]);
             Assert.Equal(new[] { 0.0, damage[1], damage[1] }, new[] { afterFirst.bestCrash, afterSecond.bestCrash, afterThird.bestCrash });
         }
+
+        [Fact]
+        public void AnEntryAmongOthersAtTheSamePositionIsRemovedFromTheLane()
+        {
+            var list = new Lane.EntryList<int, Lane.Entry<int>>();
+            var entries = Enumerable.Range(0, 3).Select(i => list.SpawnEntry()).ToArray();
+            foreach (var entry in entries)
+            {
+                entry.Init(null, 10f, 4f, 0);
+                list.Insert(entry);
+            }
+            Assert.True(list.Remove(entries[0]));
+            Assert.Equal(2, list.Count);
+        }
     }
 }

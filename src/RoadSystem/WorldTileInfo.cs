@@ -30,6 +30,8 @@ namespace RoadSystem
       {
         m_RoadParts = null;
         m_OptimizedRoadParts = null;
+        m_EndPosition = Vector3.zero;
+        m_EndRotation = Quaternion.identity;
       }
       else
       {
