@@ -168,6 +168,8 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 
 	public static void LoadFromVault() {
 		foreach (var s in PlayerData.Instance.AchUnlocks.Entries) {
+			// An earned entry is no longer hidden, the first tier of a hidden family included.
+			hiddenAchs.Remove(s);
 			RevealAchievement(GiveNextAchievement(s));
 		}
 	}

@@ -76,6 +76,7 @@ public class AchievementPanel : MonoBehaviour
 		titleLabel1.text = title;
 		titleLabel2.text = title;
 		coinsLabel.text = AchievementManager.GiveCoins(name).ToString();
+		coinAfterTextLabel.sprite = coinSprite;
 
 		// First try to load the achievement's large badge (found under "Badges/Large/"
 		// followed by the achievement name).

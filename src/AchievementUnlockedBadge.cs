@@ -26,11 +26,12 @@ public class AchievementUnlockedBadge : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hides the badge first, then resumes every registered caller.
+	/// Hides the badge first, then resumes every registered caller, if any.
 	/// </summary>
 	public void AchievementAnimFinished()
 	{
 		gameObject.SetActive(false);
-		ResumeExecution();
+		if (ResumeExecution != null)
+			ResumeExecution();
 	}
 }

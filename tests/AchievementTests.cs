@@ -124,7 +124,7 @@ namespace Tests
                 [GameGlobals.playerDataPrefsKey] = Save(data =>
                 {
                     var unlocks = new PlayerUnion(data, "AchUnlocks");
-                    foreach (string id in new[] { "SmashUp1", "SmashUp2", "Zero" })
+                    foreach (string id in new[] { "SmashUp1", "SmashUp2", "Zero", "Military1", "Military2", "Military3" })
                         unlocks.AddEntry(id);
                 }),
                 ["vault.AchProgress.Vandal1"] = "37",
@@ -143,6 +143,9 @@ namespace Tests
             Assert.Contains("/Coins: 1000", Row(screen, "Hot Pursuit"));
             Assert.DoesNotContain("Title1: Vandal II", screen);
             Assert.Contains("Title1: Hidden achievement", screen);
+            // A hidden family earned to its last tier leaves no hidden row; the Tank's other hidden one stays.
+            Assert.Contains("/AchievementEarned(Clone)/State: Earned", Row(screen, "Military III"));
+            Assert.Single(Regex.Matches(screen, "Unlock the Tank to find this hidden achievement"));
             Assert.Contains("Analytics.CustomEvent menu.achievements", output);
             // Open, the list locks time, so MainMenu hides its buttons; its back button and the back key close it.
             Assert.DoesNotContain("MainGroup/", screen);
@@ -213,7 +216,7 @@ namespace Tests
 
     /// <summary>
     /// The rules the achievements rest on, in-process: AchievementManager's coin queue, tiers and hidden list on a fresh
-    /// PlayerData, and the toast's hold on game over. AchievementManager keeps this round's unlocks and the
+    /// PlayerData, the toast's hold on game over, and the unlocked badge's end. AchievementManager keeps this round's unlocks and the
     /// revealed hidden names in statics for the whole process, so each test clears the round and uses families of
     /// its own.
     /// </summary>
@@ -323,6 +326,29 @@ namespace Tests
             finally
             {
                 UnityEngine.Object.Destroy(root);
+                EngineHost.Frame();
+            }
+        }
+
+        [Fact]
+        public void TheUnlockedBadgeHidesAtItsAnimationsEndAndResumesOnlyTheCallersStillRegistered()
+        {
+            AchievementUnlockedBadge badge = new GameObject("Badge", typeof(AchievementUnlockedBadge)).GetComponent<AchievementUnlockedBadge>();
+            int resumed = 0;
+            AchievementUnlockedBadge.OnFinished resume = () => resumed++;
+            try
+            {
+                badge.SetCallback(resume);
+                badge.AchievementAnimFinished();
+                badge.RemoveCallback(resume);
+                badge.gameObject.SetActive(true);
+                badge.AchievementAnimFinished();
+                Assert.Equal(1, resumed);
+                Assert.False(badge.gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(badge.gameObject);
                 EngineHost.Frame();
             }
         }
