@@ -290,9 +290,7 @@ public class AchievementUI : MonoBehaviour {
 	}
 
 	void Update(){
-		// && binds tighter than ||, so BackKeyHandled only guards the circle-button case. Escape
-		// and Action2 fire regardless of it.
-		if (Input.GetKeyUp (KeyCode.Escape) || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased || InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.CircleButton).WasReleased && !GameScene.BackKeyHandled) {
+		if ((Input.GetKeyUp (KeyCode.Escape) || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased || InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.CircleButton).WasReleased) && !GameScene.BackKeyHandled) {
 			GameScene.BackKeyHandled = true;
 			MainMenu.Instance.OnAchievementPressed ();
 		}

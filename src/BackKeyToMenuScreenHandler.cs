@@ -8,9 +8,9 @@ public class BackKeyToMenuScreenHandler : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyUp(KeyCode.Escape)
+		if ((Input.GetKeyUp(KeyCode.Escape)
 			|| InputManager.ActiveControllerDevice.Action2.WasReleased
-			|| (InputManager.ActiveDevice.GetControl(InputControlType.Start).WasReleased)
+			|| InputManager.ActiveDevice.GetControl(InputControlType.Start).WasReleased)
 			&& !GameScene.BackKeyHandled
 		) {
 			// Marks the back press as consumed, so handlers that check this flag skip it.

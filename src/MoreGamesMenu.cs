@@ -290,9 +290,10 @@ public class MoreGamesMenu : MonoBehaviour
 		if (!mVisible)
 			return;
 
-		if(   Input.GetKeyUp(KeyCode.Escape)
+		if(  (Input.GetKeyUp(KeyCode.Escape)
 		   || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased
-		   || (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Back).WasReleased && !GameScene.BackKeyHandled)
+		   || InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Back).WasReleased)
+		   && !GameScene.BackKeyHandled
 		) {
 			GameScene.BackKeyHandled = true;
 			Hide();

@@ -49,8 +49,9 @@ namespace Tests
     }
 
     /// <summary>
-    /// The rules in-process: the unlock panels' page dots, and the frame-rate counter's
-    /// quality steps (the stand-in's frames are always 1/60 s, so the tests move FPS's public bounds around 60).
+    /// The rules in-process: the unlock panels' page dots, the frame-rate counter's
+    /// quality steps (the stand-in's frames are always 1/60 s, so the tests move FPS's public bounds around 60),
+    /// and one back press taken by one handler.
     /// </summary>
     [Collection("Engine")]
     public class TvStoreDebugRulesTests
@@ -77,6 +78,37 @@ namespace Tests
             dots.Init(0);
             dots.indicatedPage.Value = 0;
             Assert.Equal(0, dots.transform.childCount);
+        }
+
+        [Fact]
+        public void ABackPressTakenByOneScreensHandlerTakesTheOtherBackNoFurther()
+        {
+            GameObject screens = new GameObject("Screens");
+            foreach (string name in new[] { "MainMenu", "CarMenu", "Shop" })
+                new GameObject(name, typeof(Animator)).transform.SetParent(screens.transform, false);
+            ScreenManager manager = screens.AddComponent<ScreenManager>();
+            GameObject handlers = new GameObject("Handlers", typeof(BackKeyToMenuScreenHandler), typeof(BackKeyToMenuScreenHandler));
+            try
+            {
+                foreach (BackKeyToMenuScreenHandler handler in handlers.GetComponents<BackKeyToMenuScreenHandler>())
+                    handler.backToWhatever = true;
+                manager.OpenPanel("MainMenu");
+                manager.OpenPanel("CarMenu");
+                manager.OpenPanel("Shop");
+                EngineHost.SetKey(KeyCode.Escape, true);
+                EngineHost.Frame();
+                EngineHost.SetKey(KeyCode.Escape, false);
+                EngineHost.Frame();
+
+                Assert.True(screens.transform.Find("CarMenu").gameObject.activeSelf);
+                Assert.False(screens.transform.Find("MainMenu").gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(handlers);
+                UnityEngine.Object.Destroy(screens);
+                EngineHost.Frame();
+            }
         }
 
         [Fact]
