@@ -619,12 +619,13 @@ public class MainMenu : MonoBehaviour {
 
 	/// <summary>
 	/// Runs as a coroutine started by MoveTo; every exit path must leave mTransitioning false or
-	/// MoveTo will ignore all later requests. The early yield breaks here return without clearing
-	/// it.
+	/// MoveTo will ignore all later requests.
 	/// </summary>
 	IEnumerator DoMoveToMode(MenuMode mode) {
-		if (mMode == mode)
+		if (mMode == mode) {
+			mTransitioning = false;
 			yield break;
+		}
 
 		if(mode!=MenuMode.Default)
 		{
@@ -650,13 +651,17 @@ public class MainMenu : MonoBehaviour {
 				// The store path runs from Garage toward the Shop, so returning to the Garage
 				// plays it in reverse.
 				reversed = true;
-			} else
+			} else {
+				mTransitioning = false;
 				yield break;
+			}
 		} else if (mode == MenuMode.Shop) {
 			if (mMode == MenuMode.Garage) {
 				cameraController.SetPath(cameraPathStore);
-			} else
+			} else {
+				mTransitioning = false;
 				yield break;
+			}
 		}
 
 		// Enter hooks for the target run before leaving hooks for the old mode, both at the start
@@ -797,7 +802,7 @@ public class MainMenu : MonoBehaviour {
 		
 
 		// Back key
-        if (Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.Back).WasReleased && !GameScene.BackKeyHandled) {			
+        if ((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.Back).WasReleased) && !GameScene.BackKeyHandled) {			
 
 			
 			if (!mTransitioning) {
@@ -956,7 +961,8 @@ public class MainMenu : MonoBehaviour {
 		}
 
 		if (mMode == MenuMode.Default && !mTransitioning 
-			&& InputManager.ActiveDevice.GetControl(InputControlType.Start).WasPressed ) {
+			&& InputManager.ActiveDevice.GetControl(InputControlType.Start).WasPressed
+			&& playerCar.gameObject.GetComponentInChildren<MaterialChanger>() != null) {
 			
 					playerCar.gameObject.GetComponentInChildren<MaterialChanger>().StepMaterial(1);
 				
@@ -1394,7 +1400,7 @@ public class MainMenu : MonoBehaviour {
 
 		if(mSelectedParkingSpace!=null && pSpace!=mSelectedParkingSpace)
 		{
-			AnalyticsProvider.CustomEvent("car.selected", new object[] {"car", mSelectedParkingSpace.carPrefab.modelName, "forced", false});
+			AnalyticsProvider.CustomEvent("car.selected", new object[] {"car", pSpace.carPrefab.modelName, "forced", false});
 		}
 
 		// Picking another car loses the test drive, so the player must confirm first; Cancel keeps
@@ -1410,7 +1416,7 @@ public class MainMenu : MonoBehaviour {
 
                     if(CrateForTestDrive != null)
                     {
-                        Destroy(CrateForTestDrive);
+                        Destroy(CrateForTestDrive.gameObject);
                     }
 
 					if(pSpace.carPrefab.IsUnlocked) {

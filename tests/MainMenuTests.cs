@@ -124,7 +124,8 @@ namespace Tests
         [Fact]
         public void TheShopViewShowsTheStoreAndItsButtonsAndBackGoesToTheGarage()
         {
-            string output = Classic().Start("wait 1", "tap GarageButton", "wait 2", "tap ShopButton", "wait 4", "screen", "tap ShopBackButton", "wait 3", "screen");
+            string output = Classic().Start("wait 1", "tap GarageButton", "wait 2", "tap ShopButton", "wait 4", "screen", "tap ShopBackButton", "wait 3", "screen",
+                kSpaces[7], "tap BuyStartButton", "tap ShopButton", "wait 4", "tap Visit", "tap ShopBackButton", "wait 3", "screen");
 
             Assert.Contains("Analytics.CustomEvent menu.store", Part(output, 0));
             Assert.Contains("[screen] MainMenuObject/Store/coins.large/Meshes/Label: Chest of coins", Part(output, 1));
@@ -132,6 +133,9 @@ namespace Tests
             Assert.Contains("[screen] MenuCanvas/ShopGroup/OffersButton/Label: Offers", Part(output, 1));
             Assert.Contains("[screen] MenuCanvas/GarageGroup/BuyStartButton/GoIcon/Label: Go", Part(output, 2));
             Assert.DoesNotContain("/Store/", Part(output, 2));
+            // Visit answered in the shop asks for the view already shown; Back still goes to the garage.
+            Assert.Contains("[screen] MenuCanvas/GarageGroup/ShopButton/Label: Shop", Part(output, 3));
+            Assert.DoesNotContain("/Store/", Part(output, 3));
         }
 
         [Fact]
@@ -155,6 +159,19 @@ namespace Tests
             Assert.Contains("[screen] MenuCanvas/GarageItems/" + car + "Space/Mark: Checked", Part(promoted, 1));
             Assert.Contains("[screen] MenuCanvas/MainGroup/GoButton/Label: Race", Part(after, 1));
             Assert.DoesNotContain("car.selected", after);
+        }
+
+        [Fact]
+        public void ChoosingAnotherCarInTheGarageLosesTheTestDriveAndItsCrate()
+        {
+            HostRun run = Classic().WithPrefs(new Dictionary<string, string> { ["vault.TestDrive"] = "Coupe" });
+            string output = run.Start("wait 1", "tap GarageButton", "wait 3", kSpaces[0], "screen", "tap Continue", "wait 1", "screen", "quit");
+
+            Assert.Contains("[dialog] Alert: If you choose another car, you lose your test drive.", output);
+            Assert.Contains("[screen] TestDriveCrate(Clone)/Label: Crate", Part(output, 1));
+            Assert.Contains("[screen] MenuCanvas/GarageItems/CompactSpace/Mark: Checked", Part(output, 2));
+            Assert.DoesNotContain("TestDriveCrate", Part(output, 2));
+            Assert.Equal("", SavedPref(run, "vault.TestDrive"));
         }
 
         [Fact]
