@@ -50,7 +50,7 @@ public class CarPlatform : MonoBehaviour {
     }
 
     public void SetActiveModel(GameObject model) {
-        if (mActiveModel != null) {
+        if (mActiveModel != null && mActiveModel != model) {
             // The previous model is destroyed, so the platform owns whatever model it is given.
             Destroy(mActiveModel);
             mActiveModel = null;

@@ -157,7 +157,8 @@ public class CarPlatformController : MonoBehaviour
         int index = -1;
         if(absoluteIndex)
         {
-            index = relIndex;
+            // Counted from the first car; relIndex is added below.
+            index = 0;
         }
         else if(mSelectedCar.Value != null)
         {
@@ -168,9 +169,9 @@ public class CarPlatformController : MonoBehaviour
         {
             int cnt = playerCars.NumberOfPrefabs;
             index += relIndex;
-            // Wraps around in both directions. For example, with 5 cars, 0 + (-1) gives -1 % 5 + 5
-            // = 4.
-            index = (index >= 0 ? (index % cnt) : (index % cnt) + cnt);
+            // Wraps around in both directions. For example, with 5 cars, 0 + (-1) gives (-1 % 5 + 5)
+            // % 5 = 4, and with 1 car it gives 0.
+            index = (index % cnt + cnt) % cnt;
         }
         else
         {

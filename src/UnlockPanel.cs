@@ -105,9 +105,9 @@ public class UnlockPanel : MonoBehaviour {
 		}).AddTo(this);
 
 		// Switch drops the previous item's unlock stream so only the current selection can toggle
-		// the panel.
+		// the panel; with no item selected the panel stays hidden.
 		m_SelectedItem.Select(item => {
-			return item!=null?item.OnceUnlocked():Observable.Return(false);
+			return item!=null?item.OnceUnlocked():Observable.Return(true);
 		}).Switch().Subscribe(unlocked => {
 			pricePanel.gameObject.SetActive(!unlocked);
 		}).AddTo(this);

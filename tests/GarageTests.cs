@@ -169,8 +169,8 @@ namespace Tests
     }
 
     /// <summary>
-    /// The unlock and configuration rules in-process, on the program's own assets (Assets.Build: cars, wheels and
-    /// power-ups). PlayerPrefs and PlayerData are shared by the tests here, so each uses items of its own.
+    /// The unlock, configuration and browsing rules in-process, on the program's own assets (Assets.Build: cars, wheels
+    /// and power-ups). PlayerPrefs and PlayerData are shared by the tests here, so each uses items of its own.
     /// </summary>
     [Collection("Engine")]
     public class GarageRulesTests
@@ -249,6 +249,32 @@ namespace Tests
             CarConfiguration stored = CarConfiguration.FromJsonString(PlayerPrefs.GetString("cars.coupe.config"));
             Assert.True(string.IsNullOrEmpty(stored.color) && string.IsNullOrEmpty(stored.wheels));
             Assert.Equal("Jump", stored.powerup);
+        }
+
+        [Fact]
+        public void WithASingleCarThePreviousAndTheNextCarAreThatCar()
+        {
+            PlayerCar only = GameDataManager.Active.PlayerCars.GetObject(0);
+            PlayerCarPrefabCollection cars = Host.Make.Set(ScriptableObject.CreateInstance<PlayerCarPrefabCollection>(), "m_Prefabs",
+                new[] { new PrefabCollection.Entry { name = only.unlockable.modelName, prefab = only.gameObject } });
+            cars.UpdatePrefabs();
+            GameDataManager previous = GameDataManager.Active;
+            Host.Make.Set(ScriptableObject.CreateInstance<GameDataManager>(), "m_PlayerCars", cars).MakeActive();
+            CarPlatformController controller = new GameObject("CarMenu", typeof(CarPlatformController)).GetComponent<CarPlatformController>();
+            try
+            {
+                controller.selectedCar = new CarSelection(only.unlockable.modelName);
+                controller.SelectPrevCar();
+                Assert.Equal(only.unlockable.modelName, controller.selectedCar.modelName);
+                controller.SelectNextCar();
+                Assert.Equal(only.unlockable.modelName, controller.selectedCar.modelName);
+            }
+            finally
+            {
+                previous.MakeActive();
+                UnityEngine.Object.Destroy(controller.gameObject);
+                EngineHost.Frame();
+            }
         }
     }
 }
