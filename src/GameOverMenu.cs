@@ -88,8 +88,7 @@ public class GameOverMenu : MonoBehaviour
                         RewardedVideoController.Instance.StartPlaying("pregame");
                         GameScene.ShowRewardedVideo((success) =>
                         {
-                            // On failure nothing launches, so the player stays on the blanked
-                            // screen.
+                            // On failure the game starts without a test car, as when declined.
                             if (success)
                             {
                                 PlayerData.Instance.TestDrive.Value = RewardedVideoController.Instance.TestCar;
@@ -100,6 +99,10 @@ public class GameOverMenu : MonoBehaviour
 
                                 SingletonDataObject<GameDataManager>.Active.LaunchGame();
                                 RewardedVideoController.Instance.RewardAccepted("pregame");
+                            }
+                            else
+                            {
+                                SingletonDataObject<GameDataManager>.Active.LaunchGame();
                             }
                         });
                     },

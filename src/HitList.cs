@@ -112,8 +112,8 @@ public class HitList : MonoBehaviour {
 			Debug.LogError ("ERROR: not enough rows");
 		}
 
-		// Resets local z to 0 while keeping the world x and y.
-		newItem.transform.localPosition = new Vector3 (newItem.transform.position.x, newItem.transform.position.y, 0.0f);
+		// Resets local z to 0 while keeping the local x and y that SetParent left.
+		newItem.transform.localPosition = new Vector3 (newItem.transform.localPosition.x, newItem.transform.localPosition.y, 0.0f);
 		mList.Add(element);
 
 		newItem.transform.localScale = Vector3.one;

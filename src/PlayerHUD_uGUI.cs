@@ -75,7 +75,7 @@ public class PlayerHUD_uGUI : MonoBehaviour {
       val.coinsCollectedRProp.Where(_ => coinsLabel != null).Subscribe(vall => {
         coinsLabel.text = vall.ToString();
       }).AddTo(this);
-      val.car.HasCrashedRP.Where(_ => actionButton != null && dynamiteButton != null).Select(x => x).Subscribe(_ => {
+      val.car.HasCrashedRP.Where(_ => actionButton != null && dynamiteButton != null).Where(x => x).Subscribe(_ => {
         actionButton.SetActive(false);
         dynamiteButton.SetActive(PlayerData.Instance.Dynamite.Count > 0);
       }).AddTo(this);

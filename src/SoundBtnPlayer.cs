@@ -25,7 +25,7 @@ public class SoundBtnPlayer : MonoBehaviour {
 	void Update () {
 		// PlayerCar.active may not exist at Start, so the lookup is retried each frame until it
 		// succeeds.
-		if(mIceTruck == null)
+		if(mIceTruck == null && PlayerCar.active != null)
 			mIceTruck = PlayerCar.active.GetComponent(typeof(IceTruck)) as IceTruck;
 
 		if (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action1).WasPressed ||
@@ -35,7 +35,9 @@ public class SoundBtnPlayer : MonoBehaviour {
 		}
 
 		// Volume is reapplied every frame, so anything else changing the music volume is
-		// overwritten here.
+		// overwritten here; without an ice truck there is no music to set.
+		if(mIceTruck == null)
+			return;
 		if(mActive) {
 			mIceTruck.music.volume = 0.5f;
 		} else {

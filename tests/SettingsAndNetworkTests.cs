@@ -223,7 +223,8 @@ namespace Tests
 
 namespace Tests
 {
-    /// <summary>The rules in-process: GameVars' blocks, the texture cache's sources, the ping's retries.</summary>
+    /// <summary>The rules in-process: GameVars' blocks, the texture cache's sources, the ping's retries, the ice truck's
+    /// music button before a car.</summary>
     [Collection("Engine")]
     public class SettingsAndNetworkRulesTests
     {
@@ -372,6 +373,22 @@ namespace Tests
                         UnityEngine.Object.Destroy(manager);
                     EngineHost.Frame();
                 }
+            }
+        }
+
+        [Fact]
+        public void TheIceTrucksMusicButtonWaitsForAPlayerCarWithoutFailing()
+        {
+            SoundBtnPlayer button = new GameObject("SoundIceButton", typeof(SoundBtnPlayer)).GetComponent<SoundBtnPlayer>();
+            try
+            {
+                Assert.Null(PlayerCar.active);
+                typeof(SoundBtnPlayer).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(button.gameObject);
+                EngineHost.Frame();
             }
         }
     }
