@@ -205,8 +205,8 @@ public class GameOverCanvas : MonoBehaviour
 	{
         // Back handling: while an achievement is on screen, back dismisses it instead of leaving
         // the screen.
-        if (Input.GetKeyUp(KeyCode.Escape) || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased ||
-            (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Pause).WasPressed && !GameScene.BackKeyHandled ) )
+        if ((Input.GetKeyUp(KeyCode.Escape) || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased ||
+            InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Pause).WasPressed) && !GameScene.BackKeyHandled )
         {
             // We still have achievements to pop before we process back.
             GameScene.BackKeyHandled = true;

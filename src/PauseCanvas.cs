@@ -63,9 +63,10 @@ public class PauseCanvas : MonoBehaviour
 
 	void Update()
 	{
-		if(   Input.GetKeyUp(KeyCode.Escape)
+		if(  (Input.GetKeyUp(KeyCode.Escape)
 		   || InControl.InputManager.ActiveControllerDevice.Action2.WasReleased
-		   || (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Back).WasReleased && !GameScene.BackKeyHandled)
+		   || InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Back).WasReleased)
+		   && !GameScene.BackKeyHandled
 		) {
 			GameScene.BackKeyHandled = true;
 			Close();

@@ -87,11 +87,10 @@ public class PauseScreen : MonoBehaviour
 
 	private void Update()
 	{
-        // && binds tighter than ||, so BackKeyHandled gates only the Options button, not Escape or
-        // Action2.
-        if (Input.GetKeyUp(KeyCode.Escape) ||
+        // Escape, Action2 or Options, unless another handler already took this press.
+        if ((Input.GetKeyUp(KeyCode.Escape) ||
 			InputManager.ActiveControllerDevice.Action2.WasReleased ||
-            InputManager.ActiveDevice.GetControl(InputControlType.Options).WasReleased && !GameScene.BackKeyHandled)
+            InputManager.ActiveDevice.GetControl(InputControlType.Options).WasReleased) && !GameScene.BackKeyHandled)
 		{
 			// Marks the back key as consumed for this press.
 			GameScene.BackKeyHandled = true;

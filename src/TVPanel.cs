@@ -149,9 +149,9 @@ public class TVPanel : MonoBehaviour {
         // interactable doubles as the shown flag; only a shown panel handles back input.
         if(!GetComponent<CanvasGroup>().interactable) return;
 
-        // Escape, controller Action2 or TV touchpad release counts as back; the touchpad one is
-        // skipped if something else handled back this frame.
-        if((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || (InputManager.ActiveDevice.GetControl(InputControlType.TouchPadButton).WasReleased && !GameScene.BackKeyHandled)))
+        // Escape, controller Action2 or TV touchpad release counts as back, unless something else
+        // handled back this frame.
+        if((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.TouchPadButton).WasReleased) && !GameScene.BackKeyHandled)
         {
             // Marks back as handled so other back handlers skip it.
             GameScene.BackKeyHandled = true;

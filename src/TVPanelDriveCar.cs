@@ -98,9 +98,8 @@ public class TVPanelDriveCar : MonoBehaviour {
 
         if(!GetComponent<CanvasGroup>().interactable) return;
 
-        // Same back mapping as TVPanel; the touchpad press is ignored if back was already handled
-        // this frame.
-        if((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || (InputManager.ActiveDevice.GetControl(InputControlType.TouchPadButton).WasReleased && !GameScene.BackKeyHandled)))
+        // Same back mapping as TVPanel; a press is ignored if back was already handled this frame.
+        if((Input.GetKeyUp(KeyCode.Escape) || InputManager.ActiveControllerDevice.Action2.WasReleased || InputManager.ActiveDevice.GetControl(InputControlType.TouchPadButton).WasReleased) && !GameScene.BackKeyHandled)
         {
             GameScene.BackKeyHandled = true;
             BackPressed();

@@ -55,11 +55,11 @@ public class TVScreen : MonoBehaviour
 
     private void Update()
     {
-        // Escape or an Action2 release counts as back. The BackKeyHandled flag only guards the
-        // last condition, and setting the flag stops other handlers acting on the same press.
-        if (Input.GetKeyUp(KeyCode.Escape) ||
+        // Escape or an Action2 release counts as back, unless another handler already took this
+        // press; setting the flag stops other handlers acting on the same press.
+        if ((Input.GetKeyUp(KeyCode.Escape) ||
             InControl.InputManager.ActiveControllerDevice.Action2.WasReleased ||
-            (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action2).WasReleased && !GameScene.BackKeyHandled))
+            InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action2).WasReleased) && !GameScene.BackKeyHandled)
         {
             GameScene.BackKeyHandled = true;
 
