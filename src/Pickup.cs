@@ -72,11 +72,11 @@ public class Pickup : MonoBehaviour
     {
         // Keyboard and controller inputs are ignored while paused; trackpad only counts on TV
         // platforms.
-        if(Input.GetKeyDown(KeyCode.Space) || 
+        if((Input.GetKeyDown(KeyCode.Space) || 
 			((GamePlatform.IsTV && 
 				InputManager.ActiveDevice.GetControl(InControlExtended.InControlType.TrackPadUpDown).WasPressed) || 
 					InputManager.ActiveDevice.GetControl(InControlExtended.InControlType.Enter).WasPressed ||
-					InputManager.ActiveControllerDevice.RightTrigger.WasPressed) && 
+					InputManager.ActiveControllerDevice.RightTrigger.WasPressed)) && 
 			GameSceneManager.Paused == false)
         {
             Explode();

@@ -20,11 +20,11 @@ public class PowerUpExplosive : MonoBehaviour, IPowerUp {
   }
   
   void Update() {
-    if (Input.GetKeyDown(KeyCode.M) || (GamePlatform.IsTV && 
+    if ((Input.GetKeyDown(KeyCode.M) || (GamePlatform.IsTV && 
         (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action1).WasPressed || 
         InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action3).WasPressed ||
           Input.GetKeyDown(KeyCode.UpArrow) ||
-          InControl.InputManager.ActiveControllerDevice.RightTrigger.WasPressed))
+          InControl.InputManager.ActiveControllerDevice.RightTrigger.WasPressed)))
         && !GameSceneManager.Paused) {
       DoAction();
     }
