@@ -38,15 +38,15 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
     mCar = car;
     mPlayerCar = playerCar;
     mRigidBody = rigidBody;
-    if (leftWheel != null && rightWheel != null) {
-      mNitroTrail = new GameObject("NitroTrail");
-      mNitroTrail.transform.SetParent(transform);
-      mNitroTrail.transform.localPosition = Vector3.zero;
-      // World position kept so the trail wheels stay where they are under the new parent.
+    mNitroTrail = new GameObject("NitroTrail");
+    mNitroTrail.transform.SetParent(transform);
+    mNitroTrail.transform.localPosition = Vector3.zero;
+    // World position kept so the trail wheels stay where they are under the new parent.
+    if (leftWheel != null)
       leftWheel.transform.SetParent(mNitroTrail.transform, true);
+    if (rightWheel != null)
       rightWheel.transform.SetParent(mNitroTrail.transform, true);
-      mNitroTrail.SetActive(false);
-    }
+    mNitroTrail.SetActive(false);
 
     // Marks that this car has an action, which lets the HUD show the action button.
     mPlayerCar.hasAction.Value = true;
@@ -100,11 +100,11 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
       }
     }
 
-    if (Input.GetKeyDown(KeyCode.M) || (GamePlatform.IsTV && 
+    if ((Input.GetKeyDown(KeyCode.M) || (GamePlatform.IsTV && 
         (InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action1).WasPressed || 
         InControl.InputManager.ActiveDevice.GetControl(InControl.InputControlType.Action3).WasPressed ||
           Input.GetKeyDown(KeyCode.UpArrow) ||
-         InControl.InputManager.ActiveControllerDevice.RightTrigger.WasPressed))
+         InControl.InputManager.ActiveControllerDevice.RightTrigger.WasPressed)))
         && !GameSceneManager.Paused) {
       FireNitro();
     }
@@ -148,6 +148,8 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
     mCooldown.Value = 0f;
     mPlayerCar.DisableSpeedControl();
 
+    // A refill still running from the last boost would add to the same value.
+    StopAllCoroutines();
     StartCoroutine(RefillCooldown(mNitroMaxSpeedTime + 2));
   }
 

@@ -22,5 +22,7 @@ namespace UnityEngine
             c.Step();
             return c;
         }
+
+        public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
     }
 }
