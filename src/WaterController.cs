@@ -120,6 +120,8 @@ public class WaterController : MonoBehaviour
 		// Water level is fixed at wake time; moving the object later in Update does not change it.
 		msWaterLevel = this.transform.position.y;
 		msWaterGroundLevel = groundLevel;
+		// The water starts hidden below, so the next visible frame must show it.
+		msWasActive = false;
 
 		if (lowQuality != null)
 		{

@@ -230,6 +230,16 @@ public class WaterSurface : MonoBehaviour {
     void FixedUpdate() {
         Rigidbody body = null;
         int bodyStartIdx = 0;
+        // A destroyed collider or body never leaves the water by itself: its entry goes here,
+        // and its ripple stops.
+        for (int i = mColliders.Count - 1; i >= 0; i--) {
+            if (mColliders[i].collider == null || mColliders[i].body == null) {
+                if (mColliders[i].rippleEffect) {
+                    mColliders[i].rippleEffect.emit = false;
+                }
+                mColliders.RemoveAt(i);
+            }
+        }
         int cntOrg = mColliders.Count;
         // Runs one step past the end so the last run of equal bodies is flushed through
         // UpdateBody.
@@ -245,9 +255,11 @@ public class WaterSurface : MonoBehaviour {
                 bool ret = UpdateBody(body, bodyStartIdx, i - 1);
                 if (!ret) {
                     // Removing a run shortens the list; cntOrg is refreshed so the final flush
-                    // still lands on the new end.
+                    // still lands on the new end, and i steps back to the entry that followed the
+                    // run.
                     mColliders.RemoveRange(bodyStartIdx, i - bodyStartIdx);
                     cntOrg = mColliders.Count;
+                    i = bodyStartIdx;
                 }
             }
 
@@ -301,8 +313,8 @@ public class WaterSurface : MonoBehaviour {
         
         
         float bodySurfaceVolume   = 0;
-        // Sums whole volumes for fully submerged colliders but a 0..1 depth ratio for partly
-        // submerged ones, so the two units are mixed.
+        // Sums the submerged volume of each collider: whole for fully submerged ones, the
+        // submerged share of the height for partly submerged ones.
         float bodyUnderwaterFact  = 0;
         var   isFullyUnderwater   = true;
         var   isFullyAboveWater   = true;
@@ -350,7 +362,7 @@ public class WaterSurface : MonoBehaviour {
             } else if (wldBox.min.y < mWaterLevel) {
                 // Partially underwater
                 float penetratedDepth = mWaterLevel - wldBox.min.y;
-                bodyUnderwaterFact += penetratedDepth / wldSize.y;
+                bodyUnderwaterFact += surfaceVol * penetratedDepth / wldSize.y;
             }
             
             // This is a heuristic, determining whether the surface is too far away from a plane aligned with axes
@@ -402,10 +414,10 @@ public class WaterSurface : MonoBehaviour {
                 // We first time go underwater
                 Vector3 hitPos = body.transform.position;
                 hitPos.y = mWaterLevel;
-                // Unlike the splash in OnTriggerEnter, WaterController.active is not null-checked
-                // here.
-                AudioController.Play(WaterController.active.bubbleAudioId, hitPos);
-                WaterController.active.EmmitRipple(hitPos);
+                if (WaterController.active != null) {
+                    AudioController.Play(WaterController.active.bubbleAudioId, hitPos);
+                    WaterController.active.EmmitRipple(hitPos);
+                }
                 
                 BodyWaterData newData = mColliders[startIdx].data;
                 newData.wasUnderwater = true;	
@@ -426,7 +438,12 @@ public class WaterSurface : MonoBehaviour {
         // The body is fully above the water -> we can leave without applying anyforces
         if (isFullyAboveWater) {
             // Returning false makes FixedUpdate drop every entry of this body until it triggers
-            // again.
+            // again, so their ripples stop here.
+            for (int i = startIdx; i <= endIdx; i++) {
+                if (mColliders[i].rippleEffect) {
+                    mColliders[i].rippleEffect.emit = false;
+                }
+            }
             return false;
         }
 
