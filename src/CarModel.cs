@@ -114,7 +114,7 @@ public class CarModel : ScriptableObject
         {
             foreach(Material m in r.sharedMaterials)
             {
-                if(m.mainTexture != null)
+                if(m != null && m.mainTexture != null)
                 {
                     hasSomeTexture = true;
                     break;
@@ -528,7 +528,7 @@ public class CarModel : ScriptableObject
             errors.Add("one or more wheels missing");
 
         // Scan root objects for mesh that are not added to the list of wheels
-        for(int i = 0; i < RootTransform.childCount; i ++)
+        for(int i = 0; RootTransform != null && i < RootTransform.childCount; i ++)
         {
             Transform child = RootTransform.GetChild(i);
             if(child.name.ToLower().Contains("wheel") && !found.Contains(child.name))

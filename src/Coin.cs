@@ -12,7 +12,7 @@ public class Coin : MonoBehaviour
 
     private Animator anim;
 
-    private void Updates()
+    private void Update()
     {
         if (mActive && CoinMesh != null)
             CoinMesh.Rotate(0f, Time.deltaTime * SpinningSpeed, 0f, Space.World);

@@ -32,7 +32,7 @@ public class Gunship : MonoBehaviour
     private Vector2 mAimTarget;
     private Car mLastTarget;
 
-    private RaycastHit[] mHitBuffer = new RaycastHit[1];
+    private RaycastHit[] mHitBuffer = new RaycastHit[8];
 
     private float mBahnPosition;
     private int mSiloIdx;
@@ -191,8 +191,15 @@ public class Gunship : MonoBehaviour
                     // The ray ends at the target's distance. The explosion lands on the first
                     // surface hit, or at the car's origin if nothing is hit.
                     int hitCount = Physics.RaycastNonAlloc(new Ray(gunMountPos, target.transform.position - gunMountPos), mHitBuffer, Mathf.Sqrt(targetDistSq), Physics.AllLayers, QueryTriggerInteraction.Ignore);
+                    // The buffer holds the hits in no guaranteed order: the nearest is the first surface.
+                    int nearest = 0;
+                    for (int h = 1; h < hitCount; h++)
+                    {
+                        if (mHitBuffer[h].distance < mHitBuffer[nearest].distance)
+                            nearest = h;
+                    }
                     if (hitCount > 0)
-                        contactPoint = mHitBuffer[0].point;
+                        contactPoint = mHitBuffer[nearest].point;
 
                     m_GunImpactExplosion.ExplodeAt(contactPoint, 1f);
 

@@ -27,7 +27,7 @@ public class Hackervan : MonoBehaviour
 	/// </summary>
 	public float maxHackingDist = 30f;
 
-	public float minHackingDist = 30f;
+	public float minHackingDist = 10f;
 
 	public float hackingDist = 10f;
 

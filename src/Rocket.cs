@@ -42,12 +42,19 @@ public class Rocket : MonoBehaviour
             return;
 
         int hitCount = Physics.RaycastNonAlloc(ray, mContactBuffer, posDist, Physics.AllLayers, QueryTriggerInteraction.Ignore);
-        // Any hit ends the rocket. The buffer holds up to 8 hits in no guaranteed order.
+        // Any hit ends the rocket, at the nearest one. The buffer holds up to 8 hits in no
+        // guaranteed order.
+        int nearest = 0;
+        for (int i = 1; i < hitCount; ++i)
+        {
+            if (mContactBuffer[i].distance < mContactBuffer[nearest].distance)
+                nearest = i;
+        }
         for (int i = hitCount - 1; i >= 0; --i)
         {
             mExploded = true;
 
-            explosion.ExplodeAt(mContactBuffer[i].point, 1f);
+            explosion.ExplodeAt(mContactBuffer[nearest].point, 1f);
 
             Destroy(gameObject);
             return;

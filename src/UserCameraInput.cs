@@ -45,7 +45,7 @@ public class UserCameraInput : MonoBehaviour
 
     float crashTime = 0;
 
-    public void FixedUpdate()
+    public void Update()
     {
         // Input is ignored until timeTillControllSwitch seconds after the crash.
         if (!mListening || Time.time < crashTime + timeTillControllSwitch)
