@@ -230,6 +230,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ACarModelWithNoModelRootFailsItsCheckWithTheBodyAndWheelsMissing()
+        {
+            CarModel model = ScriptableObject.CreateInstance<CarModel>();
+            model.PrepareWheels(2);
+            var errors = new List<string>();
+
+            Assert.False(model.VerifyModel(errors, new List<string>()));
+            Assert.Equal(new[] { "body missing", "one or more wheels missing" }, errors);
+        }
+
+        [Fact]
         public void EachCarReadsItsOwnStoredChoiceDropsWhatIsLockedOrUnknownAndWithNothingStoredChoosesNothing()
         {
             CarConfiguration none = new CarSelection("Coupe").configuration;

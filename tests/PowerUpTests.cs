@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 using static Tests.TestSaves;
 
@@ -117,6 +119,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMKeyFiresTheExplosiveAndTheBoostOnlyWhenNotPaused()
+        {
+            string[] pausedThenNot = { "tap PauseButton", "key M", "wait 1", "tap ResumeButton", "key M", "wait 1" };
+            string explosive = PowerUpPlay.Run(PowerUpPlay.Player(coins: 2500), PowerUpPlay.Play(0, "Explosive"), pausedThenNot);
+            string boost = PowerUpPlay.Run(PowerUpPlay.Player(coins: 700), PowerUpPlay.Play(0, "Boost"), pausedThenNot);
+
+            Assert.DoesNotContain(PowerUpPlay.Crashed, PowerUpPlay.Before(explosive, "> tap ResumeButton"));
+            Assert.Contains(PowerUpPlay.Crashed, PowerUpPlay.After(explosive, "> tap ResumeButton"));
+            Assert.DoesNotContain("[sound] Nitro", PowerUpPlay.Before(boost, "> tap ResumeButton"));
+            Assert.Contains("[sound] Nitro", PowerUpPlay.After(boost, "> tap ResumeButton"));
+        }
+
+        [Fact]
         public void BlowCrashesTheTrafficItBlowsAt()
         {
             string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 1500), PowerUpPlay.Play(0, "Blow"), "key A", "wait 20");
@@ -209,6 +224,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePickupDetonatesOnTheSpaceKeyOnlyWhenNotPaused()
+        {
+            string output = PowerUpPlay.Run(PowerUpPlay.Player(coins: 800), PowerUpPlay.Play(2),
+                "tap PauseButton", "key Space", "wait 1", "tap ResumeButton", "key Space", "wait 1");
+
+            Assert.DoesNotContain(PowerUpPlay.Crashed, PowerUpPlay.Before(output, "> tap ResumeButton"));
+            Assert.Contains("[sound] Explosion", PowerUpPlay.After(PowerUpPlay.After(output, "> tap ResumeButton"), PowerUpPlay.Crashed));
+        }
+
+        [Fact]
         public void TheHackervanTakesOverTheCarAheadAndDrivesOnAsIt()
         {
             // With seed 9 the start lane's next car, reached after some seconds, is a car (not a truck).
@@ -268,6 +293,168 @@ namespace Tests
 
             Assert.Contains(PowerUpPlay.Crashed, car);
             Assert.DoesNotContain(PowerUpPlay.Crashed, tank);
+        }
+    }
+
+    /// <summary>
+    /// The water's rules in-process: a surface (a trigger box from the ground up to 6 m, its level at 3 m, shown without
+    /// a tile) and bodies of 1 m boxes put into it by hand (kinematic, so they stay where they are put).
+    /// </summary>
+    [Collection("Engine")]
+    public class WaterRulesTests
+    {
+        const float kLevel = 3f;
+
+        static GameObject Surface()
+        {
+            GameObject water = new GameObject("Water", typeof(BoxCollider), typeof(WaterSurface));
+            water.transform.position = new Vector3(0f, kLevel, 0f);
+            water.GetComponent<BoxCollider>().isTrigger = true;
+            water.GetComponent<BoxCollider>().size = new Vector3(40f, 2f * kLevel, 40f);
+            water.GetComponent<WaterSurface>().controlledByParts = false;
+            return water;
+        }
+
+        /// <summary>A water controller whose water always shows, with its high and low quality water and a ripple.</summary>
+        static WaterController Controller()
+        {
+            GameObject go = new GameObject("WaterController");
+            go.SetActive(false);
+            WaterController controller = go.AddComponent<WaterController>();
+            controller.fullQuality = new GameObject("WaterHigh");
+            controller.lowQuality = new GameObject("WaterLow");
+            controller.rippleEffect = new GameObject("Ripple", typeof(ParticleEmitter)).GetComponent<ParticleEmitter>();
+            foreach (GameObject part in new[] { controller.fullQuality, controller.lowQuality, controller.rippleEffect.gameObject })
+                part.transform.SetParent(go.transform, false);
+            controller.alwaysActive = true;
+            go.SetActive(true);
+            return controller;
+        }
+
+        static GameObject Body(string name, float x, float y)
+        {
+            GameObject body = new GameObject(name, typeof(Rigidbody), typeof(BoxCollider));
+            body.GetComponent<Rigidbody>().isKinematic = true;
+            body.transform.position = new Vector3(x, y, 0f);
+            return body;
+        }
+
+        /// <summary>The controller's ripples that are emitting.</summary>
+        static int Ripples()
+        {
+            return UnityEngine.Object.FindObjectsOfType<ParticleEmitter>().Count(r => r.emit && r.transform.parent != null && r.transform.parent.name == "WaterParticles");
+        }
+
+        /// <summary>Removes the objects and the ripples' holder.</summary>
+        static void Remove(params GameObject[] objects)
+        {
+            foreach (GameObject o in objects.Append(GameObject.Find("WaterParticles")))
+            {
+                if (o != null)
+                    UnityEngine.Object.Destroy(o);
+            }
+            EngineHost.Frame();
+        }
+
+        [Fact]
+        public void ANewWaterControllerShowsItsWaterAfterTheLastOneShowedIts()
+        {
+            Time.timeScale = 1f;
+            WaterController first = Controller();
+            EngineHost.Run(0.1f);
+            bool firstShown = first.fullQuality.activeSelf || first.lowQuality.activeSelf;
+            Remove(first.gameObject);
+
+            WaterController second = Controller();
+            EngineHost.Run(0.1f);
+            bool secondShown = second.fullQuality.activeSelf || second.lowQuality.activeSelf;
+            Remove(second.gameObject);
+            Assert.True(firstShown && secondShown);
+        }
+
+        [Fact]
+        public void ABodyThatRisesOutOfTheWaterOrIsDestroyedInItLeavesNoRippleRunning()
+        {
+            Time.timeScale = 1f;
+            GameObject water = Surface();
+            WaterController controller = Controller();
+            GameObject rising = Body("Rising", -5f, kLevel);
+            GameObject destroyed = null;
+            var ripples = new List<int>();
+            try
+            {
+                EngineHost.Run(0.1f);
+                ripples.Add(Ripples());
+                rising.transform.position = new Vector3(-5f, 10f, 0f);
+                EngineHost.Run(0.1f);
+                ripples.Add(Ripples());
+
+                destroyed = Body("Destroyed", 5f, kLevel);
+                EngineHost.Run(0.1f);
+                ripples.Add(Ripples());
+                UnityEngine.Object.Destroy(destroyed);
+                EngineHost.Run(0.1f);
+                ripples.Add(Ripples());
+            }
+            finally
+            {
+                Remove(water, controller.gameObject, rising, destroyed);
+            }
+            Assert.Equal(new[] { 1, 0, 1, 0 }, ripples);
+        }
+
+        [Fact]
+        public void WhenABodyLeavesTheWaterTheNextBodyKeepsAllItsColliders()
+        {
+            Time.timeScale = 1f;
+            GameObject water = Surface();
+            WaterController controller = Controller();
+            GameObject leaving = Body("Leaving", -5f, 1f);
+            EngineHost.Run(0.1f);
+            // A car with its hull in the surface and its roof above it, inside the water's box.
+            GameObject car = Body("Car", 5f, kLevel);
+            EngineHost.Run(0.1f);
+            GameObject roof = new GameObject("Roof", typeof(BoxCollider));
+            roof.transform.SetParent(car.transform, false);
+            roof.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+            int ripples;
+            try
+            {
+                EngineHost.Run(0.1f);
+                leaving.transform.position = new Vector3(-5f, 10f, 0f);
+                EngineHost.Run(0.1f);
+                // The car sinks: the hull goes under (no ripple), the roof into the surface, where it ripples.
+                car.transform.position = new Vector3(5f, kLevel - 1.5f, 0f);
+                EngineHost.Run(0.1f);
+                ripples = Ripples();
+            }
+            finally
+            {
+                Remove(water, controller.gameObject, leaving, car);
+            }
+            Assert.Equal(1, ripples);
+        }
+
+        [Fact]
+        public void ABodyGoingUnderWithNoWaterControllerRaisesNoError()
+        {
+            Time.timeScale = 1f;
+            Assert.Null(WaterController.active);
+            GameObject water = Surface();
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                GameObject body = Body("Sinking", 0f, 1f);
+                EngineHost.Run(0.1f);
+                Remove(water, body);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", output.ToString());
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 using static Tests.TestSaves;
 
@@ -188,6 +189,37 @@ namespace Tests
             long[] damage = new[] { first, second, third }.Select(o => Number(o, @"game\.end \{.*, d=(\d+),")).ToArray();
             Assert.True(damage[0] == 0 && damage[1] > 0 && damage[2] < damage[1]);
             Assert.Equal(new[] { 0.0, damage[1], damage[1] }, new[] { afterFirst.bestCrash, afterSecond.bestCrash, afterThird.bestCrash });
+        }
+    }
+
+    /// <summary>The crash camera's rules in-process.</summary>
+    [Collection("Engine")]
+    public class CrashCameraRulesTests
+    {
+        [Fact]
+        public void ADragAfterTheCrashTurnsTheCameraFromWhereTheTouchBeganInAFrameWithNoPhysicsStep()
+        {
+            Time.timeScale = 1f;
+            // Its Start needs the Game scene's manager; the fields are set as its crash handler sets them 3 s after a crash.
+            GameObject camera = new GameObject("CrashCamera", typeof(UserCameraInput));
+            Host.Make.Set(camera.GetComponent<UserCameraInput>(), "mListening", true);
+            Host.Make.Set(camera.GetComponent<UserCameraInput>(), "crashTime", Time.time - 10f);
+            EngineHost.Frame();
+            while (Time.fixedTime + Time.fixedDeltaTime < Time.time + 1f / 60f + 0.001f)
+                EngineHost.Frame();
+
+            EngineHost.SetTouch(new Vector2(960f, 540f), TouchPhase.Began);
+            EngineHost.Frame();
+            EngineHost.SetTouch(new Vector2(1060f, 540f), TouchPhase.Moved);
+            EngineHost.Frame();
+            EngineHost.SetTouch(new Vector2(1060f, 540f), TouchPhase.Ended);
+            EngineHost.Frame();
+            UnityEngine.Object.Destroy(camera);
+            EngineHost.Frame();
+
+            // 100 pixels of the screen's 1920 to the right turn it 180 / 19.2 degrees to the right.
+            Vector3 forward = camera.transform.rotation * Vector3.forward;
+            Assert.Equal(180f / 19.2f, Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg, 1);
         }
     }
 }
