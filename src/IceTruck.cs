@@ -36,7 +36,7 @@ public class IceTruck : MonoBehaviour
 	void Awake ()
 	{
 		mPlayerCar = GetComponent<PlayerCar> ();
-		if (PlayerPrefs.GetInt(TooltipName, 0) == 0)
+		if (PlayerPrefs.GetInt(TooltipName, 0) == 0 && Tooltip.Instance != null)
 		{
 			if (GamePlatform.IsButtonRemoteTV)
 			{

@@ -23,7 +23,7 @@ public class Pickup : MonoBehaviour
         mPlayerCar = GetComponent<PlayerCar>();
         // The hint appears only until the player has detonated once; the PlayerPrefs flag persists
         // that.
-        if(mPlayerCar != null && PlayerPrefs.GetInt(TooltipName, 0) == 0)
+        if(mPlayerCar != null && PlayerPrefs.GetInt(TooltipName, 0) == 0 && Tooltip.Instance != null)
         {
             if(GamePlatform.IsButtonRemoteTV)
             {

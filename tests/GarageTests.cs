@@ -51,6 +51,16 @@ namespace Tests
         }
 
         [Fact]
+        public void BrowsingShowsThePickupAndTheIceTruckWithoutAnError()
+        {
+            string output = new HostRun().Start("tap GarageButton", "tap NextCarButton", "tap NextCarButton", "tap NextCarButton",
+                "tap NextCarButton", "screen");
+
+            Assert.Contains("[screen] CarPlatform/Models/Anchor/IceTruck(Clone)/Mesh/Plate: IceTruck", Part(output, 1));
+            Assert.DoesNotContain("[exception]", output);
+        }
+
+        [Fact]
         public void WithTooFewCoinsTheUnlockFailsWithItsSoundAndChangesNothing()
         {
             string output = new HostRun().Start("tap GarageButton", "tap WheelTab", "tap Chrome", "tap WheelUnlockButton",
