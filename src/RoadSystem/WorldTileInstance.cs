@@ -198,12 +198,12 @@ namespace RoadSystem
     /// Collects parts from the end until at least minLength is gathered; returns 0 without adding
     /// anything for tiles whose curves do not sum to zero.
     /// </summary>
-    public int GetStraightPartsFromBack(LinkedList<AutobahnPartSpawnInfo> pOut, int minLength, out Vector3 startPos, out float mNextPartRotation)
+    public int GetStraightPartsFromBack(LinkedList<AutobahnPartSpawnInfo> pOut, int minLength, out Vector3 startPos, out float nextPartRotation)
     {
       int result = 0;
       int currentCurveDegrees = 0;
       startPos = Vector3.zero;
-      mNextPartRotation = 0.0f;
+      nextPartRotation = 0.0f;
 
       // it is too difficult to get the straight part if the rest of the tile is curved, so we ignore these cases
       if (mWorldTile.tileInfo.roadCurveDegree != 0)
@@ -227,7 +227,7 @@ namespace RoadSystem
           // Start of the earliest part taken, relative to the tile end point.
           startPos = -(mWorldTile.tileInfo.endPosition - mWorldTile.tileInfo.roadParts[i].GetPositionAlpha(0f, 0f));
 
-          mNextPartRotation = currentCurveDegrees;
+          nextPartRotation = currentCurveDegrees;
         }
       }
       return result;
@@ -260,10 +260,10 @@ namespace RoadSystem
           mSpawnedClusters = i + 1;
         }
       }
-      float men = worldStart;
+      float nextClusterEnd = worldStart;
       if (mSpawnedClusters < clusters.Length)
       {
-        men = men + (clusters[mSpawnedClusters].StartPos + clusters[mSpawnedClusters].Length);
+        nextClusterEnd = nextClusterEnd + (clusters[mSpawnedClusters].StartPos + clusters[mSpawnedClusters].Length);
       }
     }
 
