@@ -22,9 +22,7 @@ where T : MonoBehaviour {
     static T CreateInstance () {
         GameObject gObj = new GameObject (typeof(T).Name);
         DontDestroyOnLoad (gObj);
-        T obj = gObj.AddComponent<T>();
-
-        return obj;
+        return gObj.AddComponent<T>();
     }
 
     public static T Create () {

@@ -390,9 +390,7 @@ public class TerrainPart : MonoBehaviour {
 		
 		for( int i = parentTrans.childCount - 1, c = 0; c <= i; ++c )
 		{
-			int		cIndex = c;
-
-			var		childTrans = parentTrans.GetChild( cIndex );
+			var		childTrans = parentTrans.GetChild( c );
 			var		partInfo = childTrans.GetComponent<AutobahnPartInfo>();
 			
 			if( partInfo != null )

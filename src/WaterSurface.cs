@@ -252,8 +252,7 @@ public class WaterSurface : MonoBehaviour {
             }
 
             if (body != null) {
-                bool ret = UpdateBody(body, bodyStartIdx, i - 1);
-                if (!ret) {
+                if (!UpdateBody(body, bodyStartIdx, i - 1)) {
                     // Removing a run shortens the list; cntOrg is refreshed so the final flush
                     // still lands on the new end, and i steps back to the entry that followed the
                     // run.
@@ -419,8 +418,7 @@ public class WaterSurface : MonoBehaviour {
                     WaterController.active.EmmitRipple(hitPos);
                 }
                 
-                BodyWaterData newData = mColliders[startIdx].data;
-                newData.wasUnderwater = true;	
+                data.wasUnderwater = true;	
             }
         }
 
