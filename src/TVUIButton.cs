@@ -103,15 +103,15 @@ public class TVUIButton : MonoBehaviour {
 			transform.localRotation = Quaternion.Euler(tiltY, 0, tiltX);
 			
 			//move it down depending on distance to lowest point
-			float lowestPoint = transform.position.y;
-			float curHeight = lowestPoint;
+			float pivotHeight = transform.position.y;
+			float lowestHeight = pivotHeight;
 			// Corners of a unit quad in local x/z; the lowest is found so the rotation does not
 			// sink the mesh.
 			for(int y=-1; y<=1; y+=2) {
 				for(int x=-1; x<=1; x+=2) {
-					Vector3 curPoint = transform.TransformPoint(new Vector3((float)x * 0.5f, 0, (float)y * 0.5f));
-					if(curPoint.y < curHeight)
-						curHeight = curPoint.y;
+					Vector3 curPoint = transform.TransformPoint(new Vector3(x * 0.5f, 0, y * 0.5f));
+					if(curPoint.y < lowestHeight)
+						lowestHeight = curPoint.y;
 				}
 			}
 			
@@ -119,7 +119,7 @@ public class TVUIButton : MonoBehaviour {
 			newPos.x -= curTiltX * maxTiltMoveRel * defaultSize.x;
 			newPos.z += curTiltY * maxTiltMoveRel * defaultSize.z;
 			// Raised by how far the lowest corner fell below the rotation pivot height.
-			newPos.y += (lowestPoint - curHeight);
+			newPos.y += (pivotHeight - lowestHeight);
 			transform.localPosition = newPos;
 		} else {
 			transform.localRotation = Quaternion.identity;

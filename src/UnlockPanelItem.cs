@@ -15,7 +15,7 @@ public class UnlockPanelItem : MonoBehaviour {
 	void Awake() 
 	{
 		// panel must be assigned before Awake, since the selection stream is read here.
-		selected = item.CombineLatest(panel.SelectedItemAsObservable, (id, selectedId) => selectedId != null && id == selectedId);
+		selected = item.CombineLatest(panel.SelectedItemAsObservable, (shownItem, selectedItem) => selectedItem != null && shownItem == selectedItem);
 	}
 
 	public void MakeActive ()

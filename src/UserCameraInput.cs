@@ -23,11 +23,11 @@ public class UserCameraInput : MonoBehaviour
     public void Start()
     {
         // Subscribes to each non-null player car; a later car adds a further crash subscription.
-        GameSceneManager.Active.playerCar.Where(val => val != null).Subscribe(
-            val =>
+        GameSceneManager.Active.playerCar.Where(playerCar => playerCar != null).Subscribe(
+            playerCar =>
             {
                 // Only true values start listening and record the crash time.
-                val.car.HasCrashedRP.Where(crash => crash).Select(x => x).Subscribe(
+                playerCar.car.HasCrashedRP.Where(crash => crash).Subscribe(
                     _ =>
                     {
                         mListening = true;
@@ -84,11 +84,11 @@ public class UserCameraInput : MonoBehaviour
                 if (Input.GetTouch(0).phase == TouchPhase.Moved)
                 {// data of move
                     secondpoint = Input.GetTouch(0).position;
-                    Vector2 dragStart = secondpoint - firstpoint;
+                    Vector2 drag = secondpoint - firstpoint;
                     // Drags shorter than minMove pixels (15) are ignored; on Apple TV any nonzero
                     // drag counts.
-                    if (dragStart.sqrMagnitude > minMove * minMove ||
-                        (GamePlatform.isAppleTV && dragStart.sqrMagnitude > 0.0f))
+                    if (drag.sqrMagnitude > minMove * minMove ||
+                        (GamePlatform.isAppleTV && drag.sqrMagnitude > 0.0f))
                     {
                         // A full screen-width drag turns 180 degrees, a full screen-height drag 90
                         // degrees; angles add to those held when the touch began.
