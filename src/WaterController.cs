@@ -14,7 +14,7 @@ public class WaterController : MonoBehaviour
 	public Camera followCamera;
 	
 	public float maxCameraDistance = 256.0f;
-	public float groundLevel = -25.0f;
+	public float groundLevel = ksDefaultGroundLevel;
 	
 	public Transform splashEffect;
 	public string splashAudioId;
@@ -150,7 +150,7 @@ public class WaterController : MonoBehaviour
 			
 			for (int i = 0; i < effectLimit; i ++)
 			{
-				ParticleEmitter newEffect = (ParticleEmitter)Object.Instantiate (rippleEffect);
+				ParticleEmitter newEffect = Object.Instantiate (rippleEffect);
 				(newEffect.gameObject).name = rippleEffect.name + i.ToString();
 				newEffect.transform.parent = mParticleParent;
 				

@@ -118,14 +118,14 @@ public class WheelMeshController : MonoBehaviour
 			mWheelMesh = null;
 		}
 		
-		WheelMesh child = Instantiate(newWheelMesh) as WheelMesh;
+		WheelMesh child = Instantiate(newWheelMesh);
 		mWheelMesh = child.gameObject;
 		child.transform.SetParent(transform, false);
 
         float currentWheelSize  = GetComponent<MeshFilter>().sharedMesh.bounds.max.y;
         // Scaling by the ratio of top mesh heights makes the new wheel as tall as the old one; 0.4
         // over 0.5 gives 0.8.
-        float newWheelSize      = ((Component)newWheelMesh).GetComponent<MeshFilter>().sharedMesh.bounds.max.y;
+        float newWheelSize      = newWheelMesh.GetComponent<MeshFilter>().sharedMesh.bounds.max.y;
 
         bool isRight = transform.localPosition.x > 0;
         // Wheels right of the car's center are turned 180 degrees about y so the face points
@@ -223,7 +223,7 @@ public class WheelMeshController : MonoBehaviour
 		// it solid.
 		meshCollider.isTrigger = true;
 		
-		WheelMeshTrigger trigger = mWheelMesh.AddComponent<WheelMeshTrigger>() as WheelMeshTrigger;
+		WheelMeshTrigger trigger = mWheelMesh.AddComponent<WheelMeshTrigger>();
 		trigger.wmc = this;
     }
 }
