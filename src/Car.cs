@@ -49,7 +49,7 @@ public class Car : MonoBehaviour
 	/// Spin keyframes stored as (height, pitch in degrees) pairs; the first pair is index 0 and
 	/// DoUpdate interpolates between neighbouring pairs.
 	/// </summary>
-	private static readonly float[] rConst = {
+	private static readonly float[] spinKeyframes = {
 		0.0f, 0.0f,
 		0.1191875f, 4.627065f, 0.2385665f, 9.209998f, 0.3578202f, 13.76972f,
 		0.4768344f, 18.31664f, 0.5955043f, 22.86039f, 0.5975416f, 26.87816f,
@@ -106,7 +106,7 @@ public class Car : MonoBehaviour
 
 	private float mPeakAltitude = 0;
 
-	private int mChangingLane = 0;
+	private int mChangingLane = LaneChangeDirection.None;
 	private float mChangingLanePos;
 	private float mDamage;
 	private float mDamageTotal;
@@ -532,7 +532,7 @@ public class Car : MonoBehaviour
 		BahnPosition = 0.0f;
 		mLaneChangeQueue = 0;
 		
-		mChangingLane = 0;
+		mChangingLane = LaneChangeDirection.None;
 		mChangingLanePos = 0.0f;
 		
 		ClearDamage(true);
@@ -579,27 +579,27 @@ public class Car : MonoBehaviour
 
 	IEnumerator DoStartEngineSoundOverTime(float time)
 	{
-		AudioSource s2 = null;
+		AudioSource startAudio = null;
 		if (GetComponent<PlayerCar>() != null)
 		{
-			s2 = GetComponent<PlayerCar>().engineStartAudioSource;
+			startAudio = GetComponent<PlayerCar>().engineStartAudioSource;
 		}
-		float s2_start = s2 != null ? s2.volume : 0;
+		float startAudioVolume = startAudio != null ? startAudio.volume : 0;
 
 		float cur = 0;
 		while (cur < time)
 		{
 			// Fades the engine in and the start sound out over the same time.
 			engineAudioSource.volume = cur / time * maxEngineVolume;
-			if(s2 != null) s2.volume = (1.0f - cur / time) * s2_start;
+			if(startAudio != null) startAudio.volume = (1.0f - cur / time) * startAudioVolume;
 			cur += Time.deltaTime;
 			yield return null;
 		}
 		engineAudioSource.volume = maxEngineVolume;
-		if (s2 != null)
+		if (startAudio != null)
 		{
-			s2.volume = 0;
-			s2.Stop();
+			startAudio.volume = 0;
+			startAudio.Stop();
 		}
 	}
 	
@@ -622,7 +622,7 @@ public class Car : MonoBehaviour
 	{
 		mAutobahn = bahn;
 		mAutobahnPart = part;
-		mChangingLane = 0;
+		mChangingLane = LaneChangeDirection.None;
 		mChangingLanePos = 0;
 		mLaneChangeQueue = 0;
 		
@@ -640,7 +640,7 @@ public class Car : MonoBehaviour
 		if (rel == 0)
 			return;
 
-		if (mChangingLane == 0)
+		if (mChangingLane == LaneChangeDirection.None)
 		{
 			// In tank mode the centre lane is entered only where the road part is open.
 			if (tankMode && mAutobahnPart != null && mLane + rel == 0 && !mAutobahnPart.isOpen)
@@ -1526,7 +1526,7 @@ public class Car : MonoBehaviour
 			mPlayerCar.cameraRotation1 = orientationVelRotation;
 		}
 
-		if (mChangingLane != 0)
+		if (mChangingLane != LaneChangeDirection.None)
 		{
 			int maxLaneCount = 5;
 			if (tankMode)	// Only change lane twice ingame
@@ -1566,7 +1566,7 @@ public class Car : MonoBehaviour
 				if (mChangingLanePos >= 1.0f)
 				{
 					mLane += mChangingLane;
-					mChangingLane = 0;
+					mChangingLane = LaneChangeDirection.None;
 					mChangingLanePos = 0;
 					
 					if (LaneEntry != null)
@@ -1596,7 +1596,7 @@ public class Car : MonoBehaviour
 			}
 			else
 			{
-				mChangingLane = 0;
+				mChangingLane = LaneChangeDirection.None;
 				mChangingLanePos = 0;
 			}
 		}
@@ -1622,9 +1622,9 @@ public class Car : MonoBehaviour
 				spinningStarted = true;
 			}
 			
-			// One full spin takes (rConst.Length / 2) * 0.02 seconds; with 63 pairs that is 1.26
+			// One full spin takes (spinKeyframes.Length / 2) * 0.02 seconds; with 63 pairs that is 1.26
 			// s, so spinningPos gains about 286 degrees per second.
-			spinningPos += deltaTime * 360.0f / ((rConst.Length / 2) * 0.02f);
+			spinningPos += deltaTime * 360.0f / ((spinKeyframes.Length / 2) * 0.02f);
 			if (spinningPos >= 360)
 			{
 				spinning = false;
@@ -1639,22 +1639,22 @@ public class Car : MonoBehaviour
 				if (fpos > 1.0f) fpos = 1.0f;
 				// Maps 0..360 degrees onto the pair indices 0..(pairs - 1), so fpos 0.5 with 63
 				// pairs lands at 31.0.
-				fpos *= rConst.Length / 2 - 1;
+				fpos *= spinKeyframes.Length / 2 - 1;
 				float f = Mathf.Floor(fpos);
 				float q = fpos - f;
 				
 				int r = (int)f;
 				if (r < 0) r = 0;
-				if (r >= rConst.Length / 2)
-					r = rConst.Length / 2 - 1;
+				if (r >= spinKeyframes.Length / 2)
+					r = spinKeyframes.Length / 2 - 1;
 				int s = r + 1;
-				if (s >= rConst.Length / 2)
-					s = rConst.Length / 2 - 1;
+				if (s >= spinKeyframes.Length / 2)
+					s = spinKeyframes.Length / 2 - 1;
 				
-				float ax = rConst[r * 2 + 1];
-				float bx = rConst[s * 2 + 1];
-				float ay = rConst[r * 2 + 0];
-				float by = rConst[s * 2 + 0];
+				float ax = spinKeyframes[r * 2 + 1];
+				float bx = spinKeyframes[s * 2 + 1];
+				float ay = spinKeyframes[r * 2 + 0];
+				float by = spinKeyframes[s * 2 + 0];
 				
 				// The pitch values wrap from +174 to -177; adding 360 to the negative side keeps
 				// the lerp short, e.g. 174.74 and -177.34 become 174.74 and 182.66.
@@ -1713,7 +1713,7 @@ public class Car : MonoBehaviour
 		else
 		{
 			float lanePos = mLane;
-			if (mChangingLane != 0)
+			if (mChangingLane != LaneChangeDirection.None)
 				lanePos += Mathf.Sqrt(mChangingLanePos) * mChangingLane;
 			
 			Vector3 p = mAutobahnPart.GetCarPosition(mBahnPos, lanePos);
@@ -2007,7 +2007,7 @@ public class Car : MonoBehaviour
 		if (powerUp == null || powerUp.powerUpPrefab == null || string.IsNullOrEmpty(powerUp.key))
 			return;
 
-		GameObject puGO = (GameObject)Instantiate(powerUp.powerUpPrefab, Vector3.zero, Quaternion.identity);
+		GameObject puGO = Instantiate(powerUp.powerUpPrefab, Vector3.zero, Quaternion.identity);
 		puGO.transform.localScale = Vector3.one;
 		puGO.transform.SetParent(transform, false);
 		puGO.name = "PowerUp";
@@ -2045,45 +2045,45 @@ public class Car : MonoBehaviour
 			// Interest decays by 5000 per second and the body with the highest score becomes the
 			// follow target.
 			interestVal -= 5000 * Time.deltaTime;
-			int bodyInt = 0;
+			int bodyIndex = 0;
 			float cumSum = 0;
 			for (int i = 0; i < Rigidbodies.Length; i++)
 			{
-				float val = 0;
+				float bodyInterest = 0;
 				if (mDamagePerBody != null)
-					val += mDamagePerBody[i] * .1f;
+					bodyInterest += mDamagePerBody[i] * .1f;
 				if (Rigidbodies[i] != null)
 				{
 					if (Rigidbodies[i].velocity.sqrMagnitude > CameraFollowMinVelocity * CameraFollowMinVelocity)
 					{
-                        val += Rigidbodies[i].velocity.sqrMagnitude * 50f;
-						val -= (Rigidbodies[i].transform.position - GameCamera.mainCameraTransform.position).sqrMagnitude;
-						val -= Rigidbodies[i].transform.position.y * Rigidbodies[i].transform.position.y * 100;
+                        bodyInterest += Rigidbodies[i].velocity.sqrMagnitude * 50f;
+						bodyInterest -= (Rigidbodies[i].transform.position - GameCamera.mainCameraTransform.position).sqrMagnitude;
+						bodyInterest -= Rigidbodies[i].transform.position.y * Rigidbodies[i].transform.position.y * 100;
 						if (Rigidbodies[i].velocity.sqrMagnitude == 0)
-							val = 0;
+							bodyInterest = 0;
 					}
 					else
-						val = 0;
+						bodyInterest = 0;
 				}
 				//little hack for player car crash - at least in the beginning we want to use camera on body to show the crash 
 				if (mPlayerCar != null)
 				{
 					if (mRigidbody.velocity.sqrMagnitude > CameraFollowMinVelocity * CameraFollowMinVelocity)
-						val += 2000.0f;
+						bodyInterest += 2000.0f;
 				}
 				
 				if (mWaterCamInterest)
 				{
-					val += 10000;
+					bodyInterest += 10000;
 					if (Time.time - mTimeHitWater > 10)
 						mWaterCamInterest = false;
 				}
-				if (val > interestVal)
+				if (bodyInterest > interestVal)
 				{
-					interestVal = (val + interestVal) / 2;
-					bodyInt = i;
+					interestVal = (bodyInterest + interestVal) / 2;
+					bodyIndex = i;
 				}
-				cumSum += val;
+				cumSum += bodyInterest;
 			}
 			
 			if (interestVal < 0) interestVal = 0;
