@@ -436,8 +436,8 @@ public class CarModel : ScriptableObject
             Transform fl = GetTransform(Wheels[0].left);
             Transform fr = GetTransform(Wheels[0].right);
             
-            Transform br = GetTransform(Wheels[lastIndex-1].left);
-            Transform bl = GetTransform(Wheels[lastIndex-1].right);
+            Transform bl = GetTransform(Wheels[lastIndex-1].left);
+            Transform br = GetTransform(Wheels[lastIndex-1].right);
             
             if(fl == null || fr == null || br == null || bl == null)
                 return 0f;
