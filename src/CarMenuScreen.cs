@@ -94,7 +94,7 @@ public class CarMenuScreen : MonoBehaviour
 			var light = carPlatform.platform.cameraLighting;
 			// A blackOut car is previewed fully dark. Other cars use the dim locked colour and
 			// intensity. The platform only uses these values while the car is locked.
-			light.ambientColor = (carInfo.blackOut ? Color.black : (Color)lockedCarAmbientColor);
+			light.ambientColor = (carInfo.blackOut ? Color.black : lockedCarAmbientColor);
 			light.intensity = (carInfo.blackOut ? 0f : lockedCarLightIntensity);
 		}).AddTo(this);
 
@@ -132,13 +132,13 @@ public class CarMenuScreen : MonoBehaviour
 				}
 			}).AddTo(this);
 		
-		wheelPanel.SelectedItemAsObservable.Subscribe(wheelId =>
+		wheelPanel.SelectedItemAsObservable.Subscribe(wheel =>
 			{
 				// Wheel keys missing from the wheel collection are ignored.
-				var wheelMesh = wheels.GetObject(wheelId.key);
+				var wheelMesh = wheels.GetObject(wheel.key);
 				if(wheelMesh != null && carPlatform != null)
 				{
-					carPlatform.ChangeWheels(wheelId.key);
+					carPlatform.ChangeWheels(wheel.key);
 				}
 			}).AddTo(this);
 

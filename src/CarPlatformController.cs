@@ -66,7 +66,7 @@ public class CarPlatformController : MonoBehaviour
 
         // Instantiate player car prefab in preview mode
         GameObject prefab = playerCars.GetPrefab(modelName).gameObject;
-        var car = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+        var car = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 
         // Disable logic and set rb to kinematic
         car.GetComponent<Car>().enabled = false;
@@ -100,14 +100,14 @@ public class CarPlatformController : MonoBehaviour
 					GameObject car = SpawnCar(carSelection.modelName);
 
 					// Store current as last unlocked car
-					var selectedCarInfo = car.AssertComponent<PlayerCar>();
+					var spawnedPlayerCar = car.AssertComponent<PlayerCar>();
 					// Only an owned car is remembered, so that cancelling a purchase returns to a
 					// car the player has.
-					if(selectedCarInfo != null && selectedCarInfo.unlockable.IsUnlocked())
+					if(spawnedPlayerCar != null && spawnedPlayerCar.unlockable.IsUnlocked())
 						mLastUnlockedCar = carSelection;
 
 					platform.activeModel = car;
-					playerCar = selectedCarInfo;
+					playerCar = spawnedPlayerCar;
 				}
 
 				GameDataManager.Active.ApplyCarConfiguration(playerCar, carSelection.configuration);
