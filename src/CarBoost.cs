@@ -95,7 +95,7 @@ public class CarBoost : MonoBehaviour
 		SetEffects(false);
 		if (crashExplosion != null)
 		{
-			Explosion explosion = (Explosion) Instantiate(crashExplosion, transform.position, Quaternion.identity);
+			Explosion explosion = Instantiate(crashExplosion, transform.position, Quaternion.identity);
 			explosion.transform.parent = transform;
 		}
 	}

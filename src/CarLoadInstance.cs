@@ -30,7 +30,7 @@ public class CarLoadInstance : MonoBehaviour
 		if (mPool != null)
 			replacement = mPool.Spawn(prefab.transform, tf.position, tf.rotation);
 		else
-			replacement = ((CarLoadInstance) Instantiate(prefab, tf.position, tf.rotation)).transform;
+			replacement = Instantiate(prefab, tf.position, tf.rotation).transform;
 		replacement.localScale = tf.localScale;
 
 		Rigidbody body = GetComponent<Rigidbody>();

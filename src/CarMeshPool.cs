@@ -59,7 +59,7 @@ public class CarMeshPool : MonoBehaviour
 
 		if (instance == null)
 		{
-			instance = new MeshInstance(prefab, (Transform) Instantiate(prefab.meshTransform, position, rotation));
+			instance = new MeshInstance(prefab, Instantiate(prefab.meshTransform, position, rotation));
 		}
 		else
 		{
