@@ -81,15 +81,15 @@ public class CarTruckLoad : MonoBehaviour {
 			return;
 		}
 		var tf = transform;
-		var car = Autobahn.Instance.VehiclesPool.Spawn(mCarPrefab.transform, tf.position, tf.rotation);
+		var spawned = Autobahn.Instance.VehiclesPool.Spawn(mCarPrefab.transform, tf.position, tf.rotation);
 		// A player crash tags the new car as Decor for one second so it cannot be hit at once.
 		if (parentCar.tag == "Player") {
-			Hackervan.SetTagRecursively(car.gameObject, "Decor");
-			StartCoroutine(Hackervan.WaitAndSetTag(1.0f, car.gameObject, "Untagged"));
+			Hackervan.SetTagRecursively(spawned.gameObject, "Decor");
+			StartCoroutine(Hackervan.WaitAndSetTag(1.0f, spawned.gameObject, "Untagged"));
 			GameObject.DestroyImmediate(transform.GetChild(0).gameObject);			
 		}
-		var carC = car.GetComponent<Car>();
-		carC.InitWithCrash(Autobahn.Instance, parentCar.Velocity, 0f);
+		var car = spawned.GetComponent<Car>();
+		car.InitWithCrash(Autobahn.Instance, parentCar.Velocity, 0f);
 	}
 	
 	/// <summary>

@@ -9,10 +9,10 @@ public class CullChildren : MonoBehaviour {
 
 	private Terrain GetNeighbor(string prefix, int x, int y)
 	{
-		Transform name = transform.Find(string.Format("{0}{1}_{2}", prefix, x, y));
-		if (name!=null)
+		Transform neighbor = transform.Find(string.Format("{0}{1}_{2}", prefix, x, y));
+		if (neighbor!=null)
 		{
-			return name.GetComponent<Terrain>();
+			return neighbor.GetComponent<Terrain>();
 		}
 		return null;
 	}
