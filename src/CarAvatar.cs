@@ -36,13 +36,13 @@ public class CarAvatar : MonoBehaviour
 
 	void OnCarInited()
 	{
-		Quaternion _localRotation = mBillboardRotation;
+		Quaternion rotation = mBillboardRotation;
 		// A reversed car faces the other way, so the tag is turned 180 degrees to stay readable.
 		if (mCar.Reversed)
-			_localRotation = _localRotation * Quaternion.Euler(0f, 180f, 0f);
+			rotation = rotation * Quaternion.Euler(0f, 180f, 0f);
 
 		if (billboard != null)
-			billboard.transform.localRotation = _localRotation;
+			billboard.transform.localRotation = rotation;
 	}
 
 	void OnCrashed()

@@ -16,9 +16,9 @@ public class CarLoadBreakOnImpact : MonoBehaviour
 	
 	void OnCollisionEnter(Collision col)
 	{
-		float _velocity = 0;
+		float sqrVelocity = 0;
 		// Squared speeds are compared with breakVelocity squared to avoid a root, e.g. 5 gives 25.
-		_velocity = col.relativeVelocity.sqrMagnitude;
+		sqrVelocity = col.relativeVelocity.sqrMagnitude;
 		// Ignores static hits and other cargo so loads don't break each other.
 		if (col.rigidbody == null || col.rigidbody.GetComponent<CarLoadInstance>() != null)
 			return;
@@ -27,11 +27,11 @@ public class CarLoadBreakOnImpact : MonoBehaviour
 		// Takes the car's own speed when larger, so a fast car breaks cargo even at low relative
 		// speed.
 		if (col.rigidbody.GetComponent<Car>() != null)
-			_velocity = Mathf.Max(_velocity, col.rigidbody.GetComponent<Car>().Velocity.sqrMagnitude);
+			sqrVelocity = Mathf.Max(sqrVelocity, col.rigidbody.GetComponent<Car>().Velocity.sqrMagnitude);
 		
-		if (_velocity >= breakVelocity * breakVelocity)
+		if (sqrVelocity >= breakVelocity * breakVelocity)
 		{
-			Debug.Log(Mathf.Sqrt(_velocity));
+			Debug.Log(Mathf.Sqrt(sqrVelocity));
 			Debug.Log("broken after collision with: " + col.transform.name);
 			Break();
 		}

@@ -5,7 +5,7 @@ using PathologicalGames;
 public class Crate : MonoBehaviour 
 {
     private float mLifetime;          
-    private float msPlayerImmuneFor = 0.5f;  // time at start of level to be immune from getting hit by car
+    private float mPlayerImmuneFor = 0.5f;  // time at start of level to be immune from getting hit by car
 
     private void Awake()
     {
@@ -21,14 +21,14 @@ public class Crate : MonoBehaviour
 	{
         // Cars always pass this filter; the player passes only after the immunity window has
         // elapsed.
-        if (other.gameObject.tag != "Car" && !( other.gameObject.tag == "Player" && mLifetime >= msPlayerImmuneFor ) )
+        if (other.gameObject.tag != "Car" && !( other.gameObject.tag == "Player" && mLifetime >= mPlayerImmuneFor ) )
 		{
 			return;
 		}
 
         // Within the first half second after spawning even cars are ignored, so nothing explodes
         // on placement.
-        if (mLifetime < msPlayerImmuneFor)
+        if (mLifetime < mPlayerImmuneFor)
         {
             return;
         }
