@@ -213,9 +213,9 @@ public class PlayerCar : MonoBehaviour  {
     }
 	public void UpdateMaterial(GameObject mesh)
 	{
-        float b = IsUnlocked ? materialDefaultBrightness : materialDeactiveBrightness;
+        float brightness = IsUnlocked ? materialDefaultBrightness : materialDeactiveBrightness;
 
-        SetColor(mesh, new Color(b, b, b));
+        SetColor(mesh, new Color(brightness, brightness, brightness));
 	}
 
 	public void CarCrashed(string carType, string actualCarType) {
@@ -225,8 +225,8 @@ public class PlayerCar : MonoBehaviour  {
 
 		int i = 0;
 		for (; i < mActualCarsCrashed.Count; i++) {
-			CrashedCar ind = mActualCarsCrashed[i];
-			if (ind.type == carType)
+			CrashedCar crashed = mActualCarsCrashed[i];
+			if (crashed.type == carType)
 				break;
 		}
 		if (i < mActualCarsCrashed.Count) {
@@ -248,8 +248,8 @@ public class PlayerCar : MonoBehaviour  {
 
 		i = 0;
 		for(; i < mCarsCrashed.Count; i++) {
-			CrashedCar ind = mCarsCrashed[i];
-			if(ind.type == carType) break;
+			CrashedCar crashed = mCarsCrashed[i];
+			if(crashed.type == carType) break;
 		}
 
 		if (i < mCarsCrashed.Count) {
@@ -379,7 +379,7 @@ public class PlayerCar : MonoBehaviour  {
         args["car"] = modelName;
         args["num"] = (int)PlayerData.Instance.GamesPlayed.TotalValue;
         args.Add("c", (int)coinsCollected / CoinsFact);
-        args.Add("nc", (int)crashesTotal.Value);
+        args.Add("nc", crashesTotal.Value);
         args.Add("d", (int)damageCaused.Value);
         args.Add("t", (int)mGameTime);
         if (mCar.HasCrashed)
@@ -413,7 +413,7 @@ public class PlayerCar : MonoBehaviour  {
         if (mCar.Autobahn == null || !mCar.Autobahn.tutorialMode)
             PlayerData.Instance.GameTime.AddAmount((long)mGameTime);
 
-        double ccs = PlayerData.Instance.CoinsEarned.TotalValue /
+        double coinsPerMinute = PlayerData.Instance.CoinsEarned.TotalValue /
             (PlayerData.Instance.GameTime.TotalValue / 60.0);
 
         if (saveVault)
@@ -431,12 +431,12 @@ public class PlayerCar : MonoBehaviour  {
 	{
 	    long best = PlayerData.Instance.Best.ValueLong;
 
-	    long b = (long)mCar.ScoredBahnPosition;
-	    if (b > best) {
-	    	PlayerData.Instance.Best.Value = b;
+	    long score = (long)mCar.ScoredBahnPosition;
+	    if (score > best) {
+	    	PlayerData.Instance.Best.Value = score;
 	    }
 
-        PlayerData.Instance.Total.AddAmount(b);
+        PlayerData.Instance.Total.AddAmount(score);
 	}
 
 	public void EnableSpeedControl() {
@@ -550,7 +550,7 @@ public class PlayerCar : MonoBehaviour  {
 			return;
 		
 		if (GameSceneManager.GameStarted)
-			mGameTime += (float)Time.deltaTime;
+			mGameTime += Time.deltaTime;
 
         if (mCar.Autobahn != null && !mCar.HasCrashed && mSpeedControl) {
                 mCar.speed += speedGainPerMinute / 60f * Time.deltaTime;
@@ -640,11 +640,11 @@ public class PlayerCar : MonoBehaviour  {
 					if (index != -1) {
 						TouchInfo startTouch = mTouches[index];
 						float curTime = Time.realtimeSinceStartup;
-						float dt = 0.2f;
-						float ds = 0f;
+						float marginY = 0.2f;
+						float marginX = 0f;
 						if (GamePlatform.isAppleTV ||
-							startTouch.startPos.x > Screen.width * ds && startTouch.startPos.x < Screen.width * (1f-ds) &&
-							startTouch.startPos.y > Screen.height * dt && startTouch.startPos.y < Screen.height * (1f-dt)) {
+							startTouch.startPos.x > Screen.width * marginX && startTouch.startPos.x < Screen.width * (1f-marginX) &&
+							startTouch.startPos.y > Screen.height * marginY && startTouch.startPos.y < Screen.height * (1f-marginY)) {
 						if (curTime - startTouch.startTime < 0.3f &&
 								curTime - mLastSwipeAction > 0.3f) {
 								if (t.tapCount == 2) {
@@ -692,11 +692,10 @@ public class PlayerCar : MonoBehaviour  {
 	}
 
 	private string GetCrashedCarString(CrashedCar[] lst) {
-		var mys = string.Join(",", 
+		return string.Join(",", 
 			(from l in lst
 				from s in new string[] { l.type, l.num.ToString() }
 				select s).ToArray());
-		return mys;
 	}
 
 	PlayerValue GetBestCrashProperty()
@@ -758,7 +757,7 @@ public class PlayerCar : MonoBehaviour  {
                 {
                     Social.ReportScore(prop.ValueLong,
 					                   leaderBoardId, 
-					                   (bool obj) => {});
+					                   (bool success) => {});
                 }
 
 
@@ -792,8 +791,6 @@ public class PlayerCar : MonoBehaviour  {
         {
             rb.useGravity = true;
         }
-
-        int numDetached = 0;
 
         WheelMeshController[] wheelMeshControllers =
             GetComponentsInChildren<WheelMeshController>();
@@ -927,22 +924,22 @@ public class PlayerCar : MonoBehaviour  {
 
     public static PlayerCar PickRandomTestDriveCar()
     {
-        double den = 0;
+        double totalWeight = 0;
         for (int i = 0; i < ksTestableCars.Length; i++) {
             if (!PlayerData.Instance.IsItemUnlocked(ksTestableCars[i])) {
-                den +=  1.0 / GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[i]).unlockPrice;
+                totalWeight +=  1.0 / GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[i]).unlockPrice;
             }
         }
-        double rnd = UnityEngine.Random.value * den;
-        if (den <= 0) {
+        double pick = UnityEngine.Random.value * totalWeight;
+        if (totalWeight <= 0) {
             return GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[UnityEngine.Random.Range(0, ksTestableCars.Length)]);
         }
-        double starty = 0;
+        double cumulativeWeight = 0;
         for (int i = 0; i < ksTestableCars.Length; i++) {
             if (!PlayerData.Instance.IsItemUnlocked(ksTestableCars[i])) {
                 var t = GameDataManager.Active.PlayerCars.GetObjectOrDefault(ksTestableCars[i]);
-                starty += 1.0 / t.unlockPrice;
-                if (starty >= rnd) {
+                cumulativeWeight += 1.0 / t.unlockPrice;
+                if (cumulativeWeight >= pick) {
                     return t;
                 }
             }
