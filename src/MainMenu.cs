@@ -338,7 +338,7 @@ public class MainMenu : MonoBehaviour {
 		if (Tooltip.Instance != null)
 			Tooltip.Instance.tooltip = null;
 
-		playerCar = (PlayerCar) Instantiate(prefab, spawnPos.transform.position, prefab.GetComponent<Car>().modelRotation);
+		playerCar = Instantiate(prefab, spawnPos.transform.position, prefab.GetComponent<Car>().modelRotation);
 		playerCar.name = prefab.name;
 		playerCar.MakeActive();
 		
@@ -353,8 +353,7 @@ public class MainMenu : MonoBehaviour {
 		// A test-drive car sits under a crate and is raised slightly, and takes the crate start
 		// path.
 		if (hasTestDrive) {
-			GameObject crateForTestDrive = CrateForTestDrivePrefab;
-			CrateForTestDrive = (Animator) Instantiate(crateForTestDrive.GetComponent<Animator>(), spawnPos.transform.position  + new Vector3(0,1.7f,0), Quaternion.identity);
+			CrateForTestDrive = Instantiate(CrateForTestDrivePrefab.GetComponent<Animator>(), spawnPos.transform.position  + new Vector3(0,1.7f,0), Quaternion.identity);
 			CrateForTestDrive.enabled = false;
 			playerCar.transform.Translate(new Vector3(0,0.22f,0));
 		}
@@ -412,11 +411,11 @@ public class MainMenu : MonoBehaviour {
 		// When nothing is selected yet, the selection follows the current car and shows either its
 		// price or the go icon.
 		if(mSelectedParkingSpace == null && !hasTestDrive) {
-			string currentlockName = playerCar.modelName;
+			string currentModelName = playerCar.modelName;
 
 			foreach (var item in mParkingSpaces) {
 
-				bool isSelectedSpace = (item.carPrefab.modelName == currentlockName);
+				bool isSelectedSpace = (item.carPrefab.modelName == currentModelName);
 				if(isSelectedSpace){
 				
 					if(item.carPrefab.IsUnlocked == false ){
@@ -844,7 +843,7 @@ public class MainMenu : MonoBehaviour {
 
 		// Compared against a squared distance, so the dynamite box hit radius is sqrt(6.25) = 2.5
 		// world units.
-		float boxWidth = 6.25f;
+		float boxHitRadiusSqr = 6.25f;
 		float buttonHitRadiusSqr = buttonHitRadius * buttonHitRadius;
 
 
@@ -860,7 +859,7 @@ public class MainMenu : MonoBehaviour {
 				float distance = 0;
 				if (plane.Raycast(ray, out distance)) {
 					Vector3 point = ray.GetPoint(distance);
-					hitBoxCursor = (buyDynamiteButton.transform.position - point).sqrMagnitude < boxWidth;
+					hitBoxCursor = (buyDynamiteButton.transform.position - point).sqrMagnitude < boxHitRadiusSqr;
 				}
 				buyDynamiteButton.Checked = hitBoxCursor;
 			}
@@ -928,7 +927,7 @@ public class MainMenu : MonoBehaviour {
 						} else if (carDownBtn.gameObject.activeInHierarchy && (carDownBtn.position - point).sqrMagnitude < buttonHitRadiusSqr) {
 							playerCar.gameObject.GetComponentInChildren<MaterialChanger>().StepMaterial(-1);
 						} else if ((buyDynamiteButton.transform.position - point).sqrMagnitude < buttonHitRadiusSqr) {
-							if ((buyDynamiteButton.transform.position - point).sqrMagnitude < boxWidth) {
+							if ((buyDynamiteButton.transform.position - point).sqrMagnitude < boxHitRadiusSqr) {
 								buyDynamiteButton.Checked = true;
 							}
 						} else {
@@ -975,12 +974,12 @@ public class MainMenu : MonoBehaviour {
 
 			var maxWidth = bestScoreLabel.GetMaxLineWidth();
 
-            var tempVector = GameCamera.mainCamera.WorldToViewportPoint(bestScoreLabel.transform.position);
+            var viewportPos = GameCamera.mainCamera.WorldToViewportPoint(bestScoreLabel.transform.position);
             
-            tempVector.x = 0.98f ;
-            tempVector.y = Mathf.Clamp01(tempVector.y);
+            viewportPos.x = 0.98f ;
+            viewportPos.y = Mathf.Clamp01(viewportPos.y);
 
-            bestScoreLabel.transform.position = GameCamera.mainCamera.ViewportToWorldPoint(tempVector);
+            bestScoreLabel.transform.position = GameCamera.mainCamera.ViewportToWorldPoint(viewportPos);
 
             BestScoreLabelFixed = true;
         }
@@ -1406,9 +1405,9 @@ public class MainMenu : MonoBehaviour {
 		// Picking another car loses the test drive, so the player must confirm first; Cancel keeps
 		// everything as is.
 		if (hasTestDrive) {
-    		GameScene.ShowMessageBoxOKCancel("Alert".l(), "TestDriveLostWarning".l("Offers"), "Continue".l(), "Cancel".l(), (deleg) =>
+    		GameScene.ShowMessageBoxOKCancel("Alert".l(), "TestDriveLostWarning".l("Offers"), "Continue".l(), "Cancel".l(), (btn) =>
     		{
-    			if(deleg == "Continue".l())
+    			if(btn == "Continue".l())
     			{
         			hasTestDrive = false;
     				PlayerData.Instance.TestDrive.Value=String.Empty;
