@@ -32,7 +32,7 @@ public class MultiPageIndicator : MonoBehaviour
             // Only the dot at initiallySelected becomes the moving indicator, so that index must
             // lie within 0 to numPages-1.
             GameObject prefab = (initiallySelected == i) ? selectedPrefab : unselectedPrefab;
-            var go = (GameObject)GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity, transform);
+            var go = GameObject.Instantiate(prefab, Vector3.zero, Quaternion.identity, transform);
             go.transform.localPosition = Vector3.zero;
             if (initiallySelected == i)
                 selectedIndicator = go.transform;

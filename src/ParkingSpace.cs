@@ -20,13 +20,13 @@ public class ParkingSpace : MonoBehaviour
 	{
 		if (carMeshPrefab != null)
 		{
-			mCar = (GameObject) Object.Instantiate(carMeshPrefab, this.transform.position, this.transform.rotation);
+			mCar = Object.Instantiate(carMeshPrefab, this.transform.position, this.transform.rotation);
 			mCar.transform.localScale *= carScale;
 			mCar.transform.parent = transform;
 		}
 		if (carLockedMeshPrefab != null)
 		{
-			mCarLocked = (GameObject) Object.Instantiate(carLockedMeshPrefab, this.transform.position, this.transform.rotation);
+			mCarLocked = Object.Instantiate(carLockedMeshPrefab, this.transform.position, this.transform.rotation);
 			mCarLocked.transform.parent = transform;
 			mCarLocked.SetActive(false);
 		}

@@ -31,7 +31,7 @@ public class PauseScreen : MonoBehaviour
 				mostDamageCausedText.text = string.Format(damageCausedTextFormat, PlayerData.Instance.BestCrash.ValueLong);
 			}
 
-			int crashesCaused = (int)PlayerCar.active.crashesTotal.Value;
+			int crashesCaused = PlayerCar.active.crashesTotal.Value;
 
 			if (crashesCausedText != null)
 			{

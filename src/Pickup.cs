@@ -126,7 +126,7 @@ public class Pickup : MonoBehaviour
 			return;
 		}
 
-		Explosion currentExplosion = (Explosion)Object.Instantiate (crashExplosion, this.transform.position, Quaternion.identity);
+		Explosion currentExplosion = Object.Instantiate (crashExplosion, this.transform.position, Quaternion.identity);
 			currentExplosion.transform.parent = this.transform;
 
 		mHasExploded = true;
