@@ -43,8 +43,7 @@ public class MaterialLayers : MonoBehaviour
 
 		public void ApplyMaterial(int matIndex)
 		{
-			var mat = materials[matIndex];
-			ApplyMaterial(mat);
+			ApplyMaterial(materials[matIndex]);
 		}
 
 		public void ApplyMaterial(UnityEngine.Material material)

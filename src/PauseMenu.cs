@@ -245,7 +245,7 @@ public class PauseMenu : MonoBehaviour
             {
                 TransitionManager.StartTransition((Transition transition) =>
                 {
-                    var tLevel = GameDataManager.Active.LaunchGame();
+                    GameDataManager.Active.LaunchGame();
 
                     if (transition != null)
                         transition.Continue();
