@@ -57,7 +57,7 @@ public class MeshDefinition {
     public void ReplaceStandardShader()
     {
         Shader standard = Shader.Find("Standard");
-        Shader legacyMobile = Shader.Find("Legacy Shaders/Diffuse");
+        Shader legacyDiffuse = Shader.Find("Legacy Shaders/Diffuse");
         Shader mobileDiffuse = Shader.Find("Mobile/Diffuse");
                 
         if(standard == null || mobileDiffuse == null)
@@ -73,7 +73,7 @@ public class MeshDefinition {
                 }
                 else
                 {
-                    material.shader = legacyMobile;
+                    material.shader = legacyDiffuse;
                 }
             }
         }

@@ -88,19 +88,19 @@ public class MusicLooper : MonoBehaviour {
             return -1;
         }
 
-        float num = Random.Range (0, fullProb);
+        float roll = Random.Range (0, fullProb);
 
-        float x = 0;
+        float rangeStart = 0;
         // The last clip is never tested and takes whatever range is left, which also catches
         // rounding at the top of the range.
         for (int i = 0; i < clips.Count - 1; ++i) {
-            float y = x + clips[i].probability;
+            float rangeEnd = rangeStart + clips[i].probability;
 
-            if (x <= num && y >= num) {
+            if (rangeStart <= roll && rangeEnd >= roll) {
                 return i;
             }
 
-            x = y;
+            rangeStart = rangeEnd;
         }
 
         return clips.Count - 1;
@@ -155,8 +155,7 @@ public class MusicLooper : MonoBehaviour {
             // The first clip starts on the current DSP time and the next one is queued to start as
             // this one ends, e.g. at 0 + 90 s for a 90-second clip.
             activeStartTime = AudioSettings.dspTime;
-            var clipElem = clips[activeClip];
-            var clip = clipElem.clip;
+            var clip = clips[activeClip].clip;
             sources[activeSource].clip = clip;
             sources[activeSource].PlayScheduled (activeStartTime);
             nextStartTime = activeStartTime + clip.length;
