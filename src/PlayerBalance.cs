@@ -36,11 +36,11 @@ public class PlayerBalance : IPlayerDataEntry {
 		public string GetDataString() {
 			// Packs ticks, credits and debits as three 8-byte values in platform byte order, 24
 			// bytes that base64 turns into 32 characters.
-			byte[] b = new byte[24];
-			Buffer.BlockCopy(BitConverter.GetBytes(ticks), 0, b, 0, 8);
-			Buffer.BlockCopy(BitConverter.GetBytes(credits), 0, b, 8, 8);
-			Buffer.BlockCopy(BitConverter.GetBytes(debits), 0, b, 16, 8);
-			return Convert.ToBase64String(b);
+			byte[] bytes = new byte[24];
+			Buffer.BlockCopy(BitConverter.GetBytes(ticks), 0, bytes, 0, 8);
+			Buffer.BlockCopy(BitConverter.GetBytes(credits), 0, bytes, 8, 8);
+			Buffer.BlockCopy(BitConverter.GetBytes(debits), 0, bytes, 16, 8);
+			return Convert.ToBase64String(bytes);
 		}
 	}
 

@@ -17,9 +17,9 @@ public class PlayerBalanceLabel : MonoBehaviour
     void Start()
     {
         // The subscription only stores the value; Update applies it on the main thread.
-        PlayerData.Instance.GetBalance(key).Subscribe(val =>
+        PlayerData.Instance.GetBalance(key).Subscribe(balance =>
         {
-            mNewValue = val;
+            mNewValue = balance;
         }).AddTo(this);
     }
     void Update()
