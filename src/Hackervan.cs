@@ -35,7 +35,7 @@ public class Hackervan : MonoBehaviour
 
 	public GameObject ParticleSys;
 
-	private float mNextHckPoss;
+	private float mNextHackTime;
 
 	public GameObject spawnedParticles;
 
@@ -156,35 +156,34 @@ public class Hackervan : MonoBehaviour
 			{
 				car = lane.GetNextCar(this.mCar.BahnPosition);
 			}
-			if (car != null && car.BahnPosition - this.mCar.BahnPosition - this.mCar.length / 2f <= this.maxHackingDist && this.mNextHckPoss <= Time.time)
+			if (car != null && car.BahnPosition - this.mCar.BahnPosition - this.mCar.length / 2f <= this.maxHackingDist && this.mNextHackTime <= Time.time)
 			{
 				// Marks only a new target, and only while no cue plays, so a car may be marked a
 				// few frames after it comes into range.
-				bool flag = car != this.mCarToHack && this.mNextHckPoss <= Time.time;
-				if (flag && !this.cancelEffect.isPlaying && !this.inRangeEffect.isPlaying)
+				if (car != this.mCarToHack && this.mNextHackTime <= Time.time && !this.cancelEffect.isPlaying && !this.inRangeEffect.isPlaying)
 				{
 					this.inRangeEffect.Play();
 					this.mCarToHack = car;
 					this.mPlayerCar.hasAction.Value = true;
 					if (this.spawnedGroundParticles == null)
 					{
-						this.spawnedGroundParticles = (UnityEngine.Object.Instantiate(this.GroundParticleSys) as GameObject);
+						this.spawnedGroundParticles = UnityEngine.Object.Instantiate(this.GroundParticleSys);
 					}
-					GroundEffect component = this.spawnedGroundParticles.GetComponent<GroundEffect>();
+					GroundEffect groundEffect = this.spawnedGroundParticles.GetComponent<GroundEffect>();
 					if (car.meshTransform != null)
 					{
-						Truck component2 = car.GetComponent<Truck>();
-						if (component2 != null)
+						Truck truck = car.GetComponent<Truck>();
+						if (truck != null)
 						{
 							// Trucks anchor to the tractor mesh, offset down and forward. Cars
 							// anchor just above the mesh origin.
-							component.toFollow = component2.tractorMesh;
-							component.offset = new Vector3(0f, -1.95f, 1.5f);
+							groundEffect.toFollow = truck.tractorMesh;
+							groundEffect.offset = new Vector3(0f, -1.95f, 1.5f);
 						}
 						else
 						{
-							component.toFollow = car.meshTransform;
-							component.offset = new Vector3(0f, 0.1f, 0f);
+							groundEffect.toFollow = car.meshTransform;
+							groundEffect.offset = new Vector3(0f, 0.1f, 0f);
 						}
 						this.spawnedGroundParticles.SetActive(true);
 					}
@@ -200,12 +199,12 @@ public class Hackervan : MonoBehaviour
 			this.mHackingTime += Time.deltaTime;
 			// Length is floored at 10. With a default distance of 20, a car of length 6 and a gap
 			// of 22, the target distance is 20 - 10 + 22 = 32.
-			float num = this.mCarToHack.length;
-			if (num < 10f)
+			float targetLength = this.mCarToHack.length;
+			if (targetLength < 10f)
 			{
-				num = 10f;
+				targetLength = 10f;
 			}
-			this.mPlayerCar.cameraTargetDistance = this.mDefCamDistance - num + (this.mCarToHack.BahnPosition - this.mCar.BahnPosition);
+			this.mPlayerCar.cameraTargetDistance = this.mDefCamDistance - targetLength + (this.mCarToHack.BahnPosition - this.mCar.BahnPosition);
 			// Finishes when the van is within hackingDist or time runs out, and only if DoAction
 			// set successfulHack.
 			if (this.mCarToHack.BahnPosition - this.mCar.BahnPosition - this.mCar.length / 2f <= this.hackingDist || this.mHackingTime > this.timeToHack)
@@ -272,16 +271,16 @@ public class Hackervan : MonoBehaviour
 		{
 			// The van takes the target's road position.
 			this.mCar.BahnPosition = this.mCarToHack.BahnPosition;
-			Transform transform = UnityEngine.Object.Instantiate(this.mCarToHack.meshTransform) as Transform;
+			Transform meshCopy = UnityEngine.Object.Instantiate(this.mCarToHack.meshTransform);
 			// The shadow is found by name in the copied mesh.
-			this.mCar.shadow = transform.FindChild(this.mCarToHack.shadow.name);
+			this.mCar.shadow = meshCopy.FindChild(this.mCarToHack.shadow.name);
 			UnityEngine.Object.Destroy(this.mCar.meshTransform.gameObject);
 			UnityEngine.Object.Destroy(this.mCar.body.gameObject);
 			UnityEngine.Object.Destroy(this.mCar.wheels.gameObject);
-			Car car = UnityEngine.Object.Instantiate(this.mCarToHack) as Car;
+			Car car = UnityEngine.Object.Instantiate(this.mCarToHack);
 			this.mCar.transform.position = this.mCarToHack.transform.position;
 			this.mCar.transform.rotation = this.mCarToHack.transform.rotation;
-			this.mCar.meshTransform = transform;
+			this.mCar.meshTransform = meshCopy;
 			this.mCar.carInfo = car.carInfo;
 			this.mCar.body = car.body;
 			this.mCar.body.transform.parent = this.mCar.transform;
@@ -324,20 +323,20 @@ public class Hackervan : MonoBehaviour
 			{
 				CarBoost carBoost = base.gameObject.AddComponent<CarBoost>();
 				// BoostPrefab only supplies templates. Copies are parented under the new mesh.
-				CarBoost component = this.BoostPrefab.GetComponent<CarBoost>();
-				carBoost.crashExplosion = component.crashExplosion;
-				carBoost.nitroAudio = (UnityEngine.Object.Instantiate(component.nitroAudio) as AudioSource);
+				CarBoost boostTemplate = this.BoostPrefab.GetComponent<CarBoost>();
+				carBoost.crashExplosion = boostTemplate.crashExplosion;
+				carBoost.nitroAudio = UnityEngine.Object.Instantiate(boostTemplate.nitroAudio);
 				carBoost.nitroAudio.transform.SetParent(this.mCar.meshTransform);
 				carBoost.nitroAudio.transform.localPosition = Vector3.zero;
 				carBoost.nitroAudio.transform.localRotation = Quaternion.identity;
 				// The smoke keeps the prefab's local offset, read before instantiating.
-				Vector3 localPosition = component.nitroSmoke.transform.localPosition;
-				Quaternion localRotation = component.nitroSmoke.transform.localRotation;
-				carBoost.nitroSmoke = (UnityEngine.Object.Instantiate(component.nitroSmoke) as ParticleSystem);
+				Vector3 localPosition = boostTemplate.nitroSmoke.transform.localPosition;
+				Quaternion localRotation = boostTemplate.nitroSmoke.transform.localRotation;
+				carBoost.nitroSmoke = UnityEngine.Object.Instantiate(boostTemplate.nitroSmoke);
 				carBoost.nitroSmoke.transform.SetParent(this.mCar.meshTransform);
 				carBoost.nitroSmoke.transform.localPosition = localPosition;
 				carBoost.nitroSmoke.transform.localRotation = localRotation;
-				carBoost.nitroTrail = (UnityEngine.Object.Instantiate(component.nitroTrail) as GameObject);
+				carBoost.nitroTrail = UnityEngine.Object.Instantiate(boostTemplate.nitroTrail);
 				carBoost.nitroTrail.transform.SetParent(this.mCar.meshTransform);
 				carBoost.nitroTrail.transform.localPosition = Vector3.zero;
 				carBoost.nitroTrail.transform.localRotation = Quaternion.identity;
@@ -352,93 +351,93 @@ public class Hackervan : MonoBehaviour
 		else
 		{
 			this.mCar.BahnPosition = this.mCarToHack.BahnPosition;
-			Transform transform2 = UnityEngine.Object.Instantiate(this.mCarToHack.meshTransform) as Transform;
+			Transform meshCopy = UnityEngine.Object.Instantiate(this.mCarToHack.meshTransform);
 			// Only the TractorMesh child becomes the van's mesh. The rest of the copy is destroyed
 			// a frame later.
-			Transform transform3 = transform2.FindChild("TractorMesh");
-			this.mCar.shadow = transform2.FindChild(this.mCarToHack.shadow.name);
+			Transform tractorMesh = meshCopy.FindChild("TractorMesh");
+			this.mCar.shadow = meshCopy.FindChild(this.mCarToHack.shadow.name);
 			UnityEngine.Object.Destroy(this.mCar.meshTransform.gameObject);
 			UnityEngine.Object.Destroy(this.mCar.body.gameObject);
 			UnityEngine.Object.Destroy(this.mCar.wheels.gameObject);
-			Car car2 = UnityEngine.Object.Instantiate(this.mCarToHack) as Car;
+			Car car = UnityEngine.Object.Instantiate(this.mCarToHack);
 			this.mCar.transform.position = this.mCarToHack.GetComponent<Truck>().tractor.transform.position;
 			this.mCar.transform.rotation = this.mCarToHack.GetComponent<Truck>().tractor.transform.rotation;
-			Truck component2 = car2.GetComponent<Truck>();
-			if (component2 == null)
+			Truck truck = car.GetComponent<Truck>();
+			if (truck == null)
 			{
 				Debug.Log("No Truck coomponent on Truck Object");
 				return;
 			}
-			this.mCar.meshTransform = transform3;
-			this.mCar.body = component2.tractorColliders;
+			this.mCar.meshTransform = tractorMesh;
+			this.mCar.body = truck.tractorColliders;
 			this.mCar.body.transform.parent = this.mCar.transform;
 			// Tractor parts sit 1.96 up and 3.5 back from the van's origin.
 			this.mCar.body.transform.localPosition = new Vector3(0f, 1.96f, -3.5f);
 			this.mCar.body.transform.localRotation = Quaternion.identity;
-			this.mCar.carInfo = car2.carInfo;
-			this.mCar.wheels = component2.tractorWheels;
+			this.mCar.carInfo = car.carInfo;
+			this.mCar.wheels = truck.tractorWheels;
 			this.mCar.wheels.transform.parent = this.mCar.transform;
 			this.mCar.wheels.transform.localPosition = new Vector3(0f, 1.96f, -3.5f);
 			this.mCar.wheels.transform.localRotation = Quaternion.identity;
-			this.mCar.wheelFrontLeft = car2.wheelFrontLeft;
-			this.mCar.wheelFrontRight = car2.wheelFrontRight;
-			this.mCar.wheelBackLeft = car2.wheelBackLeft;
-			this.mCar.wheelBackRight = car2.wheelBackRight;
-			this.mCar.GetComponent<Rigidbody>().mass = component2.tractor.mass;
-			this.mCar.GetComponent<Rigidbody>().drag = component2.tractor.drag;
-			this.mCar.GetComponent<Rigidbody>().angularDrag = component2.tractor.angularDrag;
+			this.mCar.wheelFrontLeft = car.wheelFrontLeft;
+			this.mCar.wheelFrontRight = car.wheelFrontRight;
+			this.mCar.wheelBackLeft = car.wheelBackLeft;
+			this.mCar.wheelBackRight = car.wheelBackRight;
+			this.mCar.GetComponent<Rigidbody>().mass = truck.tractor.mass;
+			this.mCar.GetComponent<Rigidbody>().drag = truck.tractor.drag;
+			this.mCar.GetComponent<Rigidbody>().angularDrag = truck.tractor.angularDrag;
 			// bodyProperties is updated as well, so later reads match the tractor.
-			this.mCar.bodyProperties.mass = component2.tractor.mass;
-			this.mCar.bodyProperties.drag = component2.tractor.drag;
-			this.mCar.bodyProperties.angularDrag = component2.tractor.angularDrag;
+			this.mCar.bodyProperties.mass = truck.tractor.mass;
+			this.mCar.bodyProperties.drag = truck.tractor.drag;
+			this.mCar.bodyProperties.angularDrag = truck.tractor.angularDrag;
 			base.StartCoroutine(this.WaitAndStartBody());
-			base.StartCoroutine(this.WaitAndDoTracktorHackStuff(transform2));
-			if (component2.trailer != null)
+			base.StartCoroutine(this.WaitAndDoTracktorHackStuff(meshCopy));
+			if (truck.trailer != null)
 			{
 				// Detaching with parent null keeps the trailer alive when the clone is destroyed.
 				// It gets 90% of the van's velocity and the hanger 70%, so both fall behind. It is
 				// tagged Decor for 1 s, then Car.
-				component2.trailerMesh.transform.parent = component2.trailer.transform;
-				component2.trailer.transform.parent = null;
-				component2.trailer.GetComponent<CarBodyDelegate>().enabled = false;
-				component2.trailer.isKinematic = false;
-				component2.trailer.velocity = this.mCar.Velocity * 0.9f;
-				Hackervan.SetLayerRecursively(component2.trailer.gameObject, 0);
-				Hackervan.SetTagRecursively(component2.trailer.gameObject, "Decor");
-				base.StartCoroutine(Hackervan.WaitAndSetTag(1f, component2.trailer.gameObject, "Car"));
-				component2.trailer.BroadcastMessage("OnCrashed", this.mCar, SendMessageOptions.DontRequireReceiver);
-				component2.trailer = null;
-				component2.trailerColliders = null;
-				component2.trailerMesh = null;
-				component2.trailerWheels = null;
+				truck.trailerMesh.transform.parent = truck.trailer.transform;
+				truck.trailer.transform.parent = null;
+				truck.trailer.GetComponent<CarBodyDelegate>().enabled = false;
+				truck.trailer.isKinematic = false;
+				truck.trailer.velocity = this.mCar.Velocity * 0.9f;
+				Hackervan.SetLayerRecursively(truck.trailer.gameObject, 0);
+				Hackervan.SetTagRecursively(truck.trailer.gameObject, "Decor");
+				base.StartCoroutine(Hackervan.WaitAndSetTag(1f, truck.trailer.gameObject, "Car"));
+				truck.trailer.BroadcastMessage("OnCrashed", this.mCar, SendMessageOptions.DontRequireReceiver);
+				truck.trailer = null;
+				truck.trailerColliders = null;
+				truck.trailerMesh = null;
+				truck.trailerWheels = null;
 			}
-			if (component2.hanger != null)
+			if (truck.hanger != null)
 			{
-				component2.hangerMesh.transform.parent = component2.hanger.transform;
-				component2.hanger.transform.parent = null;
-				component2.hanger.GetComponent<CarBodyDelegate>().enabled = false;
-				component2.hanger.isKinematic = false;
-				component2.hanger.velocity = this.mCar.Velocity * 0.7f;
-				Hackervan.SetLayerRecursively(component2.hanger.gameObject, 0);
-				Hackervan.SetTagRecursively(component2.hanger.gameObject, "Decor");
-				base.StartCoroutine(Hackervan.WaitAndSetTag(1f, component2.hanger.gameObject, "Car"));
-				component2.hanger = null;
-				component2.hangerColliders = null;
-				component2.hangerConnector = null;
-				component2.hangerMesh = null;
-				component2.hangerShadow = null;
-				component2.hangerWheels = null;
+				truck.hangerMesh.transform.parent = truck.hanger.transform;
+				truck.hanger.transform.parent = null;
+				truck.hanger.GetComponent<CarBodyDelegate>().enabled = false;
+				truck.hanger.isKinematic = false;
+				truck.hanger.velocity = this.mCar.Velocity * 0.7f;
+				Hackervan.SetLayerRecursively(truck.hanger.gameObject, 0);
+				Hackervan.SetTagRecursively(truck.hanger.gameObject, "Decor");
+				base.StartCoroutine(Hackervan.WaitAndSetTag(1f, truck.hanger.gameObject, "Car"));
+				truck.hanger = null;
+				truck.hangerColliders = null;
+				truck.hangerConnector = null;
+				truck.hangerMesh = null;
+				truck.hangerShadow = null;
+				truck.hangerWheels = null;
 			}
-			UnityEngine.Object.DestroyImmediate(car2.gameObject);
+			UnityEngine.Object.DestroyImmediate(car.gameObject);
 			this.mCarToHack.RemoveLaneEntry();
 			this.mCarToHack.DespawnCar();
 		}
 		// Camera distance is the negative flat distance from the camera to the car, with height
 		// ignored.
-		Vector3 position = Autobahn.Instance.cameraObj.transform.position;
-		position.y = 0f;
-		float magnitude = (this.mCar.transform.position - position).magnitude;
-		this.mPlayerCar.cameraDistance = -magnitude;
+		Vector3 cameraPosition = Autobahn.Instance.cameraObj.transform.position;
+		cameraPosition.y = 0f;
+		float flatDistance = (this.mCar.transform.position - cameraPosition).magnitude;
+		this.mPlayerCar.cameraDistance = -flatDistance;
 		this.HasHacked = true;
 		this.mHackingInProgress = false;
 		this.progressEffect.Stop();
@@ -509,7 +508,7 @@ public class Hackervan : MonoBehaviour
 		{
 			return;
 		}
-		if (this.mNextHckPoss > Time.time)
+		if (this.mNextHackTime > Time.time)
 		{
 			UnityEngine.Debug.Log("Hacking on CD");
 			return;
@@ -526,8 +525,8 @@ public class Hackervan : MonoBehaviour
 			this.mCarToHack = car;
 			this.mHackingInProgress = true;
 			this.progressEffect.Play();
-			this.mNextHckPoss = Time.time + this.timeToHack;
-			this.spawnedParticles = (UnityEngine.Object.Instantiate(this.ParticleSys) as GameObject);
+			this.mNextHackTime = Time.time + this.timeToHack;
+			this.spawnedParticles = UnityEngine.Object.Instantiate(this.ParticleSys);
 			if (car.GetComponent<Truck>() == null)
 			{
 				this.spawnedParticles.transform.SetParent(car.meshTransform);
