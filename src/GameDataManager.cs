@@ -191,12 +191,12 @@ public class GameDataManager : SingletonDataObject< GameDataManager >
     
     void ClearPools()
     {
-        SpawnPools o = SpawnPools.Active;
+        SpawnPools activePools = SpawnPools.Active;
         
         if(SpawnPools.Active != null)
         {
             // Clear all referenced pools before destroying the global object
-            SpawnPool[] pools = o.GetComponentsInChildren<SpawnPool>();
+            SpawnPool[] pools = activePools.GetComponentsInChildren<SpawnPool>();
             foreach(SpawnPool p in pools)
             {
                 p.DespawnAll();

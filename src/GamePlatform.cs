@@ -9,11 +9,7 @@ public class GamePlatform
     {
         get
         {
-            bool isTv = false;
-            
-            isTv = BundleVersionBindings.IsDeviceTV;
-            
-            return isTv;
+            return BundleVersionBindings.IsDeviceTV;
         }
     }
 
@@ -30,8 +26,7 @@ public class GamePlatform
         get
         {
             // Always false here, whatever the device.
-            bool isTv = false;
-            return isTv;
+            return false;
         }
     }
 
@@ -39,9 +34,7 @@ public class GamePlatform
     {
         get
         {
-            bool hasKeyInput = false;
-            hasKeyInput = BundleVersionBindings.IsDeviceTV;
-            return hasKeyInput;
+            return BundleVersionBindings.IsDeviceTV;
         }
     }
 }

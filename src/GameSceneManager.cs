@@ -146,13 +146,13 @@ public class GameSceneManager : MonoBehaviour
 		initialLock.Lock();
 
 		// Events for game start
-		SceneManager kSceneManager = GetComponent<SceneManager>();
+		SceneManager sceneManager = GetComponent<SceneManager>();
 		if (m_TriggerStart)
-			kSceneManager.DelayFirstFrame(true);
+			sceneManager.DelayFirstFrame(true);
 		// The initial lock holds time until the scene manager's first frame has passed. When
 		// m_TriggerStart is set, that frame is delayed until WaitAndTriggerStart releases it, one
 		// frame after the state becomes Playing.
-		kSceneManager.AfterFirstFrame.Subscribe(_ => {
+		sceneManager.AfterFirstFrame.Subscribe(_ => {
 			initialLock.Unlock();
             if (m_PlayingMixer != null)
                 m_PlayingMixer.TransitionTo(m_MixerFadeTime);
@@ -368,7 +368,7 @@ public class GameSceneManager : MonoBehaviour
                 selection.configuration.AddToEventParams(gameArgs);
 
             } else {
-                playerCar = Instantiate(overwritePrefab, carPos, carRot) as PlayerCar;
+                playerCar = Instantiate(overwritePrefab, carPos, carRot);
             }
             
 			// Car makes itself active on enable
@@ -392,7 +392,6 @@ public class GameSceneManager : MonoBehaviour
 	{
 		yield return null;
 
-		SceneManager sceneManager = GetComponent<SceneManager>();
 		GetComponent<SceneManager>().DelayFirstFrame(false);
 	}
 
