@@ -39,7 +39,7 @@ public class Explosion : MonoBehaviour
 	/// </summary>
 	public void ExplodeAt(Vector3 position, float scale)
 	{
-		Explosion copy = (Explosion) Instantiate(this, position, Quaternion.identity);
+		Explosion copy = Instantiate(this, position, Quaternion.identity);
 		copy.mScale = scale;
 		copy.mExploded = false;
 		copy.transform.localScale = transform.localScale * scale;

@@ -159,7 +159,7 @@ public class FPS : MonoBehaviour {
             if (Time.timeScale > 0.0f)
             {
                 // Skipped when timeScale is zero, so a paused game adds nothing to the history.
-                float fps = accum / (float)frames;
+                float fps = accum / frames;
 
                 // Exponential smoothing where each new reading weighs 10%, e.g. 30 old and 50 new
                 // give 32.
@@ -226,8 +226,7 @@ public class FPS : MonoBehaviour {
 
                 if (mGuiText != null && mGuiText.enabled )
                 {
-                    string format = System.String.Format("{0:F2} FPS", fps);
-                    mGuiText.text = format;
+                    mGuiText.text = System.String.Format("{0:F2} FPS", fps);
                     // Text colour thresholds: below 10 red, below 28 yellow, otherwise green.
                     if (fps < 10)
                         mGuiText.material.color = Color.red;

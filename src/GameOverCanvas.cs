@@ -324,7 +324,7 @@ public class GameOverCanvas : MonoBehaviour
 
         int maxHeight = texture.height;
 
-        int newHeight = Mathf.RoundToInt((float)texture.width / 16.0f * 9.0f);
+        int newHeight = Mathf.RoundToInt(texture.width / 16.0f * 9.0f);
         if (newHeight == 0)
             return;
 

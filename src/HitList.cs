@@ -77,8 +77,7 @@ public class HitList : MonoBehaviour {
 			{
 				// Only the Text reference is used, so writing through this struct copy still
 				// changes the shown label.
-				HitListElement e = mList[i];
-				e.text.text = value.ToString();
+				existing.text.text = value.ToString();
 				return;
 			}
 		}
