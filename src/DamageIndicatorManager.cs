@@ -39,8 +39,8 @@ public class DamageIndicatorManager : ObjectPool<DamageIndicatorManager> {
 		textMeshObj.ShadowColor = new Color(0.0f,0.0f,0.0f,196/256.0f);
 		textMeshObj.ShadowDistance = new Vector3(0.0f,-1.0f,0.0f);
 		
-		GameDataManager GD = SingletonDataObject<GameDataManager>.Active;
-		textMeshObj.FontType = GD.DamageFont;
+		GameDataManager gameData = SingletonDataObject<GameDataManager>.Active;
+		textMeshObj.FontType = gameData.DamageFont;
 		textMeshObj.Text = string.Empty;
 		
 		DamageIndicator damageIndicatorObj = newInstanceObj.AddComponent<DamageIndicator>();

@@ -73,9 +73,9 @@ public class GameVars
 			char[] chars = Encoding.UTF8.GetChars(msZipBuffer, 0, dataSize);
 			if (chars.Length > 2)
 			{
-				string s = new string(chars, 0, chars.Length);
-				string s1 = s.Substring(1, s.Length - 2);
-				serializedData = s1.ToCharArray();
+				string text = new string(chars, 0, chars.Length);
+				string inner = text.Substring(1, text.Length - 2);
+				serializedData = inner.ToCharArray();
 			}
 		}
 
@@ -126,14 +126,14 @@ public class GameVars
 			string hash = null;
 			byte[] bin = null;
 			int offset = 0;
-	        Hashtable block = null;
-	        while ((block = LoadFromBuffer(fileData, ref offset, out hash, out bin)) != null)
+	        Hashtable data = null;
+	        while ((data = LoadFromBuffer(fileData, ref offset, out hash, out bin)) != null)
 	        {
-				VarBlock data = new VarBlock();
-				data.data = block;
-				data.hash = hash;
-				data.bytes = bin;
-				msData.Add(data);
+				VarBlock block = new VarBlock();
+				block.data = data;
+				block.hash = hash;
+				block.bytes = bin;
+				msData.Add(block);
 	        }
 	        return true;
 		}
@@ -218,7 +218,7 @@ public class GameVars
 			finally
 			{
 				if (stream != null)
-					((IDisposable)stream).Dispose();
+					stream.Dispose();
 			}
 			return true;
 		}
@@ -248,11 +248,11 @@ public class GameVars
 	public static string GetString(string key, string defaultValue = null)
 	{
 		// Non-string values also yield defaultValue.
-		string obj = GetObject(key) as string;
-		if (obj == null)
+		string value = GetObject(key) as string;
+		if (value == null)
 		{
 			return defaultValue;
 		}
-		return obj;
+		return value;
 	}
 }

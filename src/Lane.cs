@@ -432,21 +432,21 @@ public class Lane
 		CarEntry entry = mEntries.First;
 		while (entry != null)
 		{
-			Car tmp = entry.Car;
+			Car car = entry.Car;
 			// A car whose lane change entry is this entry is skipped, so it is listed only once.
-			if (object.ReferenceEquals(tmp.ChangingEntry, entry))
-				tmp = null;
+			if (object.ReferenceEquals(car.ChangingEntry, entry))
+				car = null;
 			
 			// Advance before any use of the car so the walk holds even if the list is touched.
 			entry = entry.Next;
 			
-			if (tmp != null)
+			if (car != null)
 			{
 				if (idx >= carCount)
-					carList.Add(tmp);
+					carList.Add(car);
 				else
 				{
-					carList[idx] = tmp;
+					carList[idx] = car;
 				}
 				++idx;
 			}
