@@ -41,15 +41,15 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 						// When changes to actual cars crashed occur in the PlayerCar
 						pc.ActualCarsCrashedChanged
 							.Subscribe(acc => {
-								var num = 0;
+								var sportCarsCrashed = 0;
 								for (var i = 0; i < acc.Count; i++) {
 									// Only crashes into car types listed in sportcars add to the
 									// total.
 									if (Array.Exists(AchievementConstants.sportcars, element => element == acc[i].type)) {
-										num += (int)acc[i].num;
+										sportCarsCrashed += (int)acc[i].num;
 									}
 								}
-								if (num >= AchievementConstants.SpeedTrap) UnlockAchievement("SpeedTrap");
+								if (sportCarsCrashed >= AchievementConstants.SpeedTrap) UnlockAchievement("SpeedTrap");
 							})
 							.AddTo(pc);
 
@@ -115,16 +115,16 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 					.AddTo(gsm);
 
 				PlayerData.Instance.numCarsUnderwater.Total
-					.Subscribe(ncuw => { ProgressAchievement("RisingWaterLevels", (float)ncuw / (float)AchievementConstants.RisingWaterLevels); })
+					.Subscribe(ncuw => { ProgressAchievement("RisingWaterLevels", (float)ncuw / AchievementConstants.RisingWaterLevels); })
 					.AddTo(gsm);
 				PlayerData.Instance.numWoodTrucks.Total
-					.Subscribe(nwt => { ProgressAchievement("SafeTheForest", (float)nwt / (float)AchievementConstants.SafeTheForest); })
+					.Subscribe(nwt => { ProgressAchievement("SafeTheForest", (float)nwt / AchievementConstants.SafeTheForest); })
 					.AddTo(gsm);
 				PlayerData.Instance.ConesCollected.Total
 					.Subscribe(cc => {
-						ProgressAchievement("IceCream1", (float)cc / (float)AchievementConstants.IceCones1);
-						ProgressAchievement("IceCream2", (float)cc / (float)AchievementConstants.IceCones2);
-						ProgressAchievement("IceCream3", (float)cc / (float)AchievementConstants.IceCones3);
+						ProgressAchievement("IceCream1", (float)cc / AchievementConstants.IceCones1);
+						ProgressAchievement("IceCream2", (float)cc / AchievementConstants.IceCones2);
+						ProgressAchievement("IceCream3", (float)cc / AchievementConstants.IceCones3);
 					})
 					.AddTo(gsm);
 			})
@@ -150,13 +150,13 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 				}
 			}
 		}
-		float tcv = PlayerData.Instance.TotalCrashValue.TotalValue;
+		float totalCrashValue = PlayerData.Instance.TotalCrashValue.TotalValue;
 
-		ProgressAchievement("Vandal1", tcv / AchievementConstants.Vandal1);
-		ProgressAchievement("Vandal2", tcv / AchievementConstants.Vandal2);
-		ProgressAchievement("Vandal3", tcv / AchievementConstants.Vandal3);
-		ProgressAchievement("Vandal4", tcv / AchievementConstants.Vandal4);
-		ProgressAchievement("Vandal5", tcv / AchievementConstants.Vandal5);
+		ProgressAchievement("Vandal1", totalCrashValue / AchievementConstants.Vandal1);
+		ProgressAchievement("Vandal2", totalCrashValue / AchievementConstants.Vandal2);
+		ProgressAchievement("Vandal3", totalCrashValue / AchievementConstants.Vandal3);
+		ProgressAchievement("Vandal4", totalCrashValue / AchievementConstants.Vandal4);
+		ProgressAchievement("Vandal5", totalCrashValue / AchievementConstants.Vandal5);
 
 		// Lane 0 at game over in classic tank mode counts.
 		if (PlayerCar.active.car.classicTankMode && PlayerCar.active.car.Lane == 0) UnlockAchievement("TankSmart");
@@ -196,20 +196,20 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 	public static void UnlockAchievement(string name) {
 		// An already-saved unlock is a no-op and awards no coins twice.
 		if (PlayerData.Instance.AchUnlocks.ContainsEntry(name)) return;
-		string title, displayName;
-		GetTitle(name, out displayName, out title);
-		// Matches on the tier-less display name, so after one tier of a family is recorded this
+		string title, familyName;
+		GetTitle(name, out familyName, out title);
+		// Matches on the tier-less family name, so after one tier of a family is recorded this
 		// round, later tiers of that family return here until EmptyAchList clears the list. For
 		// example, after "SmashUp1", "SmashUp2" is skipped because "SmashUp1" contains "SmashUp".
-		if (mUnLocksThisRound.FirstOrDefault(s => s.Contains(displayName)) != null) return;
-		Debug.Log("Name: " + displayName + "; Title: " + title);
+		if (mUnLocksThisRound.FirstOrDefault(s => s.Contains(familyName)) != null) return;
+		Debug.Log("Name: " + familyName + "; Title: " + title);
 
 		// Added before the lookup below, so a name missing from mAchievements still counts toward
 		// CoinsQueued, though it is neither saved nor announced.
 		mUnLocksThisRound.Add(name);
 		var nextAch = string.Empty;
 		if (mAchievements.GetString(name) != null) {
-			var num = GiveCoins(name);
+			var coins = GiveCoins(name);
 			PlayerData.Instance.AchUnlocks.AddEntry(name);
 
 			// Check for more unlocks
@@ -270,10 +270,10 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 	}
 
 	public static int GiveCoins(string name) {
-		object c;
-		if (mCoins.TryGetValue(name, out c)) {
+		object coins;
+		if (mCoins.TryGetValue(name, out coins)) {
 			// The stored value must be a boxed int, or this cast throws.
-			return (int)c;
+			return (int)coins;
 		}
 		return 0;
 	}
@@ -294,11 +294,11 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 
 	public long CoinsQueued {
 		get {
-			long num = 0;
+			long coins = 0;
 			for (var i = 0; i < mUnLocksThisRound.Count; i++) {
-				num += GiveCoins(mUnLocksThisRound[i]);
+				coins += GiveCoins(mUnLocksThisRound[i]);
 			}
-			return num;
+			return coins;
 		}
 	}
 
@@ -322,62 +322,62 @@ public class AchievementManager : SingletonObject<AchievementManager> {
 
 	public static int GetNumHidden() {
 		LoadFromVault();
-		var num = 0;
+		var count = 0;
 		var lastAch = String.Empty;
 		for (var i = 0; i < hiddenAchs.Count; i++) {
 			var ach = (string)hiddenAchs[i];
 			// Stripping the tier digits makes all tiers of a family count once. This holds only
 			// while a family's entries sit next to each other in hiddenAchs.
 			ach = ach.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
-			if (ach != lastAch) num += 1;
+			if (ach != lastAch) count += 1;
 			lastAch = ach;
 		}
-		return num;
+		return count;
 	}
 
 	public static List<string> GetHiddenAchievements() {
 		LoadFromVault();
-		var num = new List<string>();
+		var families = new List<string>();
 		var lastAch = String.Empty;
 		for (var i = 0; i < hiddenAchs.Count; i++) {
 			var ach = (string)hiddenAchs[i];
 			ach = ach.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
-			if (ach != lastAch) num.Add(ach);
+			if (ach != lastAch) families.Add(ach);
 			lastAch = ach;
 		}
-		return num;
+		return families;
 	}
 
 	public static void GetTitle(string ach, out string name, out string title) {
-		string t, d;
+		string localizedTitle, familyName;
 		// Throws on an empty name. A final digit other than 1 to 4 is shown as "V".
 		if (char.IsDigit(ach, ach.Length - 1)) {
-			d = ach.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
-			var c = ach.Substring(ach.Length - 1, 1);
-			if (c == "1") {
-				c = "I";
+			familyName = ach.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+			var tier = ach.Substring(ach.Length - 1, 1);
+			if (tier == "1") {
+				tier = "I";
 			}
-			else if (c == "2") {
-				c = "II";
+			else if (tier == "2") {
+				tier = "II";
 			}
-			else if (c == "3") {
-				c = "III";
+			else if (tier == "3") {
+				tier = "III";
 			}
-			else if (c == "4") {
-				c = "IV";
+			else if (tier == "4") {
+				tier = "IV";
 			}
 			else {
-				c = "V";
+				tier = "V";
 			}
 			// The localized title is a format string that takes the roman tier as {0}.
-			t = string.Format(LocalizationExtension.l(d + "_Title", "Achievements"), c);
+			localizedTitle = string.Format(LocalizationExtension.l(familyName + "_Title", "Achievements"), tier);
 		}
 		else {
-			d = ach;
-			t = LocalizationExtension.l(d + "_Title", "Achievements");
+			familyName = ach;
+			localizedTitle = LocalizationExtension.l(familyName + "_Title", "Achievements");
 		}
-		title = t;
-		name = d;
+		title = localizedTitle;
+		name = familyName;
 	}
 
 	public static float GetProgress(string name) {
