@@ -36,12 +36,12 @@ public class AchievementPanel : MonoBehaviour
 			mLastSprite = null;
 		}
 
-		Sprite tmp = Resources.Load<Sprite>("Badges/Large/" + name);
+		Sprite sprite = Resources.Load<Sprite>("Badges/Large/" + name);
 		// Caches even a null result, but with a null sprite the cache check is skipped, so a
 		// missing badge is looked up again on every call.
-		mLastSprite = tmp;
+		mLastSprite = sprite;
 		mLastAchievement = name;
-		return tmp;
+		return sprite;
 	}
 
     //-------------------------------------------------------------------------------
@@ -70,8 +70,8 @@ public class AchievementPanel : MonoBehaviour
         }
 
 		string title;
-		string howCatched;
-		AchievementManager.GetTitle(name, out howCatched, out title);
+		string familyName;
+		AchievementManager.GetTitle(name, out familyName, out title);
 
 		titleLabel1.text = title;
 		titleLabel2.text = title;

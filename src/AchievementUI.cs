@@ -106,24 +106,24 @@ public class AchievementUI : MonoBehaviour {
 
 		foreach (string ach in earned) {
 			object variable = null;
+			string familyName;
 			string title;
-			string desc;
 			string description;
-			AchievementManager.GetTitle (ach, out title, out desc);
+			AchievementManager.GetTitle (ach, out familyName, out title);
 			if (variables.TryGetValue (ach, out variable)) {
 				// Skips a tiered entry when the next tier is also earned, so only the highest tier
-				// is listed. The tier is the last character of the id, e.g. "Vandal2" checks title
-				// + 3. The check only runs when the title differs from the id, and it assumes the
-				// id ends in a digit, else int.Parse throws.
-				if(title != ach && PlayerData.Instance.AchUnlocks.ContainsEntry(title + (int.Parse(ach.Substring(ach.Length - 1, 1)) + 1))){
+				// is listed. The tier is the last character of the id, e.g. "Vandal2" checks
+				// familyName + 3. The check only runs when the family name differs from the id,
+				// and it assumes the id ends in a digit, else int.Parse throws.
+				if(familyName != ach && PlayerData.Instance.AchUnlocks.ContainsEntry(familyName + (int.Parse(ach.Substring(ach.Length - 1, 1)) + 1))){
 					continue;
 				}
-				description = string.Format (LocalizationExtension.l (title + "_Description", "Achievements"), variable);
+				description = string.Format (LocalizationExtension.l (familyName + "_Description", "Achievements"), variable);
 			} else {
-				if(title != ach && PlayerData.Instance.AchUnlocks.ContainsEntry(title + (int.Parse(ach.Substring(ach.Length - 1, 1)) + 1))){
+				if(familyName != ach && PlayerData.Instance.AchUnlocks.ContainsEntry(familyName + (int.Parse(ach.Substring(ach.Length - 1, 1)) + 1))){
 					continue;
 				}
-				description = LocalizationExtension.l (title + "_Description", "Achievements");
+				description = LocalizationExtension.l (familyName + "_Description", "Achievements");
 			}
 			
 			GameObject ob = Instantiate (AchievementUnLockedPrefab);
@@ -132,7 +132,7 @@ public class AchievementUI : MonoBehaviour {
 			ob.GetComponent<RectTransform> ().anchoredPosition3D = Vector3.zero;
 			AchievementUIElement unlock = ob.GetComponent<AchievementUIElement>();
 			if (unlock != null){
-				unlock.setTitleAndText(desc, description);
+				unlock.setTitleAndText(title, description);
 				unlock.setHeight();
 				unlock.achUI = this;
 				unlock.panelTop = panelTop;
@@ -160,14 +160,14 @@ public class AchievementUI : MonoBehaviour {
 			// lower tiers that were skipped there.
 			if (!earned.Contains (ach)) {
 				object variable = null;
+				string familyName;
 				string title;
-				string desc;
 				string description;
-				AchievementManager.GetTitle (ach, out title, out desc);
+				AchievementManager.GetTitle (ach, out familyName, out title);
 				if (variables.TryGetValue (ach, out variable)) {
-					description = string.Format (LocalizationExtension.l (title + "_Description", "Achievements"), variable);
+					description = string.Format (LocalizationExtension.l (familyName + "_Description", "Achievements"), variable);
 				} else {
-					description = LocalizationExtension.l (title + "_Description", "Achievements");
+					description = LocalizationExtension.l (familyName + "_Description", "Achievements");
 				}
 				// Stored progress is passed to setCoins as a percentage.
 				long progress = PlayerData.Instance.GetLongProperty ("AchProgress." + ach).Value;
@@ -178,7 +178,7 @@ public class AchievementUI : MonoBehaviour {
 				ob.GetComponent<RectTransform> ().anchoredPosition3D = Vector3.zero;
 				AchievementUIElement locked = ob.GetComponent<AchievementUIElement>();
 				if (locked != null) {
-					locked.setTitleAndText (desc, description);
+					locked.setTitleAndText (title, description);
 					locked.setCoins (AchievementManager.GiveCoins (ach), progress);
 					locked.setHeight ();
 					locked.achUI = this;
@@ -199,7 +199,7 @@ public class AchievementUI : MonoBehaviour {
 			}
 		}
 		foreach (string ach in hidden) {
-			string desc = LocalizationExtension.l ("Hidden_Title", "Achievements");
+			string title = LocalizationExtension.l ("Hidden_Title", "Achievements");
 			string description;
 			// Ranks the id by its position in AchievementsToCars. The checks run from the last car
 			// marker back to the first, so each id falls under the nearest marker before it. An id
@@ -244,7 +244,7 @@ public class AchievementUI : MonoBehaviour {
 				Debug.LogError (ach + " doesn't have a button");
 			}
 			if (locked != null) {
-				locked.setTitleAndText (desc, description);
+				locked.setTitleAndText (title, description);
 				locked.setHeight();
 				locked.achUI = this;
 				locked.panelTop = panelTop;
