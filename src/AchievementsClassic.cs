@@ -17,7 +17,7 @@ public class AchievementsClassic
     /// Utils.CreateDictionary takes alternating key and value arguments, so every key must be
     /// followed by its value. The ids are entered here per platform.
     /// </summary>
-    public static readonly Dictionary<string,object> Achievements = (Dictionary<string,object>)Utils.CreateDictionary(
+    public static readonly Dictionary<string,object> Achievements = Utils.CreateDictionary(
         #region Achievements
         "Vandal1", "YOUR_ACHIEVEMENT_ID_VANDAL1",
         "Vandal2", "YOUR_ACHIEVEMENT_ID_VANDAL2",
@@ -64,7 +64,7 @@ public class AchievementsClassic
     /// Coin rewards use the same keys as Achievements. Tiered series rise 500, 1000, 2500, 5000,
     /// 10000, while JollyJumper starts lower at 250.
     /// </summary>
-    public static readonly Dictionary<string,object> Coins = (Dictionary<string,object>)Utils.CreateDictionary(
+    public static readonly Dictionary<string,object> Coins = Utils.CreateDictionary(
         #region Coins
         "Vandal1", 500,
         "Vandal2", 1000,
