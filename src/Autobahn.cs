@@ -65,7 +65,7 @@ public class Autobahn : MonoBehaviour
 	private float mNextCoin = 50f;
 	private float mNextCone = 70f;
 	private int mCoinLaneSign = 1;
-	private int mCoinLaneSign2 = 1;
+	private int mPrevCoinLaneSign = 1;
 	private int mLastCoinLane;
 
 	private float mCollectableDistributionFact = 1f;
@@ -514,8 +514,8 @@ public class Autobahn : MonoBehaviour
 					mCoinLaneSign = 0;
 				else if (mRoadTypeCounter == 11)
 				{
-					mCoinLaneSign = -mCoinLaneSign2;
-					mCoinLaneSign2 = mCoinLaneSign;
+					mCoinLaneSign = -mPrevCoinLaneSign;
+					mPrevCoinLaneSign = mCoinLaneSign;
 				}
 			}
 
@@ -634,8 +634,8 @@ public class Autobahn : MonoBehaviour
 						mCoinLaneSign = 0;
 					else if (mRoadTypeCounter == roadLength - switchCounter)
 					{
-						mCoinLaneSign = -mCoinLaneSign2;
-						mCoinLaneSign2 = mCoinLaneSign;
+						mCoinLaneSign = -mPrevCoinLaneSign;
+						mPrevCoinLaneSign = mCoinLaneSign;
 					}
 				}
 
@@ -655,8 +655,8 @@ public class Autobahn : MonoBehaviour
 					// do not stay at 0.
 					if (mCoinLaneSign == 0)
 					{
-						mCoinLaneSign = -mCoinLaneSign2;
-						mCoinLaneSign2 = mCoinLaneSign;
+						mCoinLaneSign = -mPrevCoinLaneSign;
+						mPrevCoinLaneSign = mCoinLaneSign;
 					}
 
 					var obj = AppendPart(partOpenToBase, 15f, 0f);
@@ -790,11 +790,11 @@ public class Autobahn : MonoBehaviour
 	void UpdateCars()
 	{
 		var delta = Time.fixedDeltaTime;
-		int cn = 0;
+		int carCount = 0;
 		for (int i = 0; i < mLanes.Length; i++)
-			cn = mLanes[i].UpdateCars(delta, mCarList, cn);
+			carCount = mLanes[i].UpdateCars(delta, mCarList, carCount);
 
-		for (int c = 0; c < cn; c++)
+		for (int c = 0; c < carCount; c++)
 		{
 			var car = mCarList[c];
 			mCarList[c] = null;
@@ -830,8 +830,8 @@ public class Autobahn : MonoBehaviour
 		if (car != null && car.AutobahnPart != null)
 		{
 			bpScored = car.ScoredBahnPosition;
-			float f;
-			bp = car.AutobahnPart.GetBahnPosition(car.transform.position, out f);
+			float relX;
+			bp = car.AutobahnPart.GetBahnPosition(car.transform.position, out relX);
 		}
 
 		if (minPartStart < maxPartEnd)
@@ -1191,7 +1191,7 @@ public class Autobahn : MonoBehaviour
 
 	GameObject AppendEditorObject(Transform baseObj, Vector3 pos, Quaternion rot)
 	{
-		var t = (GameObject) Instantiate(baseObj.gameObject, pos, rot);
+		var t = Instantiate(baseObj.gameObject, pos, rot);
 		t.transform.parent = this.transform;
 		t.name = "Road" + mChildObjectId.ToString("D3");
 		mChildObjectId++;
@@ -1399,7 +1399,7 @@ public class Autobahn : MonoBehaviour
 		{
 			if (partBaseStretched == null)
 				return;
-			mStretchedPart = ((GameObject) Instantiate(partBaseStretched.gameObject, pos, rot)).transform;
+			mStretchedPart = Instantiate(partBaseStretched.gameObject, pos, rot).transform;
 		}
 		else
 		{
@@ -1426,7 +1426,7 @@ public class Autobahn : MonoBehaviour
 		{
 			if (partBaseStretched == null)
 				return;
-			mStretchedPartBack = ((GameObject) Instantiate(partBaseStretched.gameObject, pos, rot)).transform;
+			mStretchedPartBack = Instantiate(partBaseStretched.gameObject, pos, rot).transform;
 		}
 		else
 		{
@@ -1729,8 +1729,8 @@ public class Autobahn : MonoBehaviour
 
 			if (mActiveCarAvatar == null || !mActiveCarAvatar.Active)
 			{
-				var c2 = c.GetComponent<CarAvatar>();
-				if (c2 != null)
+				var avatar = c.GetComponent<CarAvatar>();
+				if (avatar != null)
 				{
 					if (spawnCarOnSideWithCollectables)
 					{
@@ -1738,8 +1738,8 @@ public class Autobahn : MonoBehaviour
 						var pickRand = UnityEngine.Random.value;
 						if (pickRand < chance)
 						{
-							c2.SetProfile(mFriendSet[UnityEngine.Random.Range(0, mFriendSet.Count)]);
-							mActiveCarAvatar = c2;
+							avatar.SetProfile(mFriendSet[UnityEngine.Random.Range(0, mFriendSet.Count)]);
+							mActiveCarAvatar = avatar;
 						}
 					}
 				}
@@ -1920,8 +1920,8 @@ public class Autobahn : MonoBehaviour
 		if (mPlayerCar == null)
 			return;
 
-		var scarPrefab = MainMenu.Instance.GetCarPrefab(null, false);
-		var obj = (GameObject) Instantiate(scarPrefab.gameObject, new Vector3(0, 1000, 0), Quaternion.identity);
+		var carPrefab = MainMenu.Instance.GetCarPrefab(null, false);
+		var obj = Instantiate(carPrefab.gameObject, objectSpawnPos, Quaternion.identity);
 		var testCar = obj.GetComponent<Car>();
 		testCar.Init(this, null, mPlayerCar.BahnPosition + 100.0f, mPlayerCar.Lane, mPlayerCar.speed, true);
 	}
