@@ -49,14 +49,14 @@ public class AutobahnCamera : MonoBehaviour {
 				float y = cameraTransform.position.y;
 				// The camera trails the pivot along the road by cameraBahnOffset (here 20 units
 				// behind), so on a curve it sits on the arc rather than straight behind.
-				float pos2 = bahnPosition + cameraBahnOffset;
-				AutobahnPart part2 = m_Autobahn.GetPart(pos2, m_AutobahnPart);
+				float cameraBahnPosition = bahnPosition + cameraBahnOffset;
+				AutobahnPart cameraPart = m_Autobahn.GetPart(cameraBahnPosition, m_AutobahnPart);
 				// Falls back to the current part when the offset position lies outside any known
 				// part; GetCarPosition then extrapolates along that part.
-				if(part2 == null) {
-					part2 = m_AutobahnPart;
+				if(cameraPart == null) {
+					cameraPart = m_AutobahnPart;
 				}
-				Vector3 camPos = part2.GetCarPosition(pos2, 0f);
+				Vector3 camPos = cameraPart.GetCarPosition(cameraBahnPosition, 0f);
 				// Keeps the camera's authored height; only x and z follow the road.
 				camPos.y = y;
 				cameraTransform.position = camPos;

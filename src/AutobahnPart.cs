@@ -299,10 +299,10 @@ public class AutobahnPart : ISimpleReusable
         worldPos.y += vOff;
         Quaternion rot = GetCarRotation(pos);
 
-        TextMesh m = PoolManager.Pools["Text"].Spawn(prefab.transform, worldPos, rot).GetComponent<TextMesh>();
-        m.text = text;
+        TextMesh mesh = PoolManager.Pools["Text"].Spawn(prefab.transform, worldPos, rot).GetComponent<TextMesh>();
+        mesh.text = text;
 
-        return m;
+        return mesh;
     }
 
     public void UpdateText(TextMesh mesh, float pos, float lane, float vOff)
