@@ -318,10 +318,10 @@ public class ATVRemoteInputModule : PointerInputModule
 
 		// Tilt reaches the sprite only when the selected object has a TiltableSprite, and it gets
 		// the tilt before x is flipped.
-		TiltableSprite tS = eventSystem.currentSelectedGameObject.GetComponent<TiltableSprite>();
-		if (tS != null)
+		TiltableSprite tiltable = eventSystem.currentSelectedGameObject.GetComponent<TiltableSprite>();
+		if (tiltable != null)
 		{
-			tS.SetTilt(tilt.x, tilt.y);
+			tiltable.SetTilt(tilt.x, tilt.y);
 		}
 
 		return data.used;

@@ -45,8 +45,7 @@ public class BenchmarkControl : MonoBehaviour
             {
                 // Total road length is the sum of every tile's length, taken when the road reports
                 // ready.
-                float maxBahnPosition = autobahn.worldTiles.Select(tile => tile.tileInfo.roadLength).Sum();
-                this.maxBahnPosition = maxBahnPosition;
+                this.maxBahnPosition = autobahn.worldTiles.Select(tile => tile.tileInfo.roadLength).Sum();
             });
         }
     }

@@ -57,13 +57,13 @@ public class CameraRotate : MonoBehaviour
         if (HeadTrackingReceiver.isAvailable && HeadTrackingReceiver.lastEvent != null && HeadTrackingReceiver.lastEvent.isTracking)
         {
             float maxAngle = 90f;
-            float f = 0.35f;
+            float minFactor = 0.35f;
             // Tilt ranges are capped at 54 degrees, which is 0.6 of 90.
             float tiltX = Mathf.Min(Mathf.Max(-minX, maxX), 0.6f * maxAngle);
             float tiltY = Mathf.Min(Mathf.Max(-minY, maxY), 0.6f * maxAngle);
             // Head angles are scaled down by at least 0.35. For example, a ±60 range gives 54/90 =
             // 0.6.
-            float df = Mathf.Max(Mathf.Max(tiltX / maxAngle, tiltY / maxAngle), f);
+            float df = Mathf.Max(Mathf.Max(tiltX / maxAngle, tiltY / maxAngle), minFactor);
             // Horizontal head offset over depth gives the yaw; the sign is flipped so the view
             // turns opposite to the head, as a window would.
             float rotTarX = -Mathf.Atan2(HeadTrackingReceiver.lastEvent.x, HeadTrackingReceiver.lastEvent.z) * Mathf.Rad2Deg * df;
