@@ -41,14 +41,14 @@ public class PlayerHUD_uGUI : MonoBehaviour {
   }
 
   void Start() {
-    GameSceneManager.Active.playerCar.Where(val => val != null).Subscribe(val => {
-      val.damageCaused.Where(_ => scoreLabel != null).Subscribe(vall => {
-        scoreLabel.text = string.Format(damageFormatString, val.damageCaused.Value);
+    GameSceneManager.Active.playerCar.Where(player => player != null).Subscribe(player => {
+      player.damageCaused.Where(_ => scoreLabel != null).Subscribe(_ => {
+        scoreLabel.text = string.Format(damageFormatString, player.damageCaused.Value);
       }).AddTo(this);
 
       // Truncates to two decimals before DistinctUntilChanged, so the label only updates when a
       // visible digit changes, e.g. 1.237 and 1.231 both give 1.23.
-      val.car.ScoredBahnPos.Where(_ => multiplicatorLabel != null).Select(_ => Mathf.Floor(val.DamageMultiplicator / 0.01f) * 0.01f).DistinctUntilChanged().Subscribe(damageMult => {
+      player.car.ScoredBahnPos.Where(_ => multiplicatorLabel != null).Select(_ => Mathf.Floor(player.DamageMultiplicator / 0.01f) * 0.01f).DistinctUntilChanged().Subscribe(damageMult => {
         float displayedMult = damageMult;
         if (multiplicatorThing != null)
           displayedMult = Mathf.Floor(displayedMult / 0.1f) * 0.1f;
@@ -60,50 +60,50 @@ public class PlayerHUD_uGUI : MonoBehaviour {
 
           // Fraction within the current tenth: 1.27 gives Repeat 0.07, /0.1 = 0.7, floored to
           // tenths = 0.7 fill.
-          float floatValue = Mathf.Repeat(damageMult, factor) / factor;
+          float fill = Mathf.Repeat(damageMult, factor) / factor;
 
-          floatValue = Mathf.Floor(floatValue * scale) / scale;
+          fill = Mathf.Floor(fill * scale) / scale;
 
-          multiplicatorThing.fillAmount = floatValue;
+          multiplicatorThing.fillAmount = fill;
         }
 
       }).AddTo(this);
-      PlayerData.Instance.Dynamite.CountAsObservable.Where(_ => dynamiteLabel != null && dynamiteButton != null).Subscribe(vall => {
-        dynamiteLabel.text = vall.ToString();
-        dynamiteButton.SetActive(vall > 0);
+      PlayerData.Instance.Dynamite.CountAsObservable.Where(_ => dynamiteLabel != null && dynamiteButton != null).Subscribe(dynamiteCount => {
+        dynamiteLabel.text = dynamiteCount.ToString();
+        dynamiteButton.SetActive(dynamiteCount > 0);
       }).AddTo(this);
-      val.coinsCollectedRProp.Where(_ => coinsLabel != null).Subscribe(vall => {
-        coinsLabel.text = vall.ToString();
+      player.coinsCollectedRProp.Where(_ => coinsLabel != null).Subscribe(coins => {
+        coinsLabel.text = coins.ToString();
       }).AddTo(this);
-      val.car.HasCrashedRP.Where(_ => actionButton != null && dynamiteButton != null).Where(x => x).Subscribe(_ => {
+      player.car.HasCrashedRP.Where(_ => actionButton != null && dynamiteButton != null).Where(x => x).Subscribe(_ => {
         actionButton.SetActive(false);
         dynamiteButton.SetActive(PlayerData.Instance.Dynamite.Count > 0);
       }).AddTo(this);
-      val.hasAction.Where(_ => dynamiteButton != null && actionButton != null).Subscribe(vall => {
+      player.hasAction.Where(_ => dynamiteButton != null && actionButton != null).Subscribe(hasAction => {
         // The action button stays hidden while the dynamite button is showing, after a crash and
         // on TV.
-        actionButton.SetActive(!dynamiteButton.activeSelf && val.car.Autobahn != null && vall == true && !val.car.HasCrashed && !GamePlatform.IsTV);
+        actionButton.SetActive(!dynamiteButton.activeSelf && player.car.Autobahn != null && hasAction == true && !player.car.HasCrashed && !GamePlatform.IsTV);
       }).AddTo(this);
-      val.car.BahnPos.Where(_ => SoundIceButton != null).Subscribe(vall => {
-        SoundIceButton.SetActive(GameSceneManager.GameStarted && vall > 0 && !GameSettings.Muted && !val.car.HasCrashed && val.GetComponent<IceTruck>() != null && !GamePlatform.IsTV);
+      player.car.BahnPos.Where(_ => SoundIceButton != null).Subscribe(bahnPos => {
+        SoundIceButton.SetActive(GameSceneManager.GameStarted && bahnPos > 0 && !GameSettings.Muted && !player.car.HasCrashed && player.GetComponent<IceTruck>() != null && !GamePlatform.IsTV);
       }).AddTo(this);
 
       // Fires once when the car first scores road position and again if it returns to zero, not on
       // every position change.
-      val.car.ScoredBahnPos.Where(_ => playerHUDInGame != null && playerHUDCanvasGroup != null).Select(x => x > 0).DistinctUntilChanged().Subscribe(_ => {
+      player.car.ScoredBahnPos.Where(_ => playerHUDInGame != null && playerHUDCanvasGroup != null).Select(x => x > 0).DistinctUntilChanged().Subscribe(_ => {
         if (GameSceneManager.GameStarted) {
           playerHUDInGame.SetActive(true);
           playerHUDCanvasGroup.alpha = 1f;
           playerHUDCanvasGroup.interactable = true;
         }
 
-        bool IsPickup = val.GetComponent<Pickup>() != null;
+        bool IsPickup = player.GetComponent<Pickup>() != null;
         // Pickup cars get the dynamite button instead of the action button.
         dynamiteButton.SetActive(IsPickup);
-        actionButton.SetActive(val.hasAction.Value && !GamePlatform.IsTV && !IsPickup);
+        actionButton.SetActive(player.hasAction.Value && !GamePlatform.IsTV && !IsPickup);
       }).AddTo(this);
 
-      val.rocketsCollected.Subscribe(rocketsCollected => {
+      player.rocketsCollected.Subscribe(rocketsCollected => {
         // The panel shows only while progress is partial; zero or a full set hides it.
         if (rocketsCollected <= 0 || rocketsCollected >= PlayerCar.ksRocketsNeeded) {
           rocketPanel.SetActive(false);

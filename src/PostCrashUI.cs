@@ -13,9 +13,9 @@ public class PostCrashUI : MonoBehaviour
         mCanvasGroup = GetComponent<CanvasGroup>();
         // A subscription is added for each non-null car, and mEnabled is never reset once a crash
         // is seen.
-        GameSceneManager.Active.playerCar.Where(val => val != null).Subscribe(val =>
+        GameSceneManager.Active.playerCar.Where(player => player != null).Subscribe(player =>
         {
-            val.car.HasCrashedRP.Where(crash => crash).Select(x => x).Subscribe(_ =>
+            player.car.HasCrashedRP.Where(crash => crash).Select(x => x).Subscribe(_ =>
             {
                 mEnabled = true;
             }).AddTo(this);
