@@ -89,8 +89,8 @@ public abstract class PrefabCollection : ScriptableObject {
         }
 
         // Add all the prefabs to a Dictionary for quick lookup
-        int num = (m_Prefabs != null) ? m_Prefabs.Length : 0;
-        for (int i = 0; i < num; ++i) {
+        int count = (m_Prefabs != null) ? m_Prefabs.Length : 0;
+        for (int i = 0; i < count; ++i) {
             var entry = m_Prefabs[i];
             var obj = GetObject (entry.prefab);
 
@@ -164,11 +164,11 @@ public abstract class PrefabCollection : ScriptableObject {
         var gameObject = obj.gameObject;
         // Scans the serialized entries, so a prefab whose component fails verification still
         // counts as contained.
-        int num = m_Prefabs.Length;
-        for (int i = 0; i < num; ++i) {
-            var prefab = m_Prefabs[i];
+        int count = m_Prefabs.Length;
+        for (int i = 0; i < count; ++i) {
+            var entry = m_Prefabs[i];
 
-            if (prefab.prefab == gameObject) {
+            if (entry.prefab == gameObject) {
                 return true;
             }
         }
@@ -187,8 +187,8 @@ public abstract class PrefabCollection : ScriptableObject {
         }
 
         // Verify that the name doesn't already exist; if it does, don't add it
-        int num = m_Prefabs.Length;
-        for (int i = 0; i < num; ++i) {
+        int count = m_Prefabs.Length;
+        for (int i = 0; i < count; ++i) {
             var prefabEntry = m_Prefabs[i];
             if (prefabEntry.name == name) {
                 return false;
