@@ -17,7 +17,7 @@ public class PlayerCarPrefabCollection : PrefabCollectionImpl<PlayerCar>
 		if(prefab == null)
 			prefab = DefaultObject;
 		
-		PlayerCar clone = (PlayerCar) Object.Instantiate( prefab, position, rotation );
+		PlayerCar clone = Object.Instantiate( prefab, position, rotation );
 		
 		return clone;
 	}

@@ -157,7 +157,7 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
     // The explosion only spawns when the crash happens during a boost.
     if (crashExplosion == null || !mNitroActive)
       return;
-    Explosion explosion = (Explosion)Instantiate(crashExplosion, transform.position, Quaternion.identity);
+    Explosion explosion = Instantiate(crashExplosion, transform.position, Quaternion.identity);
     explosion.transform.parent = this.transform;
   }
 

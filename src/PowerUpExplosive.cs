@@ -48,7 +48,7 @@ public class PowerUpExplosive : MonoBehaviour, IPowerUp {
   void OnCrashed() {
     if (crashExplosion == null)
       return;
-    Explosion explosion = (Explosion)Instantiate(crashExplosion, transform.position, Quaternion.identity);
+    Explosion explosion = Instantiate(crashExplosion, transform.position, Quaternion.identity);
     explosion.transform.parent = this.transform;
   }
 
