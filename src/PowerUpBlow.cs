@@ -75,16 +75,16 @@ public class PowerUpBlow : MonoBehaviour, IPowerUp {
             if (!lastBody.isKinematic) {
               float dist = Mathf.Sqrt(sqrDist);
               // Linear falloff: at half range the force is 0.5, at the edge 0.
-              float force = 1f - dist / blowRange;
+              float strength = 1f - dist / blowRange;
               if (dot < cos) {
                 // Between blowAngle and blowAngleMax the force ramps down to zero at the outer
                 // edge.
-                force *= (dot - cosMax) / (cos - cosMax);
+                strength *= (dot - cosMax) / (cos - cosMax);
               }
               Vector3 forcePos = lastBody.position;
               forcePos.y = 0;
               // Slight random upward lift of 0.1 to 0.3 on the flattened direction.
-              lastBody.AddForceAtPosition((forceDirY + new Vector3(0, 0.1f + 0.2f * UnityEngine.Random.value, 0)) * force * blowForce, forcePos);
+              lastBody.AddForceAtPosition((forceDirY + new Vector3(0, 0.1f + 0.2f * UnityEngine.Random.value, 0)) * strength * blowForce, forcePos);
             } else {
               // Kinematic traffic cannot take forces, so it is crashed and steered away from the
               // player's lane instead.
