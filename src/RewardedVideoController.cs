@@ -22,9 +22,9 @@ public class RewardedVideoController : MonoBehaviour
 			// Creates a persistent host on first access, so callers never get null.
 			if (msInstance == null)
 			{
-				var lObj = new GameObject("RewardedVideoController");
-				msInstance = lObj.AddComponent<RewardedVideoController>();
-				DontDestroyOnLoad(lObj);
+				var host = new GameObject("RewardedVideoController");
+				msInstance = host.AddComponent<RewardedVideoController>();
+				DontDestroyOnLoad(host);
 			}
 			return msInstance;
 		}
@@ -93,12 +93,11 @@ public class RewardedVideoController : MonoBehaviour
 	{
 		GameScene.TVBeforeStart = false;
 		RewardConstants.PostGameRewardOfferShown();
-		string ofLoc = "postgame";
 		// Any type other than Coins is logged as "dynamite".
-		string ofType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
+		string offerType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
 		AnalyticsProvider.CustomEvent("reward.offered",
-			"location", ofLoc,
-			"type", ofType);
+			"location", "postgame",
+			"type", offerType);
 	}
 
 	public void PreGameOfferShown()
@@ -117,24 +116,24 @@ public class RewardedVideoController : MonoBehaviour
 			"type", "car");
 	}
 
-	public void StartPlaying(string ofLoc = "postgame")
+	public void StartPlaying(string location = "postgame")
 	{
-		string ofType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
+		string offerType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
 		// The pre-game and menu offers are cars.
-		if(ofLoc == "pregame" || ofLoc == "menu")
-			ofType = "car";
+		if(location == "pregame" || location == "menu")
+			offerType = "car";
 		AnalyticsProvider.CustomEvent("reward.shown",
-			"location", ofLoc,
-			"type", ofType);
+			"location", location,
+			"type", offerType);
 	}
 
-	public void RewardAccepted(string ofLoc = "postgame")
+	public void RewardAccepted(string location = "postgame")
 	{
-		string ofType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
-		if(ofLoc == "pregame" || ofLoc == "menu")
-			ofType = "car";
+		string offerType = RewardType == RewardConstants.RewardType.Coins ? "coins" : "dynamite";
+		if(location == "pregame" || location == "menu")
+			offerType = "car";
 		AnalyticsProvider.CustomEvent("reward.completed",
-			"location", ofLoc,
-			"type", ofType);
+			"location", location,
+			"type", offerType);
 	}
 }
