@@ -82,7 +82,7 @@ public static class PlayerVault
 	/// </summary>
 	static void Store(string prefsKey, object value)
 	{
-		var array = value as string[];
-		PlayerPrefs.SetString(prefsKey, array != null ? string.Join(ksSeparator.ToString(), array) : Convert.ToString(value, CultureInfo.InvariantCulture));
+		var entries = value as string[];
+		PlayerPrefs.SetString(prefsKey, entries != null ? string.Join(ksSeparator.ToString(), entries) : Convert.ToString(value, CultureInfo.InvariantCulture));
 	}
 }

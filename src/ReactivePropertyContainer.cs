@@ -281,8 +281,8 @@ public abstract class ReactivePropertyContainer<T> : ScriptableObject, IProperty
 	}
 
 	public bool IsInSet(string key, string value) {
-		var str = GetStringArrayProperty(key).Value;
-		return str != null && str.Contains(value);
+		var entries = GetStringArrayProperty(key).Value;
+		return entries != null && entries.Contains(value);
 	}
 
 	public IObservable<bool> IsInSetAsObservable(string key, string value) {
