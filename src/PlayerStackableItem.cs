@@ -49,8 +49,7 @@ public class PlayerStackableItem
         mCount = new ReactiveProperty<int>(mContainer.GetStackableItemCount(mItemId));
         mContainer.allTransactionsChanged.Subscribe(_ =>
         {
-            var newValue = mContainer.GetStackableItemCount(mItemId);
-            mCount.Value = newValue;
+            mCount.Value = mContainer.GetStackableItemCount(mItemId);
         });
     }
 
