@@ -63,7 +63,7 @@ public class CarBoost : MonoBehaviour
 		if (!mActive)
 			return;
 
-		float dt = TimeManager.smoothDeltaTime;
+		float dt = TimeManager.deltaTime;
 		if (mMaxSpeedTime < maxSpeedDuration)
 		{
 			mCar.speed += acceleration * dt;

@@ -98,7 +98,7 @@ public class Gunship : MonoBehaviour
 
     void Update()
     {
-        mBahnPosition += TimeManager.smoothDeltaTime * speed;
+        mBahnPosition += TimeManager.deltaTime * speed;
 
         // The strike clock runs only after the player has been reached. A player crash ends it at
         // once.

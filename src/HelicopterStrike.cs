@@ -72,7 +72,7 @@ public class HelicopterStrike : MonoBehaviour
 
     void Update()
     {
-        mBahnPosition += TimeManager.smoothDeltaTime * mSpeed;
+        mBahnPosition += TimeManager.deltaTime * mSpeed;
         
         UpdatePosition();
 

@@ -57,15 +57,15 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
       // Accelerate until speed passes the cap, then count time spent at the cap; after
       // mNitroMaxSpeedDuration switch to decelerating.
       if (mNitroMaxSpeedTime < mNitroMaxSpeedDuration) {
-        mCar.speed += mNitroAcceleration * TimeManager.smoothDeltaTime;
+        mCar.speed += mNitroAcceleration * TimeManager.deltaTime;
         if (mCar.speed > mNitroMaxSpeed) {
-          mNitroMaxSpeedTime += TimeManager.smoothDeltaTime;
+          mNitroMaxSpeedTime += TimeManager.deltaTime;
           mCar.speed = mNitroMaxSpeed;
           // Detaching leaves the trail in world space behind the car.
           mNitroTrail.transform.SetParent(null, true);
         }
       } else {
-        mCar.speed -= mNitroDecceleration * TimeManager.smoothDeltaTime;
+        mCar.speed -= mNitroDecceleration * TimeManager.deltaTime;
         // Boost ends once speed falls under the player's controlled speed, which hands control
         // back.
         if (mCar.speed < mPlayerCar.ControlledSpeed) {
@@ -166,7 +166,7 @@ public class PowerUpBoost : MonoBehaviour, IPowerUp {
     while (mCooldown.Value < 1f) {
       // Rises by deltaTime/timeTillFinished per frame; 2 s at 0.02 s steps is 100 frames. The
       // final value can exceed 1.
-      mCooldown.Value += TimeManager.smoothDeltaTime * 1f / timeTillFinished;
+      mCooldown.Value += TimeManager.deltaTime * 1f / timeTillFinished;
       yield return null;
     }
     yield break;

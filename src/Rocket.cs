@@ -25,7 +25,7 @@ public class Rocket : MonoBehaviour
             transform.rotation = rot;
         }
 
-        float dt = TimeManager.smoothDeltaTime;
+        float dt = TimeManager.deltaTime;
         // A zero step would make posDist zero, and the ray direction divides by it.
         if (dt < Mathf.Epsilon)
             return;

@@ -84,9 +84,9 @@ public class TimeManager : MonoBehaviour {
     public float defaultAliveCheckInterval = 1f;
     public bool muteSounds;
     /// <summary>
-    /// Holds the raw delta time of the last frame, not a smoothed value.
+    /// The delta time of the last frame.
     /// </summary>
-    public static float smoothDeltaTime;
+    public static float deltaTime;
 
     private static TimeManager msInstance;
 
@@ -117,7 +117,7 @@ public class TimeManager : MonoBehaviour {
     }
 
     void Update () {
-        smoothDeltaTime = Time.deltaTime;
+        deltaTime = Time.deltaTime;
     }
 
     public static Lock CreateLock () {
